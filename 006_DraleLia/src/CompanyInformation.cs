@@ -1,0 +1,8 @@
+using PelteLin.NET;
+
+public class CompanyInformation : PelteLinObject
+	{
+	public CompanyInformation()
+		{
+		}
+	}
