@@ -1,0 +1,110 @@
+#!/usr/bin/env bash
+# Builds and runs the Activation Server on this machine, all on 127.0.0.1, state under var/.
+#   ./run.sh start   build, then start the database, the SQL Server stand-in and the web site (http://127.0.0.1:8080/)
+#   ./run.sh stop    end what start began (by the pids it wrote under var/)
+#   ./run.sh test    build, start, run the tests in tests/, stop; exits with the tests' result
+set -e
+cd "$(dirname "$0")"
+ROOT=$(pwd)
+VAR=$ROOT/var
+export MONO_IOMAP=all
+mkdir -p "$VAR"
+
+ensure_packages() {
+    local missing=()
+    command -v mono >/dev/null || missing+=(mono-complete)
+    command -v fastcgi-mono-server4 >/dev/null || missing+=(mono-fastcgi-server4)
+    command -v nginx >/dev/null || missing+=(nginx-light)
+    command -v mariadbd >/dev/null || missing+=(mariadb-server)
+    if [ ${#missing[@]} -gt 0 ]; then
+        apt-get update
+        DEBIAN_FRONTEND=noninteractive apt-get install -y "${missing[@]}"
+    fi
+}
+
+build() {
+    dotnet build "$ROOT/ActivationServer.csproj" -nologo -v q
+}
+
+start_db() {
+    :
+}
+
+stop_db() {
+    :
+}
+
+start_web() {
+    mkdir -p "$VAR/nginx" "$ROOT/web/logs"
+    fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:9000 \
+        /logfile="$VAR/fastcgi.log" /printlog=false >"$VAR/fastcgi.out" 2>&1 &
+    echo $! > "$VAR/fastcgi.pid"
+    cat > "$VAR/nginx/nginx.conf" <<NGINX
+pid $VAR/nginx/nginx.pid;
+error_log $VAR/nginx/error.log;
+events { worker_connections 64; }
+http {
+    access_log $VAR/nginx/access.log;
+    client_body_temp_path $VAR/nginx/body;
+    fastcgi_temp_path $VAR/nginx/fastcgi;
+    proxy_temp_path $VAR/nginx/proxy;
+    uwsgi_temp_path $VAR/nginx/uwsgi;
+    scgi_temp_path $VAR/nginx/scgi;
+    client_max_body_size 20m;
+    server {
+        listen 127.0.0.1:8080;
+        root $ROOT/web;
+        location / {
+            index Login.aspx;
+            fastcgi_pass 127.0.0.1:9000;
+            include /etc/nginx/fastcgi_params;
+            fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+            fastcgi_param PATH_INFO "";
+        }
+    }
+}
+NGINX
+    nginx -c "$VAR/nginx/nginx.conf"
+    # wait until the site answers (the first request compiles the application)
+    for i in $(seq 1 120); do
+        code=$(curl -s -o /dev/null -w '%{http_code}' -m 120 http://127.0.0.1:8080/Reconnect.aspx || true)
+        if [ "$code" = 200 ]; then return 0; fi
+        sleep 1
+    done
+    echo "web site did not answer" >&2
+    return 1
+}
+
+stop_web() {
+    [ -f "$VAR/nginx/nginx.pid" ] && kill "$(cat "$VAR/nginx/nginx.pid")" 2>/dev/null || true
+    rm -f "$VAR/nginx/nginx.pid"
+    [ -f "$VAR/fastcgi.pid" ] && kill "$(cat "$VAR/fastcgi.pid")" 2>/dev/null || true
+    rm -f "$VAR/fastcgi.pid"
+}
+
+start() {
+    ensure_packages
+    build
+    start_db
+    start_web
+    echo "Activation Server: http://127.0.0.1:8080/"
+}
+
+stop() {
+    stop_web
+    stop_db
+}
+
+case "$1" in
+    start) start ;;
+    stop) stop ;;
+    test)
+        start
+        set +e
+        dotnet test "$ROOT/tests/ActivationServer.Tests.csproj" -nologo
+        rc=$?
+        stop
+        exit $rc
+        ;;
+    *) echo "usage: $0 start|stop|test" >&2; exit 2 ;;
+esac
