@@ -107,7 +107,10 @@ namespace ALGWAS
         private static void AddElement(XmlDocument doc, XmlElement parent, string name, string value)
         {
             XmlElement element = doc.CreateElement(name);
-            element.AppendChild(doc.CreateTextNode(value));
+            if (value != "")
+            {
+                element.AppendChild(doc.CreateTextNode(value));
+            }
             parent.AppendChild(element);
         }
 
