@@ -16,6 +16,7 @@ ensure_packages() {
     command -v fastcgi-mono-server4 >/dev/null || missing+=(mono-fastcgi-server4)
     command -v nginx >/dev/null || missing+=(nginx-light)
     command -v mariadbd >/dev/null || missing+=(mariadb-server)
+    /usr/bin/python3 -c 'import aiosmtpd' 2>/dev/null || missing+=(python3-aiosmtpd)
     if [ ${#missing[@]} -gt 0 ]; then
         apt-get update
         DEBIAN_FRONTEND=noninteractive apt-get install -y "${missing[@]}"
@@ -24,6 +25,27 @@ ensure_packages() {
 
 build() {
     dotnet build "$ROOT/ActivationServer.csproj" -nologo -v q
+    # stand-ins for the key generator (web/bin/tools/) and the server's licence tool (web/alg/, its default place)
+    dotnet build "$ROOT/stubs/KeyGenerator/KeyGenerator.csproj" -nologo -v q
+    dotnet build "$ROOT/stubs/ALGWAS/ALGWAS.csproj" -nologo -v q
+}
+
+# SMTP sink for the password mail (pagecontent/EmailSettings.xml): keeps every message as a file in var/mail/new/
+start_mail() {
+    mkdir -p "$VAR/mail/new" "$VAR/mail/cur" "$VAR/mail/tmp"
+    /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$VAR/mail" >"$VAR/mail.log" 2>&1 &
+    echo $! > "$VAR/mail.pid"
+    for i in $(seq 1 30); do
+        if (echo >/dev/tcp/127.0.0.1/2525) 2>/dev/null; then return 0; fi
+        sleep 0.5
+    done
+    echo "mail sink did not start" >&2
+    return 1
+}
+
+stop_mail() {
+    [ -f "$VAR/mail.pid" ] && kill "$(cat "$VAR/mail.pid")" 2>/dev/null || true
+    rm -f "$VAR/mail.pid"
 }
 
 start_db() {
@@ -86,12 +108,14 @@ start() {
     ensure_packages
     build
     start_db
+    start_mail
     start_web
     echo "Activation Server: http://127.0.0.1:8080/"
 }
 
 stop() {
     stop_web
+    stop_mail
     stop_db
 }
 
