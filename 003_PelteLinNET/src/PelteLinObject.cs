@@ -24,6 +24,8 @@ namespace PelteLin.NET
         private bool fSelected;
         private SWDataFields fFields;        
 
+        public const int ST_UNMODIFIED = PelteLinConstants.OS_NORM;
+
         /// <summary>
         /// initializes variables
         /// </summary>

@@ -38,6 +38,14 @@ namespace PelteLin.NET
 
     private static ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
+    // data types and object states for the derived collections
+    public const int typeInt = PelteLinConstants.INTEGER;
+    public const int typeString = PelteLinConstants.VARCHAR;
+    public const int typeDateTime = PelteLinConstants.TIMESTAMP;
+    public const int C_OS_INSERT = PelteLinConstants.OS_NEW;
+    public const int C_OS_DELETE = PelteLinConstants.OS_DELETE;
+    public const int C_OS_UNMODIFIEDDIRECT = PelteLinConstants.OS_NORM;
+
     void InitBlock()
     {
     }
