@@ -1,0 +1,8 @@
+// Namespaces that files of this part import (using MKDataAccess; using MKAdminLib;) but take nothing from.
+namespace MKDataAccess
+{
+}
+
+namespace MKAdminLib
+{
+}
