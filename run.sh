@@ -28,6 +28,8 @@ build() {
     # stand-ins for the key generator (web/bin/tools/) and the server's licence tool (web/alg/, its default place)
     dotnet build "$ROOT/stubs/KeyGenerator/KeyGenerator.csproj" -nologo -v q
     dotnet build "$ROOT/stubs/ALGWAS/ALGWAS.csproj" -nologo -v q
+    # stand-in for Microsoft SQL Server (TDS on 127.0.0.1:1433, runs the statements on MariaDB)
+    dotnet build "$ROOT/stubs/SqlServer/SqlServer.csproj" -nologo -v q
 }
 
 # SMTP sink for the password mail (pagecontent/EmailSettings.xml): keeps every message as a file in var/mail/new/
@@ -48,12 +50,51 @@ stop_mail() {
     rm -f "$VAR/mail.pid"
 }
 
+# MariaDB with its own datadir under var/ (database of Web.config's connection string, created from db/schema.sql
+# when new), then the SQL Server stand-in on 127.0.0.1:1433 in front of it
 start_db() {
-    :
+    local data="$VAR/mysql" sock="$VAR/mysql.sock" db i
+    db=$(sed -n 's/.*Initial Catalog=\([^;"]*\).*/\1/p' "$ROOT/web/Web.config" | head -1)
+    db=${db:-LPWAS}
+    if [ ! -d "$data/mysql" ]; then
+        mariadb-install-db --no-defaults --datadir="$data" --user=root --auth-root-authentication-method=normal \
+            --skip-test-db >"$VAR/mariadb-install.log" 2>&1
+    fi
+    mariadbd --no-defaults --user=root --datadir="$data" --socket="$sock" --skip-networking \
+        --log-error="$VAR/mariadb.err" --lower-case-table-names=1 --character-set-server=utf8mb4 \
+        --collation-server=utf8mb4_uca1400_as_ci --transaction-isolation=READ-COMMITTED \
+        --sql-mode=MSSQL,NO_BACKSLASH_ESCAPES >/dev/null 2>&1 &
+    echo $! > "$VAR/mariadb.pid"
+    for i in $(seq 1 60); do
+        mariadb --socket="$sock" -uroot -e 'SELECT 1' >/dev/null 2>&1 && break
+        sleep 0.5
+    done
+    if ! mariadb --socket="$sock" -uroot -e "USE \`$db\`" >/dev/null 2>&1; then
+        mariadb --socket="$sock" -uroot -e "CREATE DATABASE \`$db\`"
+        mariadb --socket="$sock" -uroot "$db" < "$ROOT/db/schema.sql" ||
+            { mariadb --socket="$sock" -uroot -e "DROP DATABASE \`$db\`"; echo "schema did not load" >&2; return 1; }
+    fi
+    dotnet "$ROOT/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll" "Server=$sock;Protocol=Unix;User ID=root;Database=$db" \
+        >"$VAR/sqlserver.log" 2>&1 &
+    echo $! > "$VAR/sqlserver.pid"
+    for i in $(seq 1 60); do
+        if (echo >/dev/tcp/127.0.0.1/1433) 2>/dev/null; then return 0; fi
+        sleep 0.5
+    done
+    echo "SQL Server stand-in did not start" >&2
+    return 1
 }
 
 stop_db() {
-    :
+    local pid i
+    [ -f "$VAR/sqlserver.pid" ] && kill "$(cat "$VAR/sqlserver.pid")" 2>/dev/null || true
+    rm -f "$VAR/sqlserver.pid"
+    if [ -f "$VAR/mariadb.pid" ]; then
+        pid=$(cat "$VAR/mariadb.pid")
+        kill "$pid" 2>/dev/null || true
+        for i in $(seq 1 60); do kill -0 "$pid" 2>/dev/null || break; sleep 0.5; done
+        rm -f "$VAR/mariadb.pid"
+    fi
 }
 
 start_web() {
