@@ -112,7 +112,15 @@ namespace SqlServerStandIn
             return s;
         }
 
-        /// <summary>In a SELECT list, T-SQL's "alias = expr" becomes "expr AS alias".</summary>
+        /// <summary>The alias (or name) of the first table after FROM, for a "*" that is not first in a SELECT list.</summary>
+        static string FirstTable(string rest)
+        {
+            var m = Regex.Match(rest, @"^from\s+([\w\[\]"".]+)(?:\s+(?:as\s+)?(?!(?:where|inner|left|right|join|cross|full|order|group|union|having)\b)(\w+))?", Opt);
+            return m.Success ? (m.Groups[2].Success ? m.Groups[2].Value : m.Groups[1].Value) : null;
+        }
+
+        /// <summary>In a SELECT list, T-SQL's "alias = expr" becomes "expr AS alias", and a "*" after other items is
+        /// qualified with its table (MariaDB takes a bare "*" only first).</summary>
         static string AliasAssignments(string s)
         {
             var selects = Regex.Matches(s, @"\bselect\b", Opt);
@@ -129,12 +137,14 @@ namespace SqlServerStandIn
                     else if (depth == 0 && (c == 'f' || c == 'F') && !IsWord(s[i - 1]) && Regex.IsMatch(s.Substring(i), @"^from\b", Opt)) { end = i; break; }
                 }
                 var sb = new StringBuilder();
+                string from = null;
                 for (int j = 0; j < items.Count; j++)
                 {
                     int a = items[j], b = j + 1 < items.Count ? items[j + 1] - 1 : end;
                     string item = s.Substring(a, b - a);
                     var m = Regex.Match(item, @"^(\s*)(\[[^\]]+\]|[A-Za-z_]\w*)\s*=(?!=)\s*(.*?)(\s*)$", Opt);
                     if (m.Success) item = m.Groups[1].Value + m.Groups[3].Value + " AS " + m.Groups[2].Value + m.Groups[4].Value;
+                    else if (j > 0 && item.Trim() == "*" && (from ??= FirstTable(s.Substring(end))) != null) item = item.Replace("*", from + ".*");
                     sb.Append(item);
                     if (j + 1 < items.Count) sb.Append(',');
                 }
