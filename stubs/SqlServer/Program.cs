@@ -117,7 +117,7 @@ namespace SqlServerStandIn
             var csb = new MySqlConnectionStringBuilder(backendConnectionString)
             {
                 AllowUserVariables = true, IgnoreCommandTransaction = true, ConvertZeroDateTime = true,
-                GuidFormat = MySqlGuidFormat.None, TreatTinyAsBoolean = true
+                GuidFormat = MySqlGuidFormat.None, TreatTinyAsBoolean = true, NoBackslashEscapes = true
             };
             if (database.Length > 0) csb.Database = database;
             try
