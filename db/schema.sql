@@ -326,8 +326,10 @@ INSERT INTO tblUser (Username, Password, FirstName, LastName, Alias, IsAdministr
                      ChangePassword, CreateKeys, Reports, Language, DateFormat, AllProjects, ShowModulename, Created, CreatedBy)
 VALUES ('supervisor', NULL, 'Supervisor', '', 'supervisor', 1, 1, 1, 1, 1, 1, 1, 'english', 'MM/DD/YYYY', 1, 1, NOW(), 'setup');
 
--- Control rows for every project ('*'): the module values (group 1, part 1) that LicenseView's module grid
--- and the module view read, and the value of a configuration entry (group 2, part 2, token 1).
+-- Control rows for every project ('*'): the module values (group 1, part 1) that LicenseView's module grid and the
+-- module view read, the value of a configuration entry (group 2, part 2, token 1), and the licence file's own
+-- values (group 0, part 0). Those carry the tokens of the licence file format; LicenseView reads and saves them by
+-- token and adds a value for a token it did not read, so every token 1-50 is visible.
 INSERT INTO tblLVSCtrl (Projectname, Grouptype, Parttype, Token, IsVisible, IsInternal, IsReadOnly, Sortorder, Datatype, Caption, Created, CreatedBy) VALUES
   ('*', 1, 1, 1, 1, 0, 0, 1, 0, 'Number of licenses', NOW(), 'setup'),
   ('*', 1, 1, 2, 1, 0, 0, 2, 0, 'Valid until', NOW(), 'setup'),
@@ -339,3 +341,5 @@ INSERT INTO tblLVSCtrl (Projectname, Grouptype, Parttype, Token, IsVisible, IsIn
   ('*', 1, 1, 9, 1, 0, 0, 9, 0, 'Internal flag', NOW(), 'setup'),
   ('*', 1, 1, 10, 1, 0, 0, 10, 0, 'Activation state', NOW(), 'setup'),
   ('*', 2, 2, 1, 1, 0, 0, 1, 0, 'Value', NOW(), 'setup');
+INSERT INTO tblLVSCtrl (Projectname, Grouptype, Parttype, Token, IsVisible, IsInternal, IsReadOnly, Sortorder, Datatype, Caption, Created, CreatedBy)
+  SELECT '*', 0, 0, seq, 1, 0, 0, seq, 0, CONCAT('Licence value ', seq), NOW(), 'setup' FROM seq_1_to_50;
