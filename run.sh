@@ -57,8 +57,8 @@ start_db() {
     db=$(sed -n 's/.*Initial Catalog=\([^;"]*\).*/\1/p' "$ROOT/web/Web.config" | head -1)
     db=${db:-LPWAS}
     if [ ! -d "$data/mysql" ]; then
-        mariadb-install-db --no-defaults --datadir="$data" --user=root --auth-root-authentication-method=normal \
-            --skip-test-db >"$VAR/mariadb-install.log" 2>&1
+        mariadb-install-db --no-defaults --datadir="$data" --user=root --lower-case-table-names=1 \
+            --auth-root-authentication-method=normal --skip-test-db >"$VAR/mariadb-install.log" 2>&1
     fi
     mariadbd --no-defaults --user=root --datadir="$data" --socket="$sock" --skip-networking \
         --log-error="$VAR/mariadb.err" --lower-case-table-names=1 --character-set-server=utf8mb4 \
