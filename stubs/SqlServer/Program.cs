@@ -280,11 +280,17 @@ namespace SqlServerStandIn
             }
             catch (MySqlException e)
             {
-                w.Error(e.Number == 1062 ? 2627 : 50000 + e.Number, e.Message);
+                w.Error(ErrorNumber(e.Number), e.Message);
                 w.Done(done, TokenWriter.DoneError | TokenWriter.DoneMore, curCmd, 0);
                 return false;
             }
         }
+
+        /// <summary>SQL Server's number for a MariaDB error where one matches, else 50000 + the MariaDB number.</summary>
+        static int ErrorNumber(int mariaDb) => mariaDb switch
+        {
+            1062 => 2627, 1146 => 208, 1054 => 207, 1064 => 102, 1048 => 515, 1305 => 2812, 1213 => 1205, _ => 50000 + mariaDb
+        };
 
         /// <summary>The SQL Server type a MariaDB result column is sent as (int, bigint, bit, float, datetime, nvarchar, varbinary).</summary>
         static ColKind Kind(System.Data.Common.DbColumn c, List<object[]> rows, int i)
@@ -347,7 +353,7 @@ namespace SqlServerStandIn
             catch (MySqlException e)
             {
                 tx = null;
-                w.Error(50000 + e.Number, e.Message);
+                w.Error(ErrorNumber(e.Number), e.Message);
                 w.Done(0xFD, TokenWriter.DoneError, 0, 0);
             }
         }
