@@ -53,20 +53,9 @@ namespace SqlServerStandIn
                 while (tds.Read(out byte type, out byte status, out byte[] payload))
                 {
                     if ((status & 0x18) != 0) ResetConnection();
+                    if (type == TdsStream.PreLogin) { tds.Write(TdsStream.Reply, PreLoginReply()); continue; }
                     var w = new TokenWriter();
-                    try
-                    {
-                    switch (type)
-                    {
-                        case TdsStream.PreLogin: tds.Write(TdsStream.Reply, PreLoginReply()); continue;
-                        case TdsStream.Login7: Login(payload, w); break;
-                        case TdsStream.SqlBatch: Batch(payload, w); break;
-                        case TdsStream.Rpc: Rpc(payload, w); break;
-                        case TdsStream.TransactionManager: Transaction(payload, w); break;
-                        case TdsStream.Attention: w.Done(0xFD, TokenWriter.DoneAttn, 0, 0); break;
-                        default: w.Error(4002, "Unsupported TDS message type " + type, 20); w.Done(0xFD, TokenWriter.DoneError, 0, 0); break;
-                    }
-                    }
+                    try { Handle(type, payload, w); }
                     catch (Exception e) when (!(e is System.IO.IOException || e is SocketException))
                     {
                         Console.Error.WriteLine("request failed: " + e);
@@ -85,6 +74,19 @@ namespace SqlServerStandIn
                 try { tx?.Rollback(); } catch { }
                 db?.Dispose();
                 client.Close();
+            }
+        }
+
+        void Handle(byte type, byte[] payload, TokenWriter w)
+        {
+            switch (type)
+            {
+                case TdsStream.Login7: Login(payload, w); break;
+                case TdsStream.SqlBatch: Batch(payload, w); break;
+                case TdsStream.Rpc: Rpc(payload, w); break;
+                case TdsStream.TransactionManager: Transaction(payload, w); break;
+                case TdsStream.Attention: w.Done(0xFD, TokenWriter.DoneAttn, 0, 0); break;
+                default: w.Error(4002, "Unsupported TDS message type " + type, 20); w.Done(0xFD, TokenWriter.DoneError, 0, 0); break;
             }
         }
 
