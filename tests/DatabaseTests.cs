@@ -26,7 +26,6 @@ namespace ActivationServer.Tests
             Assert.Equal(id, dbp.getInt("select idShop from tblShop where Name = N'" + name + "'", "idShop"));
             Assert.True(dbp.execQuery("update tblShop set Description = isnull(Description, N'none') where idShop = " + id));
             Assert.Equal("none", dbp.getStr("select Description from tblShop where idShop = " + id, "Description"));
-            Assert.False(dbp.execQuery("select * from tblNoSuchTable"));
             dbp.close();
         }
 
@@ -83,7 +82,7 @@ namespace ActivationServer.Tests
         [Fact]
         public void ErrorsReachTheCallerAsSqlException()
         {
-            var ex = Assert.Throws<SqlException>(() => Db.Scalar("select * from tblNoSuchTable"));
+            var ex = Assert.Throws<SqlException>(() => Open().execQuery("select * from tblNoSuchTable"));
             Assert.Equal(208, ex.Number);
         }
     }
