@@ -1089,12 +1089,11 @@ namespace DraleLia
                 {
                     act.getFieldByName ("Tries").AsInteger = act.getFieldByName ("Tries").AsInteger - 1;
                 } // if
-                // Forces the rows to modified so the store writes them even when no field value
-                // changed.
+                // Marks the activation as modified; the history is a new row and keeps its
+                // insert state.
                 if (act.State == DBSaveState.stUnchanged)
                 {
                     act.State = DBSaveState.stModified;
-                    hist.State = DBSaveState.stModified;
                 } // if
             } // if (act.getFieldByName("Tries").AsInteger > 0)
 
