@@ -417,7 +417,8 @@ namespace DraleLia {
 
 				//GeneratorPath
 				tempLook = item.SelectSingleNode("GeneratorPath");
-				if (tempLook!=null) { GeneratorPath = tempLook.InnerText; }else { GeneratorPath=""; }
+				// A relative path is taken from the directory of the file holding the project.
+				if (tempLook!=null) { GeneratorPath = (tempLook.InnerText == "" || projectConfigFile == "") ? tempLook.InnerText : Path.Combine(Path.GetDirectoryName(Path.GetFullPath(projectConfigFile)), tempLook.InnerText); }else { GeneratorPath=""; }
 
 				//GeneratorApp
 				tempLook = item.SelectSingleNode("GeneratorApp");
