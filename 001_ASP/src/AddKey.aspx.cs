@@ -1068,3 +1068,71 @@ public class ManuallyActivationField
         }
     }
 }
+
+/// <summary>
+/// The fields of the manual activation form, read from an XML file of Field elements (Name,
+/// DisplayName, LanguageID, DefaultValue, IsRequired).
+/// </summary>
+public class ManuallyActivationFields : System.Collections.CollectionBase
+{
+    private string sLanguage;
+
+    public ManuallyActivationFields(string filename, string language)
+    {
+        sLanguage = language;
+        ReadFromFile(filename);
+    }
+
+    /// <summary>
+    /// Names are compared case-insensitively; returns null when no field has the name.
+    /// </summary>
+    public ManuallyActivationField Get(string name)
+    {
+        for (int i = 0; i < this.Count; i++)
+        {
+            if (Get(i).Name.ToLower() == name.ToLower())
+                return this.List[i] as ManuallyActivationField;
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Returns null for an index at or past Count.
+    /// </summary>
+    public ManuallyActivationField Get(int index)
+    {
+        return index < Count ? this.List[index] as ManuallyActivationField : null;
+    }
+
+    /// <summary>
+    /// A missing file throws, and no fields are added.
+    /// </summary>
+    public void ReadFromFile(string filename)
+    {
+        if (!System.IO.File.Exists(filename))
+            throw new Exception("The file " + filename + " doesn't exist!");
+
+        System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+        doc.XmlResolver = null;
+        doc.Load(filename);
+        foreach (System.Xml.XmlNode node in doc.GetElementsByTagName("Field"))
+        {
+            ManuallyActivationField field = new ManuallyActivationField(sLanguage);
+            if (node.SelectSingleNode("Name") != null)
+                field.Name = node.SelectSingleNode("Name").InnerText;
+            if (node.SelectSingleNode("DisplayName") != null)
+                field.DisplayName = node.SelectSingleNode("DisplayName").InnerText;
+            if (node.SelectSingleNode("LanguageID") != null)
+            {
+                int id;
+                if (int.TryParse(node.SelectSingleNode("LanguageID").InnerText, out id))
+                    field.LanguageID = id;
+            }
+            if (node.SelectSingleNode("DefaultValue") != null)
+                field.DefaultValue = node.SelectSingleNode("DefaultValue").InnerText;
+            if (node.SelectSingleNode("IsRequired") != null)
+                field.IsRequired = node.SelectSingleNode("IsRequired").InnerText.ToLower() == "yes";
+            this.List.Add(field);
+        }
+    }
+}

@@ -870,7 +870,7 @@ public partial class CreateAdditionalKey : ActivationServerPage, System.Web.Sess
             }
             // The end date is converted from the user's display format to the short "d" format
             // before being passed on.
-            string endOfEvaluation = DataManipulation.DecodeDate(tbEndOfEvaluation.Text, lpwebfrontend.userloggedin.getFieldByName("DateFormat").AsString, "d");
+            string endOfEvaluation = ManipulationItem.DecodeDate(tbEndOfEvaluation.Text, lpwebfrontend.userloggedin.getFieldByName("DateFormat").AsString, "d");
 			int iCheckLicenceDays = -1;
 			if (!string.IsNullOrEmpty(this.tbCheckLicenceDays.Text))
 			{

@@ -7,7 +7,7 @@ using MKLanguageCollection;
 using DraleLia;
 using MelriRa;
 
-public class CreateSerialnumber : MelriRa.ActivationServerPage
+public class CreateSerialnumber : ActivationServerPage
 {
     protected Image imgHeader;
     protected Label lblHeader;

@@ -1250,3 +1250,28 @@ public partial class ManageActivations : ActivationServerPage, System.Web.Sessio
     }
     #endregion    
 }
+
+/// <summary>
+/// Item indexes of rblKeys: all keys, or unused keys only.
+/// </summary>
+public enum LicenseKey
+{
+    AllKeys = 0,
+    UnUsedKeysOnly = 1
+}
+
+/// <summary>
+/// Language text ids of this page's messages.
+/// </summary>
+public enum ManageActivationsLangIds
+{
+    ReportGenerationFailed = 398
+}
+
+/// <summary>
+/// The master page theme of this page (view and modify, see MelriRa.MenuTheme).
+/// </summary>
+public enum ThemeFileName
+{
+    MyTheme = 1
+}

@@ -223,3 +223,13 @@ public partial class ManageUsers : ActivationServerPage, System.Web.SessionState
     }
     #endregion
 }
+
+/// <summary>
+/// Column kinds of the user grid, as BrimeVik.DataField control types: read-only text, and
+/// read-only text that links to the user.
+/// </summary>
+public enum myGVFEnums
+{
+    GVF_BoundFieldReadOnly = BrimeVik.DataField.ControlType_Label,
+    GVF_BoundFieldReadOnlyMOUSEOVER = BrimeVik.DataField.ControlType_Link
+}

@@ -268,7 +268,7 @@ public partial class DropDownMultiBox : System.Web.UI.UserControl
     /// Adds a row to the rows.
     /// </summary>
     /// <param name="values">values as string which will be added</param>
-    public void AddRow(string[] values)
+    public void AddRow(params string[] values)
     {
         ddmbValue[] ddmbv = new ddmbValue[values.Length];
         for (int i = 0; i < ddmbv.Length; i++)

@@ -29,6 +29,10 @@ namespace DraleLia
         private LicValueGroups licvaluegroups;
         //-------------------------------------------------------------
 
+        // Field names of tblLicValueSet (LicValueSets.FieldDefs)
+        public const string C_FN_LVSName = "LVSName";
+        public const string C_FN_LicValueSetID = "idLicValueSet";
+
         public LicValueSet()
         {
             // Starts with an empty collection so the add and fill methods work before any read;

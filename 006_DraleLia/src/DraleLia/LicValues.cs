@@ -43,7 +43,7 @@ namespace DraleLia {
 		/// <param name="token">The token to use</param>
 		/// <param name="provide">Whether new LicValue has to be provide when not found in LicValues collection</param>
 		/// <returns>Returns the value</returns>
-		public LicValue getValue(int token, bool provide) {
+		public LicValue getValue(int token, bool provide = true) {
 			// The first value with the token wins. With provide false and no match, null is
 			// returned.
 			LicValue value = null;

@@ -708,7 +708,7 @@ namespace MelriRa
 
             if (bRes)
             {
-                User checkUser = lpwebfrontend.Users.GetByUsername(tbUsername.Text);
+                LPWASUser checkUser = lpwebfrontend.Users.GetByUsername(tbUsername.Text);
 
                 AccessList accessList = checkUser.AccessLists["ValidIPAddresses"];
 

@@ -430,6 +430,37 @@ namespace MelriRa
         }
 
         /// <summary>
+        /// Deletes the shown key: its customer, reseller and licence file links, the key row, and
+        /// the key reference of its history (the requests themselves stay).
+        /// </summary>
+        private bool DeleteKey()
+        {
+            bool bret = true;
+            try
+            {
+                sqlConn.Open();
+                SqlCommand myCommand = new SqlCommand(
+                    "delete from tblCustomerInfoWASActivation where idxWASActivation = @idWASActivation; " +
+                    "delete from tblLVSActivation where idxWASActivation = @idWASActivation; " +
+                    "update tblHistory set idxWASActivation = NULL where idxWASActivation = @idWASActivation; " +
+                    "delete from tblWASActivation where idWASActivation = @idWASActivation", sqlConn);
+                myCommand.Parameters.AddWithValue("@idWASActivation", sIdWASActivation ?? "");
+                myCommand.ExecuteNonQuery();
+            }
+            catch (Exception e)
+            {
+                log.Error("LPWASEditKey.DeleteKey causes an exception: ", e);
+                bret = false;
+            }
+            finally
+            {
+                sqlConn.Close();
+            }
+
+            return bret;
+        }
+
+        /// <summary>
         /// Checks the edited fields before any database write. Every check runs even after one
         /// fails. Each failure overwrites ErrorText, so only the last failing field's message is
         /// shown.
