@@ -120,7 +120,7 @@ namespace DraleLia
     /// </summary>
     public enum TWASAck
     {
-        WACK_None = BasicValues.ACKNOWLEDGETYPES.atNothing
+        WACK_None = (int)BasicValues.ACKNOWLEDGETYPES.atNothing
     }
 
     /// <summary>
