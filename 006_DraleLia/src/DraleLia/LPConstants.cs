@@ -50,7 +50,7 @@ namespace DraleLia
     /// </summary>
     public class EC
     {
-        public const int EC_WASINTERFACE_ROLLBACK_FAILED = 3007;
+        public const int EC_WASINTERFACE_ROLLBACK_FAILED = 3004;
         public const int EC_ALGESSENTIALFILENOTFOUND = 3050;
         public const int EC_ALG_XML_IMPORT_ORDER = 3052;
         public const int EC_ALG_XML_IMPORT_CONFIG = 3053;
@@ -70,7 +70,7 @@ namespace DraleLia
         public const int ERROR_DRALELIA_HASEXPIRED = (int)TASResult.ASKeyExpired;
         public const int ERROR_DRALELIA_VERSIONOUTDATED = (int)TASResult.ASKeyOutdated;
         public const int ERROR_LP_WASReq_UNKNOWN_ENTRYKEY = (int)TASResult.ASEntryNotFound;
-        public const int ERROR_LP_WASReq_CANT_DEAKTIVATE = 3030;
+        public const int ERROR_LP_WASReq_CANT_DEAKTIVATE = 3019;
     }
 
     /// <summary>

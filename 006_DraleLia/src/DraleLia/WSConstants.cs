@@ -7,23 +7,24 @@ namespace DraleLia
     /// The codes follow the literals the code writes for the same conditions: 3006 empty project
     /// name, 3011 unknown project, 3014 access denied (LPRequest.checkRequest), 3008 a failed store,
     /// 3009 a failed read (DataWorker), 3010 no more tries (AddActivationRequest offers to raise
-    /// MaxTries), 3998 other error, 3999 exception (LpWs).
+    /// MaxTries), 3998 other error, 3999 exception (LpWs); the others are the codes whose result
+    /// text (LPWASDataManipulation) names the condition.
     /// </summary>
     public enum TASResult
     {
         AsOkay = 0,
-        ArgUnknownRequesttype = 3004,
         ArgInvalid = 3006,
+        ArgUnknownRequesttype = 3007,
         AsDbInsert = 3008,
         ASReadActDb = 3009,
         ASMaxUsageReached = 3010,
         ASProjectNotFound = 3011,
         ASWrongIPOrNotFound = 3014,
-        ASKeyLocked = 3015,
-        ASEntryNotFound = 3018,
-        ASKeyExpired = 3019,
-        ASKeyOutdated = 3020,
-        AsInitNotActive = 3021,
+        ASEntryNotFound = 3015,
+        ASKeyOutdated = 3018,
+        ASKeyLocked = 3020,
+        ASKeyExpired = 3021,
+        AsInitNotActive = 3030,
         ALGCallNotAllowed = 3040,
         CriticalError = 3998,
         AsDbSql = 3999
@@ -32,19 +33,19 @@ namespace DraleLia
     /// <summary>
     /// Request types (LPRequest.Requesttype, tblWASRequest.Requesttype).
     /// CallInitLicence sends 31, CallCheckModule 41, the key generator form and the manual
-    /// activation 1 and 2; ChkLic (ctype 83) asks for the licence info.
+    /// activation 1 and 2; the others are the types whose text names the request.
     /// </summary>
     public class TRequestType
     {
         public const int LPRT_CheckKey = 1;
         public const int LPRT_ActivateModule = 2;
         public const int LPRT_CheckLicence = 4;
-        public const int LPRT_DeactivateModule = 11;
-        public const int LPRT_DeactivateLicence = 12;
+        public const int LPRT_DeactivateModule = 5;
+        public const int LPRT_DeactivateLicence = 11;
+        public const int LPRT_CheckAndGetLicenceInfo = 12;
+        public const int LPRT_CheckAndDownloadModule = 22;
         public const int LPRT_InitLicence = 31;
         public const int LPRT_CheckModule = 41;
-        public const int LPRT_CheckAndDownloadModule = 51;
-        public const int LPRT_CheckAndGetLicenceInfo = 83;
     }
 
     /// <summary>
