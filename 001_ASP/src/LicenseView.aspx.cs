@@ -15,9 +15,7 @@ using AjaxControlToolkit;
 using MelriRa;
 using BrimeVik;
 using MKLanguageCollection;
-using MKValidate2;
 using PelteLin.NET;
-using SWActivation2;
 using DraleLia;
 
 /// <summary>

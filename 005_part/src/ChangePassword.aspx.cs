@@ -14,7 +14,6 @@ using System.Web.SessionState;
 using log4net;
 using MelriRa;
 using BrimeVik;
-using MKDB;
 
 
 public partial class ChangePassword : ActivationServerPage, System.Web.SessionState.IRequiresSessionState

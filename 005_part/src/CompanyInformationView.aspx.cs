@@ -9,7 +9,6 @@ using System.Web.UI.HtmlControls;
 using log4net;
 using System.Reflection;
 
-using LPWAS.BusinessLogic;
 
 using System.IO;
 using AjaxControlToolkit;

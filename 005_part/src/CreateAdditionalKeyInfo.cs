@@ -9,7 +9,6 @@ using PelteLin.NET;
 using BrimeVik;
 using MKLanguageCollection;
 using AjaxControlToolkit;
-using LPCRYPTLib;
 using MelriRa;
 using System.ServiceModel;
 using Microsoft.VisualBasic;

@@ -13,7 +13,6 @@ using MelriRa;
 using BrimeVik;
 using log4net;
 using System.Reflection;
-using MKDB;
 
 
 public partial class ManageUsers : ActivationServerPage, System.Web.SessionState.IRequiresSessionState

@@ -6,7 +6,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 
 using PelteLin.NET;
-using LicTypes;
 using DraleLia;
 using MelriRa;
 

@@ -2,7 +2,6 @@ namespace DraleLia {
   using log4net;
   using PelteLin.NET;
   using System.Net.Mail;
-  using MKDataAccess;
 
   /// <summary>
   /// Collection of History records stored in tblHistory; the field list below gives every record

@@ -1,6 +1,5 @@
 namespace DraleLia {
   using log4net;
-  using MKDataAccess;
   using PelteLin.NET ;
 
   /// <summary>

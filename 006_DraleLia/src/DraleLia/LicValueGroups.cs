@@ -1,6 +1,5 @@
 using System;
 using PelteLin.NET;
-using MKAdminLib;
 
 namespace DraleLia
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Xml;
 using PelteLin.NET;
-using MKAdminLib;
 using MKLanguageCollection;
 
 namespace MelriRa

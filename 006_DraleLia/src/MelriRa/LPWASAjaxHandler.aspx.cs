@@ -1,7 +1,6 @@
 namespace MelriRa
 {
     using DraleLia;
-    using BrimeVik.Administration.WebBasics;
     using AjaxPro;
     using System;
     using System.Web;

@@ -1,6 +1,5 @@
 using System;
 using MKLanguageCollection;
-using MKAdminLib;
 using PelteLin.NET;
 
 namespace MelriRa

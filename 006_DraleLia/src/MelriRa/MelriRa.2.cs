@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlClient;
 
 using DraleLia;
-using BrimeVik.Administration.WebBasics;
 using PelteLin.NET;
 
 namespace MelriRa

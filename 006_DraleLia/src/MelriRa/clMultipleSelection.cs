@@ -5,8 +5,6 @@ namespace MelriRa {
 
   using log4net;
   using DraleLia;
-  using MKDataAccess;
-  using BrimeVik.MultipleSelect;
   using PelteLin.NET;
 
   /// <summary>
