@@ -890,7 +890,7 @@ public partial class CreateAdditionalKey : ActivationServerPage, System.Web.Sess
 				                                             		this.tbExternalGroup.Text, this.tbExternalID.Text, this.chkIsLocked.Checked, maxTries, 
 				                                             		this.hfCustomerResult.Value, this.hfResellerResult.Value, this.tbReseller.Text, this.tbNotice.Text, 
 				                                             		this.Request.UserHostName, noOfKeys, lpwebfrontend.Language, lpwebfrontend.userloggedin.getFieldByName("Alias").AsString, 
-				                                             		out licencedStr, out ergebnisStr, dbp, Session["UserDirectory"].ToString(), Response, Server);
+				                                             		ref licencedStr, ref ergebnisStr, dbp, Session["UserDirectory"].ToString(), Response, Server);
 			// An empty return means success. Any other return is the error text to show.
 			if (String.IsNullOrEmpty(sRet))
 			{

@@ -407,14 +407,14 @@ public class Lookup : ActivationServerPage, System.Web.SessionState.IRequiresSes
     {
         get
         {
-            return ((global::System.Web.Profile.DefaultProfile)(base.Profile));
+            return ((global::System.Web.Profile.DefaultProfile)(this.Context.Profile));
         }
     }
     protected global::ASP.global_asax ApplicationInstance
     {
         get
         {
-            return ((global::ASP.global_asax)(base.ApplicationInstance));
+            return ((global::ASP.global_asax)(this.Context.ApplicationInstance));
         }
     }
 }

@@ -835,28 +835,28 @@ public partial class ManageCustomer : ActivationServerPage, System.Web.SessionSt
 
             DataField activationDataField;
             // idWASActivation
-            activationDataField = new DataField("idWASActivation", "idWASActivation", DataField.DataType.text, System.TypeCode.Int32, false, true, true);
+            activationDataField = new DataField("idWASActivation", "idWASActivation", DataField.ControlType_Textfield, System.TypeCode.Int32, false, true, true);
             this.gvfActivations.DataFields.Add(activationDataField);
 
             // idCustomerInfo
-            activationDataField = new DataField("idCustomerInfo", "idCustomerInfo", DataField.DataType.text, System.TypeCode.Int32, false, true, true);
+            activationDataField = new DataField("idCustomerInfo", "idCustomerInfo", DataField.ControlType_Textfield, System.TypeCode.Int32, false, true, true);
             this.gvfActivations.DataFields.Add(activationDataField);
 
             // idCustomerInfo
-            activationDataField = new DataField("idCustomerInfo", "idCustomerInfoReseller", DataField.DataType.text, System.TypeCode.Int32, false, true, true);
+            activationDataField = new DataField("idCustomerInfo", "idCustomerInfoReseller", DataField.ControlType_Textfield, System.TypeCode.Int32, false, true, true);
             this.gvfActivations.DataFields.Add(activationDataField);
 
             // Entrykey
-            activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 39), "Entrykey", DataField.DataType.link, System.TypeCode.String, true, false, "", "EditKey.aspx", false, true);
+            activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 39), "Entrykey", DataField.ControlType_Link, System.TypeCode.String, true, false, "", "EditKey.aspx", false, true);
             this.gvfActivations.DataFields.Add(activationDataField);
 
             // Projectname
-            activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 85), "Projectname", DataField.DataType.text, System.TypeCode.String, true);
+            activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 85), "Projectname", DataField.ControlType_Textfield, System.TypeCode.String, true);
             activationDataField.ManipulationData = lpwebfrontend.DataManipulation.Projectname;
             this.gvfActivations.DataFields.Add(activationDataField);
 
             // Module
-            activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 46), "ModuleId", DataField.DataType.text, System.TypeCode.String, true);
+            activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 46), "ModuleId", DataField.ControlType_Textfield, System.TypeCode.String, true);
             if (lpwebfrontend.userloggedin.getFieldByName("ShowModulename").AsBoolean)
             {
                 activationDataField.ManipulationData = lpwebfrontend.DataManipulation.ModuleName;
@@ -864,29 +864,29 @@ public partial class ManageCustomer : ActivationServerPage, System.Web.SessionSt
             this.gvfActivations.DataFields.Add(activationDataField);
 
             // Keytype
-            activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 64), "Keytype", DataField.DataType.text, System.TypeCode.String, false);
+            activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 64), "Keytype", DataField.ControlType_Textfield, System.TypeCode.String, false);
             activationDataField.ManipulationData = lpwebfrontend.DataManipulation.KeyType;
             this.gvfActivations.DataFields.Add(activationDataField);
 
             // Tries
-            activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 70), "Tries", DataField.DataType.text, System.TypeCode.String, true);
+            activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 70), "Tries", DataField.ControlType_Textfield, System.TypeCode.String, true);
             this.gvfActivations.DataFields.Add(activationDataField);
 
             // Max. Tries
-            activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 36), "MaxTries", DataField.DataType.text, System.TypeCode.String, true);
+            activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 36), "MaxTries", DataField.ControlType_Textfield, System.TypeCode.String, true);
             activationDataField.ManipulationData = lpwebfrontend.DataManipulation.MaxTries;
             this.gvfActivations.DataFields.Add(activationDataField);
 
             if (this.hfMode.Value == "2")
             {
                 // Manufacturer: Customer
-                activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 38), "CompanyName", DataField.DataType.link, System.TypeCode.String, true, false, "", "ManageCustomer.aspx?Mode=1", false, true);
+                activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 38), "CompanyName", DataField.ControlType_Link, System.TypeCode.String, true, false, "", "ManageCustomer.aspx?Mode=1", false, true);
                 this.gvfActivations.DataFields.Add(activationDataField);
             }
             else if (this.hfMode.Value == "1")
             {
                 // Customer: Manufacturer
-                activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 492), "CompanyNameReseller", DataField.DataType.link, System.TypeCode.String, true, false, "", "ManageCustomer.aspx?Mode=2", false, true);
+                activationDataField = new DataField(MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 492), "CompanyNameReseller", DataField.ControlType_Link, System.TypeCode.String, true, false, "", "ManageCustomer.aspx?Mode=2", false, true);
                 this.gvfActivations.DataFields.Add(activationDataField);
             }
 

@@ -226,7 +226,7 @@ namespace MelriRa
                     row = new Row();
                     for (int i = 0; i < frame.DataFields.Count; i++)
                     {
-                        DataField df = (DataField)frame.DataFields[i];
+                        BrimeVik.DataField df = (BrimeVik.DataField)frame.DataFields[i];
                         if (df.VisibleInGrid)
                         {
                             cell = new Cell(new InlineString(new Text(df.Caption))) { DataType = CellValues.InlineString };
@@ -240,7 +240,7 @@ namespace MelriRa
                         row = new Row();
                         for (int i = 0; i < frame.DataFields.Count; i++)
                         {
-                            DataField df = (DataField)frame.DataFields[i];
+                            BrimeVik.DataField df = (BrimeVik.DataField)frame.DataFields[i];
                             // A data row gets a cell only for fields that are visible in the grid
                             // and have a non-empty caption.
                             if (df.VisibleInGrid && !String.IsNullOrEmpty(df.Caption))
