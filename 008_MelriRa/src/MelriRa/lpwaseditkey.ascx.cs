@@ -430,45 +430,6 @@ namespace MelriRa
         }
 
         /// <summary>
-        /// Deletes this key: its customer and reseller links, the history's pointer to it, and
-        /// the tblWASActivation row, in one transaction on the shared sqlConn.
-        /// </summary>
-        private bool DeleteKey()
-        {
-            bool bret = true;
-            SqlTransaction trans = null;
-
-            try
-            {
-                sqlConn.Open();
-                trans = sqlConn.BeginTransaction();
-                foreach (String sCommand in new String[] {
-                    "delete from tblCustomerInfoWASActivation where idxWASActivation = @idxWASActivation",
-                    "update tblHistory set idxWASActivation = NULL where idxWASActivation = @idxWASActivation",
-                    "delete from tblWASActivation where idWASActivation = @idxWASActivation" })
-                {
-                    SqlCommand myCommand = new SqlCommand(sCommand, sqlConn, trans);
-                    myCommand.Parameters.AddWithValue("@idxWASActivation", sIdWASActivation ?? "");
-                    myCommand.ExecuteNonQuery();
-                }
-                trans.Commit();
-            }
-            catch (Exception e)
-            {
-                log.Error("LPWASEditKey.DeleteKey causes an exception: ", e);
-                if (trans != null)
-                    trans.Rollback();
-                bret = false;
-            }
-            finally
-            {
-                sqlConn.Close();
-            }
-
-            return bret;
-        }
-
-        /// <summary>
         /// Checks the edited fields before any database write. Every check runs even after one
         /// fails. Each failure overwrites ErrorText, so only the last failing field's message is
         /// shown.
