@@ -492,44 +492,39 @@ namespace MelriRa
 
             // create image manipulation
             this.mfImage = new ZaldeTro.ManipulationField("", "");
-            // This is the first line that reads userloggedin without a null check, so the
-            // constructor needs a logged-in user, unlike the Date and DateTime getters. The image
-            // and yes/no fields take their text from the user's stored Language field. The other
-            // fields use lpwebfrontend.Language, so the two groups can come out in different
-            // languages.
-            this.mfImage.Add(new ZaldeTro.ManipulationItem("1", "", "lock_error.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 2000)));
-            this.mfImage.Add(new ZaldeTro.ManipulationItem("2", "", "key_warning.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 2001)));
-            this.mfImage.Add(new ZaldeTro.ManipulationItem("3", "", "server_from_client.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 2002)));
-            this.mfImage.Add(new ZaldeTro.ManipulationItem("4", "", "note_pinned.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 2003)));
-            this.mfImage.Add(new ZaldeTro.ManipulationItem("5", "", "garbage.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 2044)));
+            this.mfImage.Add(new ZaldeTro.ManipulationItem("1", "", "lock_error.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 2000)));
+            this.mfImage.Add(new ZaldeTro.ManipulationItem("2", "", "key_warning.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 2001)));
+            this.mfImage.Add(new ZaldeTro.ManipulationItem("3", "", "server_from_client.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 2002)));
+            this.mfImage.Add(new ZaldeTro.ManipulationItem("4", "", "note_pinned.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 2003)));
+            this.mfImage.Add(new ZaldeTro.ManipulationItem("5", "", "garbage.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 2044)));
 
             //create image manipulation for deletion
             this.mfDeleteKeyImage = new ZaldeTro.ManipulationField("", "");
             // The delete text (236) is lowercased with the current culture's rules. Only code 1 is
             // mapped, to key_delete.png.
-            this.mfDeleteKeyImage.Add(new ZaldeTro.ManipulationItem("1", "", "key_delete.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 236).ToLower()));
+            this.mfDeleteKeyImage.Add(new ZaldeTro.ManipulationItem("1", "", "key_delete.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 236).ToLower()));
 
             // create yes/no manipulation
             this.mfYesNo = new ZaldeTro.ManipulationField("", "");
             // True and 1 show check.png, while False, 0 and the empty string show delete.png. This
             // lets boolean columns stored as text or as bits use the same table.
-            this.mfYesNo.Add(new ZaldeTro.ManipulationItem("True", "", "check.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 231)));
-            this.mfYesNo.Add(new ZaldeTro.ManipulationItem("1", "", "check.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 231)));
-            this.mfYesNo.Add(new ZaldeTro.ManipulationItem("False", "", "delete.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 232)));
-            this.mfYesNo.Add(new ZaldeTro.ManipulationItem("0", "", "delete.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 232)));
+            this.mfYesNo.Add(new ZaldeTro.ManipulationItem("True", "", "check.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 231)));
+            this.mfYesNo.Add(new ZaldeTro.ManipulationItem("1", "", "check.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 231)));
+            this.mfYesNo.Add(new ZaldeTro.ManipulationItem("False", "", "delete.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 232)));
+            this.mfYesNo.Add(new ZaldeTro.ManipulationItem("0", "", "delete.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 232)));
             // The empty string is mapped so a missing flag renders as "no" instead of having no
             // entry.
-            this.mfYesNo.Add(new ZaldeTro.ManipulationItem("", "", "delete.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 232)));
+            this.mfYesNo.Add(new ZaldeTro.ManipulationItem("", "", "delete.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 232)));
 
             //create history active manipulation
             this.mfHistoryActive = new ZaldeTro.ManipulationField("", "");
-            this.mfHistoryActive.Add(new ZaldeTro.ManipulationItem("True", "", "check.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 231)));
-            this.mfHistoryActive.Add(new ZaldeTro.ManipulationItem("1", "", "check.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 231)));
-            this.mfHistoryActive.Add(new ZaldeTro.ManipulationItem("False", "", "delete.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 232)));
-            this.mfHistoryActive.Add(new ZaldeTro.ManipulationItem("0", "", "delete.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 232)));
+            this.mfHistoryActive.Add(new ZaldeTro.ManipulationItem("True", "", "check.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 231)));
+            this.mfHistoryActive.Add(new ZaldeTro.ManipulationItem("1", "", "check.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 231)));
+            this.mfHistoryActive.Add(new ZaldeTro.ManipulationItem("False", "", "delete.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 232)));
+            this.mfHistoryActive.Add(new ZaldeTro.ManipulationItem("0", "", "delete.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 232)));
             // Besides the yes/no values, history active maps 2 to "no" as well.
-            this.mfHistoryActive.Add(new ZaldeTro.ManipulationItem("2", "", "delete.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 232)));
-            this.mfHistoryActive.Add(new ZaldeTro.ManipulationItem("", "", "delete.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 232)));
+            this.mfHistoryActive.Add(new ZaldeTro.ManipulationItem("2", "", "delete.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 232)));
+            this.mfHistoryActive.Add(new ZaldeTro.ManipulationItem("", "", "delete.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 232)));
 
             //Create Hex2Integer manipulation
             this.mfHex2Integer = new ZaldeTro.ManipulationField("", "");
@@ -571,7 +566,7 @@ namespace MelriRa
             this.mfDeleteItemImage = new ZaldeTro.ManipulationField("", "");
             // This uses the same lowercased text 236 as the key deletion field, but with
             // remove_module_16.png, and again only code 1 is mapped.
-            this.mfDeleteItemImage.Add(new ZaldeTro.ManipulationItem("1", "", "remove_module_16.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 236).ToLower()));
+            this.mfDeleteItemImage.Add(new ZaldeTro.ManipulationItem("1", "", "remove_module_16.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 236).ToLower()));
 
             //Create security level manipulation
             this.mfSecurityLevel = new ZaldeTro.ManipulationField("", "");
@@ -661,13 +656,13 @@ namespace MelriRa
             this.mfYesOnly = new ZaldeTro.ManipulationField("", "");
             // This is the same as YesNo except that the no-values use pseudo.png instead of
             // delete.png.
-            this.mfYesOnly.Add(new ZaldeTro.ManipulationItem("True", "", "check.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 231)));
-            this.mfYesOnly.Add(new ZaldeTro.ManipulationItem("1", "", "check.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 231)));
+            this.mfYesOnly.Add(new ZaldeTro.ManipulationItem("True", "", "check.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 231)));
+            this.mfYesOnly.Add(new ZaldeTro.ManipulationItem("1", "", "check.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 231)));
             // The no-values keep text 232 while showing pseudo.png, so the label stays localized
             // when the icon differs.
-            this.mfYesOnly.Add(new ZaldeTro.ManipulationItem("False", "", "pseudo.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 232)));
-            this.mfYesOnly.Add(new ZaldeTro.ManipulationItem("0", "", "pseudo.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 232)));
-            this.mfYesOnly.Add(new ZaldeTro.ManipulationItem("", "", "pseudo.png", LanguageCollection.getTextForID(lpwebfrontend.userloggedin.getFieldByName("Language").AsString, 232)));
+            this.mfYesOnly.Add(new ZaldeTro.ManipulationItem("False", "", "pseudo.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 232)));
+            this.mfYesOnly.Add(new ZaldeTro.ManipulationItem("0", "", "pseudo.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 232)));
+            this.mfYesOnly.Add(new ZaldeTro.ManipulationItem("", "", "pseudo.png", LanguageCollection.getTextForID(lpwebfrontend.Language, 232)));
 
         }
 
