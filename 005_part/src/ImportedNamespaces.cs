@@ -1,8 +1,12 @@
-// Namespaces that pages of this part import (using MKDB; using LPWAS.BusinessLogic;) but take nothing from.
+// Namespaces that files of this part import (using MKDB; using LPWAS.BusinessLogic; using LPCRYPTLib;) but take nothing from.
 namespace MKDB
 {
 }
 
 namespace LPWAS.BusinessLogic
+{
+}
+
+namespace LPCRYPTLib
 {
 }

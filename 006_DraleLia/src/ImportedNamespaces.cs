@@ -6,3 +6,15 @@ namespace MKDataAccess
 namespace MKAdminLib
 {
 }
+
+namespace LicTypes
+{
+}
+
+namespace BrimeVik.MultipleSelect
+{
+}
+
+namespace BrimeVik.Administration.WebBasics
+{
+}
