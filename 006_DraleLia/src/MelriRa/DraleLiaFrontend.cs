@@ -675,18 +675,19 @@ namespace MelriRa
 
         /// <summary>
         /// Adds searchCondition (" WHERE ..." or " AND ...") to sql in front of its GROUP BY and
-        /// ORDER BY, and orders by the sort remembered for gridKey. A sortExpression given by a
-        /// click on a column header (not a page change) becomes the grid's sort: ascending, or
-        /// the other direction when it is the current sort column. Without a remembered sort the
+        /// ORDER BY, and orders by the sort remembered for gridKey. A new sortExpression becomes
+        /// the grid's sort, ascending; the current one turns the direction round unless the call
+        /// changes the page (pageChanged), which keeps the sort. Without a remembered sort the
         /// ORDER BY of sql stays.
         /// </summary>
         public string IntegrateSearchNSortInSQL(string sql, string searchCondition, string sortExpression, bool pageChanged, string gridKey, string tablePrefix)
         {
-            if (!string.IsNullOrEmpty(sortExpression) && !pageChanged && IsSqlName(sortExpression))
+            if (!string.IsNullOrEmpty(sortExpression) && IsSqlName(sortExpression))
             {
                 if (sortExpression == getLastSortExpression(gridKey))
                 {
-                    setLastSortDirection(gridKey, getLastSortDirection(gridKey) == SortDirection.Ascending ? SortDirection.Descending : SortDirection.Ascending);
+                    if (!pageChanged)
+                        setLastSortDirection(gridKey, getLastSortDirection(gridKey) == SortDirection.Ascending ? SortDirection.Descending : SortDirection.Ascending);
                 }
                 else
                 {
