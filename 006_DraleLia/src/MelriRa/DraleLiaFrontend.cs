@@ -999,23 +999,20 @@ namespace MelriRa
         }
 
         /// <summary>
-        /// Fills ddl with the modules of project (value: module id, text: id and name):
-        /// selectFirst selects the first module, serialOnly lists only the project's serial number
-        /// modules, generatorOnly only the modules configured for the key generator.
+        /// Fills ddl with the modules of project (value: module id): selectFirst selects the first
+        /// module, withNames shows "id (name)" instead of the id, generatorOnly lists only the
+        /// modules configured for the key generator.
         /// </summary>
-        public void FillModuleCombo(DropDownList ddl, WebProject project, bool selectFirst, bool serialOnly, bool generatorOnly)
+        public void FillModuleCombo(DropDownList ddl, WebProject project, bool selectFirst, bool withNames, bool generatorOnly)
         {
             ddl.Items.Clear();
             if (project == null || project.ProjectXMLFile == null)
                 return;
-            ArrayList serials = String2ArrayList(project.IsSerial ?? "", ";");
             foreach (LPModule module in project.ProjectXMLFile)
             {
-                if (serialOnly && module.IsSerial != 1 && !serials.Contains(module.ModuleID) && !serials.Contains(module.ModuleName))
-                    continue;
                 if (generatorOnly && !module.IsConfiguredForALG)
                     continue;
-                string text = string.IsNullOrEmpty(module.ModuleName) || module.ModuleName == module.ModuleID
+                string text = !withNames || string.IsNullOrEmpty(module.ModuleName) || module.ModuleName == module.ModuleID
                     ? module.ModuleID : module.ModuleID + " (" + module.ModuleName + ")";
                 ddl.Items.Add(new ListItem(text, module.ModuleID));
             }
@@ -1055,9 +1052,9 @@ namespace MelriRa
         /// for an Ajax reply: the modules as "text-|-value" joined by ';', followed by "-~-" and
         /// the installation code types in the same form when ddlInstCodeTypes is given.
         /// </summary>
-        public string DetermineModules(WebProject project, DropDownList ddlModules, DropDownList ddlInstCodeTypes, bool selectFirst, bool serialOnly, bool generatorOnly)
+        public string DetermineModules(WebProject project, DropDownList ddlModules, DropDownList ddlInstCodeTypes, bool selectFirst, bool withNames, bool generatorOnly)
         {
-            FillModuleCombo(ddlModules, project, selectFirst, serialOnly, generatorOnly);
+            FillModuleCombo(ddlModules, project, selectFirst, withNames, generatorOnly);
             string reply = DDLString(ddlModules);
             if (ddlInstCodeTypes != null)
             {
