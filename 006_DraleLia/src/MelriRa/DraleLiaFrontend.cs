@@ -675,18 +675,19 @@ namespace MelriRa
 
         /// <summary>
         /// Adds searchCondition (" WHERE ..." or " AND ...") to sql in front of its GROUP BY and
-        /// ORDER BY, and orders by the sort remembered for gridKey. A sortExpression given by a
-        /// click on a column header (not a page change) becomes the grid's sort: ascending, or
-        /// the other direction when it is the current sort column. Without a remembered sort the
+        /// ORDER BY, and orders by the sort remembered for gridKey. A new sortExpression becomes
+        /// the grid's sort, ascending; the current one turns the direction round unless the call
+        /// changes the page (pageChanged), which keeps the sort. Without a remembered sort the
         /// ORDER BY of sql stays.
         /// </summary>
         public string IntegrateSearchNSortInSQL(string sql, string searchCondition, string sortExpression, bool pageChanged, string gridKey, string tablePrefix)
         {
-            if (!string.IsNullOrEmpty(sortExpression) && !pageChanged && IsSqlName(sortExpression))
+            if (!string.IsNullOrEmpty(sortExpression) && IsSqlName(sortExpression))
             {
                 if (sortExpression == getLastSortExpression(gridKey))
                 {
-                    setLastSortDirection(gridKey, getLastSortDirection(gridKey) == SortDirection.Ascending ? SortDirection.Descending : SortDirection.Ascending);
+                    if (!pageChanged)
+                        setLastSortDirection(gridKey, getLastSortDirection(gridKey) == SortDirection.Ascending ? SortDirection.Descending : SortDirection.Ascending);
                 }
                 else
                 {
@@ -998,23 +999,20 @@ namespace MelriRa
         }
 
         /// <summary>
-        /// Fills ddl with the modules of project (value: module id, text: id and name):
-        /// selectFirst selects the first module, serialOnly lists only the project's serial number
-        /// modules, generatorOnly only the modules configured for the key generator.
+        /// Fills ddl with the modules of project (value: module id): selectFirst selects the first
+        /// module, withNames shows "id (name)" instead of the id, generatorOnly lists only the
+        /// modules configured for the key generator.
         /// </summary>
-        public void FillModuleCombo(DropDownList ddl, WebProject project, bool selectFirst, bool serialOnly, bool generatorOnly)
+        public void FillModuleCombo(DropDownList ddl, WebProject project, bool selectFirst, bool withNames, bool generatorOnly)
         {
             ddl.Items.Clear();
             if (project == null || project.ProjectXMLFile == null)
                 return;
-            ArrayList serials = String2ArrayList(project.IsSerial ?? "", ";");
             foreach (LPModule module in project.ProjectXMLFile)
             {
-                if (serialOnly && module.IsSerial != 1 && !serials.Contains(module.ModuleID) && !serials.Contains(module.ModuleName))
-                    continue;
                 if (generatorOnly && !module.IsConfiguredForALG)
                     continue;
-                string text = string.IsNullOrEmpty(module.ModuleName) || module.ModuleName == module.ModuleID
+                string text = !withNames || string.IsNullOrEmpty(module.ModuleName) || module.ModuleName == module.ModuleID
                     ? module.ModuleID : module.ModuleID + " (" + module.ModuleName + ")";
                 ddl.Items.Add(new ListItem(text, module.ModuleID));
             }
@@ -1054,9 +1052,9 @@ namespace MelriRa
         /// for an Ajax reply: the modules as "text-|-value" joined by ';', followed by "-~-" and
         /// the installation code types in the same form when ddlInstCodeTypes is given.
         /// </summary>
-        public string DetermineModules(WebProject project, DropDownList ddlModules, DropDownList ddlInstCodeTypes, bool selectFirst, bool serialOnly, bool generatorOnly)
+        public string DetermineModules(WebProject project, DropDownList ddlModules, DropDownList ddlInstCodeTypes, bool selectFirst, bool withNames, bool generatorOnly)
         {
-            FillModuleCombo(ddlModules, project, selectFirst, serialOnly, generatorOnly);
+            FillModuleCombo(ddlModules, project, selectFirst, withNames, generatorOnly);
             string reply = DDLString(ddlModules);
             if (ddlInstCodeTypes != null)
             {
