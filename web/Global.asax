@@ -1,0 +1,1 @@
+<%@ Application Inherits="MelriRa.GlobalClass" Language="C#" %>
