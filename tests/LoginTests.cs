@@ -1,0 +1,279 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using Xunit;
+
+namespace ActivationServer.Tests
+{
+    /// <summary>Login, logout, the forgotten-password mail and the menu (Login.aspx, ChangePassword.aspx, ASMenu.aspx).</summary>
+    public class LoginTests
+    {
+        const string Denied = "Access denied";                  // text 228: inactive, outside the IP list, basic licence
+        const string Failed = "Login failed";                   // text 15: no such user/password
+
+        [Fact]
+        public async Task FirstLoginOfSupervisorLeadsToChangePasswordThenTheNewPasswordWorks()
+        {
+            Db.Exec("update tblUser set Password = NULL, ChangePassword = 1 where Username = 'supervisor'");
+            try
+            {
+                var site = new Site();
+                var page = await Web.Login(site, "supervisor", "");
+                Assert.Contains("ChangePassword.aspx", page.Url);
+
+                page = await Web.Post(site, page, new Dictionary<string, string> {
+                    { "hfBtnAction", "save" }, { "tbNewPassword", "Geheim-42" }, { "tbRepetition", "Geheim-42" } });
+                Assert.Contains("Start.aspx", page.Url);
+                Assert.Contains("menuJson", page.Html);
+
+                Assert.Contains("Start.aspx", (await Web.Login(new Site(), "supervisor", "Geheim-42")).Url);
+                Assert.Contains(Failed, (await Web.Login(new Site(), "supervisor", "")).Html);
+            }
+            finally
+            {
+                Db.Exec("update tblUser set Password = NULL, ChangePassword = 1 where Username = 'supervisor'");
+            }
+        }
+
+        [Fact]
+        public async Task WrongPasswordIsRefused()
+        {
+            using (new TestUser("admin", "right-pw1"))
+            {
+                var page = await Web.Login(new Site(), "admin", "wrong-pw1");
+                Assert.Contains("Login.aspx", page.Url);
+                Assert.Contains(Failed, page.Html);
+            }
+        }
+
+        [Fact]
+        public async Task InactiveUserIsRefused()
+        {
+            using (var user = new TestUser("admin", "right-pw1"))
+            {
+                Db.Exec("update tblUser set IsActive = 0 where idUser = " + user.Id);
+                var page = await Web.Login(new Site(), "admin", "right-pw1");
+                Assert.Contains("Login.aspx", page.Url);
+                Assert.Contains(Denied, page.Html);
+            }
+        }
+
+        [Fact]
+        public async Task UserOutsideItsIpListIsRefused()
+        {
+            using (var user = new TestUser("admin", "right-pw1"))
+            {
+                int list = Db.Insert("insert into tblAccessList (Name, isBlacklist, Internal, Type) values ('ValidIPAddresses', 0, 1, 0)");
+                int item = Db.Insert("insert into tblAccessListItem (idxAccessList, Value) values (" + list + ", '10.1.*.*')");
+                Db.Exec("insert into tblUserAccessList (idxUser, idxAccessList) values (" + user.Id + ", " + list + ")");
+                try
+                {
+                    var page = await Web.Login(new Site(), "admin", "right-pw1");
+                    Assert.Contains(Denied, page.Html);
+
+                    Db.Exec("update tblAccessListItem set Value = '127.0.*.*' where idAccessListItem = " + item);
+                    Assert.Contains("Start.aspx", (await Web.Login(new Site(), "admin", "right-pw1")).Url);
+                }
+                finally
+                {
+                    Db.Exec("delete from tblUserAccessList where idxAccessList = " + list);
+                    Db.Exec("delete from tblAccessListItem where idxAccessList = " + list);
+                    Db.Exec("delete from tblAccessList where idAccessList = " + list);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task NormalUserIsRefusedWhileTheServerIsUnlicensed()
+        {
+            // The licence tool stand-in answers "not licensed": the basic licence lets only admin and supervisor in.
+            using (new TestUser("tester", "right-pw1"))
+            {
+                var page = await Web.Login(new Site(), "tester", "right-pw1");
+                Assert.Contains("Login.aspx", page.Url);
+                Assert.Contains(Denied, page.Html);
+            }
+        }
+
+        [Fact]
+        public async Task ForgottenPasswordMailReachesTheMailSinkWithAPasswordThatWorks()
+        {
+            using (new TestUser("admin", "right-pw1"))
+            {
+                string sink = Path.Combine(Web.Root, "var", "mail", "new");
+                var before = Directory.GetFiles(sink);
+                var site = new Site();
+                var page = await Web.Get(site, "Login.aspx");
+                page = await Web.Post(site, page, new Dictionary<string, string> {
+                    { "__EVENTTARGET", "lbRequestPassword" }, { "tbEmail", "admin-test@example.com" } });
+                Assert.Contains("mail=sent", page.Url);
+
+                string mail = Directory.GetFiles(sink).Except(before).Select(File.ReadAllText)
+                    .Where(m => m.Contains("admin-test@example.com")).Select(MailBody).SingleOrDefault();
+                Assert.NotNull(mail);
+                string password = Regex.Match(mail, @"Your new password is: (\S+)").Groups[1].Value;
+                Assert.Contains("Start.aspx", (await Web.Login(new Site(), "admin", password)).Url);
+            }
+        }
+
+        /// <summary>The text of a mail as the sink stored it (body base64 or quoted-printable).</summary>
+        static string MailBody(string raw)
+        {
+            raw = raw.Replace("\r\n", "\n");
+            int split = raw.IndexOf("\n\n");
+            string headers = raw.Substring(0, split), body = raw.Substring(split + 2);
+            if (Regex.IsMatch(headers, "Content-Transfer-Encoding:\\s*base64", RegexOptions.IgnoreCase))
+                return Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Replace(body, "\\s", "")));
+            if (Regex.IsMatch(headers, "Content-Transfer-Encoding:\\s*quoted-printable", RegexOptions.IgnoreCase))
+                return Regex.Replace(body.Replace("=\n", ""), "(=[0-9A-F]{2})+", m => Encoding.UTF8.GetString(
+                    m.Value.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries).Select(h => Convert.ToByte(h, 16)).ToArray()));
+            return body;
+        }
+
+        [Fact]
+        public async Task PageOpenedWithoutLoginGoesToLoginWithTimeout()
+        {
+            var page = await Web.Get(new Site(), "UserSettings.aspx?idUser=1");
+            Assert.Contains("Login.aspx?timeout=true", page.Url);
+            Assert.Contains("Your session has expired", page.Html);
+        }
+
+        [Fact]
+        public async Task MenuListsTheTabsForTheLoggedInUser()
+        {
+            using (var user = new TestUser("admin", "right-pw1"))
+            {
+                var site = new Site();
+                Assert.Equal("unauthorized", (await Web.Get(site, "ASMenu.aspx")).Html.Trim());
+
+                await Web.Login(site, "admin", "right-pw1");
+                string json = (await Web.Get(site, "ASMenu.aspx")).Html;
+                var titles = Regex.Matches(json, "\\{\"id\":\"ASMenu_\\d+\",\"title\":\"([^\"]*)\",\"url\":\"[^\"]*\",\"icon\"[^{}]*\"groups\"")
+                    .Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+                Assert.Equal(new[] { "Start", "Reports", "View and modify", "Create", "Tools" }, titles);
+                Assert.Contains("UserSettings.aspx?idUser=" + user.Id, json);
+            }
+        }
+    }
+
+    /// <summary>A page as the browser has it after following redirects.</summary>
+    class WebPage
+    {
+        public string Url, Html;
+    }
+
+    static class Web
+    {
+        public static readonly string Root = FindRoot();
+
+        static string FindRoot()
+        {
+            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "run.sh")))
+                dir = dir.Parent;
+            return dir.FullName;
+        }
+
+        public static async Task<WebPage> Get(Site site, string path)
+        {
+            return await Read(await site.Http.GetAsync(path));
+        }
+
+        static async Task<WebPage> Read(HttpResponseMessage response)
+        {
+            return new WebPage { Url = response.RequestMessage.RequestUri.ToString(), Html = await response.Content.ReadAsStringAsync() };
+        }
+
+        /// <summary>Posts the page's form back: its hidden fields, with the given values for the fields whose name ends in the key.</summary>
+        public static async Task<WebPage> Post(Site site, WebPage page, Dictionary<string, string> values)
+        {
+            var form = new Dictionary<string, string>();
+            var names = new List<string>();
+            foreach (Match input in Regex.Matches(page.Html, "<input[^>]*>"))
+            {
+                string name = Attribute(input.Value, "name");
+                if (name == null) continue;
+                names.Add(name);
+                if (Attribute(input.Value, "type") == "hidden")
+                    form[name] = Attribute(input.Value, "value") ?? "";
+            }
+            foreach (var v in values)
+                form[names.FirstOrDefault(n => n == v.Key || n.EndsWith("$" + v.Key)) ?? v.Key] = v.Value;
+            string action = Regex.Match(page.Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value;
+            var url = new Uri(new Uri(page.Url), System.Net.WebUtility.HtmlDecode(action));
+            return await Read(await site.Http.PostAsync(url, new FormUrlEncodedContent(form)));
+        }
+
+        static string Attribute(string tag, string name)
+        {
+            Match m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
+            return m.Success ? System.Net.WebUtility.HtmlDecode(m.Groups[1].Value) : null;
+        }
+
+        public static async Task<WebPage> Login(Site site, string user, string password)
+        {
+            var page = await Get(site, "Login.aspx");
+            return await Post(site, page, new Dictionary<string, string> {
+                { "tbUsername", user }, { "tbPassword", password }, { "Login", "Login" } });
+        }
+    }
+
+    /// <summary>The database behind the site (connection string AS3 of web/Web.config).</summary>
+    static class Db
+    {
+        static readonly string ConnectionString = XDocument.Load(Path.Combine(Web.Root, "web", "Web.config"))
+            .Descendants("add").First(a => (string)a.Attribute("name") == "AS3").Attribute("connectionString").Value;
+
+        public static void Exec(string sql)
+        {
+            using (var cn = new SqlConnection(ConnectionString))
+            {
+                cn.Open();
+                new SqlCommand(sql, cn).ExecuteNonQuery();
+            }
+        }
+
+        public static int Insert(string sql)
+        {
+            using (var cn = new SqlConnection(ConnectionString))
+            {
+                cn.Open();
+                new SqlCommand(sql, cn).ExecuteNonQuery();
+                return Convert.ToInt32(new SqlCommand("select max(" + IdColumn(sql) + ") from " + Regex.Match(sql, @"into (\w+)").Groups[1].Value, cn).ExecuteScalar());
+            }
+        }
+
+        static string IdColumn(string insert)
+        {
+            return "id" + Regex.Match(insert, @"into tbl(\w+)").Groups[1].Value;
+        }
+    }
+
+    /// <summary>An active user with every right and a password, removed again at the end.</summary>
+    class TestUser : IDisposable
+    {
+        public readonly int Id;
+
+        public TestUser(string name, string password)
+        {
+            string hash = string.Concat(SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes(password)).Select(b => b.ToString("X2")));
+            Db.Exec("delete from tblUser where Username = '" + name + "'");
+            Id = Db.Insert("insert into tblUser (Username, Password, FirstName, LastName, Alias, eMail, IsAdministrator, ViewAndModify, Tools, IsActive, " +
+                "ChangePassword, CreateKeys, Reports, Language, DateFormat, AllProjects) values ('" + name + "', '" + hash + "', 'Test', '" + name +
+                "', '" + name + "', '" + name + "-test@example.com', 1, 1, 1, 1, 0, 1, 1, 'english', 'MM/DD/YYYY', 1)");
+        }
+
+        public void Dispose()
+        {
+            Db.Exec("delete from tblUser where idUser = " + Id);
+        }
+    }
+}
