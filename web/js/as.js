@@ -73,18 +73,22 @@ function CloseInfoBox() {
     if (box) box.style.display = "none";
 }
 
-// Popups (Lookup.aspx, FormMultipleSelection.aspx): the opener gives a function that the popup calls
-// when the user has chosen (the opener then asks its page's Ajax method for the result).
+// Popups (Lookup.aspx, FormMultipleSelection.aspx): the opener either watches the popup's status field
+// (txtStatus "done" / tbToDo "close") and closes it, or opens it with asOpenPopup(url, done): then the
+// popup calls done(status) itself and closes.
 var asPopupDone = null;
 function asOpenPopup(url, done) {
     asPopupDone = done;
     return window.open(url, "asPopup", "width=700,height=550,resizable=yes,scrollbars=yes");
 }
-// In the popup: status "done"/"close" hands over to the opener and closes the window.
 function asPopupFinished(status) {
     if (status != "done" && status != "close") return;
-    if (window.opener && window.opener.asPopupDone) window.opener.asPopupDone(status);
-    window.close();
+    var opener = window.opener;
+    if (opener && opener.asPopupDone) {
+        opener.asPopupDone(status);
+        opener.asPopupDone = null;
+        window.close();
+    }
 }
 
 // DropDownMultiBox: show or hide the table.
