@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -8,7 +7,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using System.Xml.Linq;
 using Xunit;
 
 namespace ActivationServer.Tests
@@ -22,7 +20,7 @@ namespace ActivationServer.Tests
         [Fact]
         public async Task FirstLoginOfSupervisorLeadsToChangePasswordThenTheNewPasswordWorks()
         {
-            Db.Exec("update tblUser set Password = NULL, ChangePassword = 1 where Username = 'supervisor'");
+            Db.Scalar("update tblUser set Password = NULL, ChangePassword = 1 where Username = 'supervisor'");
             try
             {
                 var site = new Site();
@@ -39,7 +37,7 @@ namespace ActivationServer.Tests
             }
             finally
             {
-                Db.Exec("update tblUser set Password = NULL, ChangePassword = 1 where Username = 'supervisor'");
+                Db.Scalar("update tblUser set Password = NULL, ChangePassword = 1 where Username = 'supervisor'");
             }
         }
 
@@ -59,7 +57,7 @@ namespace ActivationServer.Tests
         {
             using (var user = new TestUser("admin", "right-pw1"))
             {
-                Db.Exec("update tblUser set IsActive = 0 where idUser = " + user.Id);
+                Db.Scalar("update tblUser set IsActive = 0 where idUser = " + user.Id);
                 var page = await Web.Login(new Site(), "admin", "right-pw1");
                 Assert.Contains("Login.aspx", page.Url);
                 Assert.Contains(Denied, page.Html);
@@ -71,22 +69,22 @@ namespace ActivationServer.Tests
         {
             using (var user = new TestUser("admin", "right-pw1"))
             {
-                int list = Db.Insert("insert into tblAccessList (Name, isBlacklist, Internal, Type) values ('ValidIPAddresses', 0, 1, 0)");
-                int item = Db.Insert("insert into tblAccessListItem (idxAccessList, Value) values (" + list + ", '10.1.*.*')");
-                Db.Exec("insert into tblUserAccessList (idxUser, idxAccessList) values (" + user.Id + ", " + list + ")");
+                int list = Insert("insert into tblAccessList (Name, isBlacklist, Internal, Type) values ('ValidIPAddresses', 0, 1, 0)", "AccessList");
+                int item = Insert("insert into tblAccessListItem (idxAccessList, Value) values (" + list + ", '10.1.*.*')", "AccessListItem");
+                Db.Scalar("insert into tblUserAccessList (idxUser, idxAccessList) values (" + user.Id + ", " + list + ")");
                 try
                 {
                     var page = await Web.Login(new Site(), "admin", "right-pw1");
                     Assert.Contains(Denied, page.Html);
 
-                    Db.Exec("update tblAccessListItem set Value = '127.0.*.*' where idAccessListItem = " + item);
+                    Db.Scalar("update tblAccessListItem set Value = '127.0.*.*' where idAccessListItem = " + item);
                     Assert.Contains("Start.aspx", (await Web.Login(new Site(), "admin", "right-pw1")).Url);
                 }
                 finally
                 {
-                    Db.Exec("delete from tblUserAccessList where idxAccessList = " + list);
-                    Db.Exec("delete from tblAccessListItem where idxAccessList = " + list);
-                    Db.Exec("delete from tblAccessList where idAccessList = " + list);
+                    Db.Scalar("delete from tblUserAccessList where idxAccessList = " + list);
+                    Db.Scalar("delete from tblAccessListItem where idxAccessList = " + list);
+                    Db.Scalar("delete from tblAccessList where idAccessList = " + list);
                 }
             }
         }
@@ -122,6 +120,13 @@ namespace ActivationServer.Tests
                 string password = Regex.Match(mail, @"Your new password is: (\S+)").Groups[1].Value;
                 Assert.Contains("Start.aspx", (await Web.Login(new Site(), "admin", password)).Url);
             }
+        }
+
+        /// <summary>Inserts a row into tbl[table] and answers its id.</summary>
+        internal static int Insert(string sql, string table)
+        {
+            Db.Scalar(sql);
+            return Convert.ToInt32(Db.Scalar("select max(id" + table + ") from tbl" + table));
         }
 
         /// <summary>The text of a mail as the sink stored it (body base64 or quoted-printable).</summary>
@@ -226,37 +231,6 @@ namespace ActivationServer.Tests
         }
     }
 
-    /// <summary>The database behind the site (connection string AS3 of web/Web.config).</summary>
-    static class Db
-    {
-        static readonly string ConnectionString = XDocument.Load(Path.Combine(Web.Root, "web", "Web.config"))
-            .Descendants("add").First(a => (string)a.Attribute("name") == "AS3").Attribute("connectionString").Value;
-
-        public static void Exec(string sql)
-        {
-            using (var cn = new SqlConnection(ConnectionString))
-            {
-                cn.Open();
-                new SqlCommand(sql, cn).ExecuteNonQuery();
-            }
-        }
-
-        public static int Insert(string sql)
-        {
-            using (var cn = new SqlConnection(ConnectionString))
-            {
-                cn.Open();
-                new SqlCommand(sql, cn).ExecuteNonQuery();
-                return Convert.ToInt32(new SqlCommand("select max(" + IdColumn(sql) + ") from " + Regex.Match(sql, @"into (\w+)").Groups[1].Value, cn).ExecuteScalar());
-            }
-        }
-
-        static string IdColumn(string insert)
-        {
-            return "id" + Regex.Match(insert, @"into tbl(\w+)").Groups[1].Value;
-        }
-    }
-
     /// <summary>An active user with every right and a password, removed again at the end.</summary>
     class TestUser : IDisposable
     {
@@ -265,15 +239,15 @@ namespace ActivationServer.Tests
         public TestUser(string name, string password)
         {
             string hash = string.Concat(SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes(password)).Select(b => b.ToString("X2")));
-            Db.Exec("delete from tblUser where Username = '" + name + "'");
-            Id = Db.Insert("insert into tblUser (Username, Password, FirstName, LastName, Alias, eMail, IsAdministrator, ViewAndModify, Tools, IsActive, " +
+            Db.Scalar("delete from tblUser where Username = '" + name + "'");
+            Id = LoginTests.Insert("insert into tblUser (Username, Password, FirstName, LastName, Alias, eMail, IsAdministrator, ViewAndModify, Tools, IsActive, " +
                 "ChangePassword, CreateKeys, Reports, Language, DateFormat, AllProjects) values ('" + name + "', '" + hash + "', 'Test', '" + name +
-                "', '" + name + "', '" + name + "-test@example.com', 1, 1, 1, 1, 0, 1, 1, 'english', 'MM/DD/YYYY', 1)");
+                "', '" + name + "', '" + name + "-test@example.com', 1, 1, 1, 1, 0, 1, 1, 'english', 'MM/DD/YYYY', 1)", "User");
         }
 
         public void Dispose()
         {
-            Db.Exec("delete from tblUser where idUser = " + Id);
+            Db.Scalar("delete from tblUser where idUser = " + Id);
         }
     }
 }
