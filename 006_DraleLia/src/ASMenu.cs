@@ -45,7 +45,7 @@ public class ASMenu
 		ASMenuItem repUnlCount = new ASMenuItem(nextId(),
 			LanguageCollection.getTextForID(language, 76),
 			LanguageCollection.getTextForID(language, 293),
-			"Report.aspx?openreport=activation ", "");
+			"Report.aspx?openreport=activation", "");
 		addressListGroup.items = new ASMenuItem[] { repAddr, repUnlCount };
 
 		ASMenuItemGroup errorGroup = new ASMenuItemGroup(nextId(),

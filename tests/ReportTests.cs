@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using DocumentFormat.OpenXml.Packaging;
+using Xunit;
+
+namespace ActivationServer.Tests
+{
+    /// <summary>The Reports tab (Report.aspx, its CSV export through GenerateExport.aspx and its Excel report) on keys,
+    /// requests, a customer and a licence file the test makes.</summary>
+    public class ReportTests : IDisposable
+    {
+        const string Password = "Report-pw-1";
+        readonly string ok = Db.Unique("RK"), failed = Db.Unique("RF"), company = Db.Unique("0RC");
+        readonly List<string> cleanup = new List<string>();
+        readonly TestUser user = new TestUser("admin", Password);
+
+        public ReportTests()
+        {
+            // ok: last request successful, used twice, reactivated, moved; linked to a customer and a licence file.
+            // failed: one licence check refused because the key is locked (3020).
+            int keyOk = Key(ok), keyFailed = Key(failed);
+            Request(keyOk, ok, 2, 0, 0, 2);
+            Request(keyOk, ok, 2, 0, 1, 3);
+            Request(keyOk, ok, 5, 0, 0, 1);
+            Request(keyFailed, failed, 4, 3020, 0, 1);
+            int customer = LoginTests.Insert("insert into tblCustomerInfo (CompanyName, AddressType, Created) values ('" + company + "', 1, now())", "CustomerInfo");
+            Db.Scalar("insert into tblCustomerInfoWASActivation (idxCustomerInfo, idxWASActivation) values (" + customer + ", " + keyOk + ")");
+            int set = LoginTests.Insert("insert into tblLicValueSet (LVSName, Created) values ('" + ok + "-file', now())", "LicValueSet");
+            Db.Scalar("insert into tblLVSActivation (idxLicValueSet, idxWASActivation, Created) values (" + set + ", " + keyOk + ", now())");
+            cleanup.Add("delete from tblCustomerInfoWASActivation where idxCustomerInfo = " + customer);
+            cleanup.Add("delete from tblCustomerInfo where idCustomerInfo = " + customer);
+            cleanup.Add("delete from tblLVSActivation where idxLicValueSet = " + set);
+            cleanup.Add("delete from tblLicValueSet where idLicValueSet = " + set);
+        }
+
+        int Key(string entrykey)
+        {
+            int id = LoginTests.Insert("insert into tblWASActivation (Projectname, ModuleID, Keytype, Entrykey, IsLocked, Tries, MaxTries, Created) " +
+                "values ('DemoProject', '', 3, '" + entrykey + "', 0, 1, 5, now())", "WASActivation");
+            cleanup.Add("delete from tblHistory where idxWASActivation = " + id);
+            cleanup.Add("delete from tblWASRequest where TheKey = '" + entrykey + "'");
+            cleanup.Add("delete from tblWASActivation where idWASActivation = " + id);
+            return id;
+        }
+
+        static void Request(int key, string entrykey, int type, int result, int reactivation, int attempt)
+        {
+            int id = LoginTests.Insert("insert into tblWASRequest (Projectname, TheKey, Customername, RequestTime, Requesttype, Result, IsReactivation) " +
+                "values ('DemoProject', '" + entrykey + "', 'Report customer', now(), " + type + ", " + result + ", " + reactivation + ")", "WASRequest");
+            Db.Scalar("insert into tblHistory (idxWASRequest, idxWASActivation, Try, Result, Created) values (" + id + ", " + key + ", " + attempt + ", " + result + ", now())");
+        }
+
+        public void Dispose()
+        {
+            foreach (string sql in cleanup)
+                Db.Scalar(sql);
+            user.Dispose();
+        }
+
+        async Task<Site> Login()
+        {
+            var site = new Site();
+            Assert.Contains("Start.aspx", (await Web.Login(site, "admin", Password)).Url);
+            return site;
+        }
+
+        [Fact]
+        public async Task EveryReportOfTheMenuListsItsRows()
+        {
+            var site = await Login();
+            var reports = Regex.Matches((await Web.Get(site, "ASMenu.aspx")).Html, "Report\\.aspx\\?openreport=(\\w+)\"")
+                .Cast<Match>().Select(m => m.Groups[1].Value).Concat(new[] { "movedlics" }).ToList();
+            // the report and what it shows of the test's data (and, where it filters, what it leaves out)
+            var expected = new Dictionary<string, string[]> {
+                { "requests", new[] { ok, null } }, { "licverchecks", new[] { failed, ok } }, { "addresslist", new[] { company, null } },
+                { "activation", new[] { ok, null } }, { "errrequests", new[] { failed, ok } }, { "erractivations", new[] { failed, ok } },
+                { "succrequests", new[] { ok, failed } }, { "succactivations", new[] { ok, failed } }, { "reactivations", new[] { ok, failed } },
+                { "reusedactivations", new[] { ok, failed } }, { "lockedlicences", new[] { failed, ok } }, { "licensefiles", new[] { ok + "-file", failed } },
+                { "movedlics", new[] { ok, failed } } };
+            Assert.Equal(expected.Keys.OrderBy(k => k), reports.OrderBy(k => k));
+            foreach (string report in reports)
+            {
+                string html = (await Web.Get(site, "Report.aspx?openreport=" + report)).Html;
+                Assert.True(html.Contains(expected[report][0]), report + " lacks its row");
+                Assert.True(expected[report][1] == null || !html.Contains(expected[report][1]), report + " shows a row it filters out");
+            }
+        }
+
+        [Fact]
+        public async Task ReportAsExcelFileHoldsTheRows()
+        {
+            var site = await Login();
+            var page = await Web.Get(site, "Report.aspx?openreport=succactivations");
+            var response = await Form.Submit(site, page, new[] { "hfBtnAction", "report" });
+            Assert.EndsWith(".xlsx", response.RequestMessage.RequestUri.AbsolutePath);
+            using (var xlsx = SpreadsheetDocument.Open(new MemoryStream(await response.Content.ReadAsByteArrayAsync()), false))
+            {
+                string text = xlsx.WorkbookPart.WorksheetParts.First().Worksheet.InnerText;
+                Assert.Contains(ok, text);
+                Assert.DoesNotContain(failed, text);
+            }
+        }
+
+        [Fact]
+        public async Task ExportWritesTheReportRowsAsCsv()
+        {
+            var site = await Login();
+            var page = await Web.Post(site, await Web.Get(site, "Report.aspx?openreport=erractivations"), new Dictionary<string, string> { { "hfBtnAction", "export" } });
+            Assert.Contains("GenerateExport.aspx?type=report", page.Url);
+            var call = new HttpRequestMessage(HttpMethod.Post, "ajaxpro/GenerateExport,ActivationServer.ashx") {
+                Content = new StringContent("{\"type\":\"report\"}", Encoding.UTF8, "application/json") };
+            call.Headers.Add("X-AjaxPro-Method", "DoExport");
+            string answer = await (await site.Http.SendAsync(call)).Content.ReadAsStringAsync();
+            string path = Regex.Match(answer, "\"value\":\"([^\"#]+\\.csv)\"").Groups[1].Value;
+            Assert.True(path != "", answer);
+            string csv = await site.Http.GetStringAsync(path);
+            Assert.Contains(failed, csv);
+            Assert.DoesNotContain(ok, csv);
+        }
+    }
+}

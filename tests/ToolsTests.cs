@@ -1,0 +1,283 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace ActivationServer.Tests
+{
+    /// <summary>The Tools tab: import, log file, restart, shop articles, company data and the server's own licence,
+    /// e-mail and security settings, grid columns, project configuration.</summary>
+    public class ToolsTests : IDisposable
+    {
+        const string Password = "Tools-pw-1";
+        readonly TestUser user = new TestUser("admin", Password);
+        Site site;
+
+        public void Dispose()
+        {
+            user.Dispose();
+        }
+
+        async Task<WebPage> Open(string path)
+        {
+            if (site == null)
+            {
+                site = new Site();
+                Assert.Contains("Start.aspx", (await Web.Login(site, "admin", Password)).Url);
+            }
+            return await Web.Get(site, path);
+        }
+
+        Task<WebPage> Post(WebPage page, params string[] changes)
+        {
+            return Form.Post(site, page, changes);
+        }
+
+        /// <summary>The value of the text field (or text area) whose server id is id.</summary>
+        static string Value(string html, string id)
+        {
+            Match m = Regex.Match(html, "<(input|textarea)[^>]*id=\"(?:[^\"]*_)?" + id + "\"[^>]*>([^<]*)");
+            return WebUtility.HtmlDecode(m.Groups[1].Value == "textarea" ? m.Groups[2].Value.TrimStart('\r', '\n') : Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value);
+        }
+
+        [Fact]
+        public async Task ImportAddsTheKeysOfAFileAndRefusesAMalformedOne()
+        {
+            string k = Db.Unique("IK");
+            try
+            {
+                var page = await Open("Import.aspx");
+                page = await Form.Post(site, page, new[] { "ddlProjects", "DemoProject", "hfBtnAction", "start" }, "uploadCSV", "Entrykey;MaxTries\r\n" + k + "1;3\r\n" + k + "2;4\r\n");
+                Assert.Contains("2 keys imported.", page.Html);
+                Assert.Equal(7, Convert.ToInt32(Db.Scalar("select sum(MaxTries) from tblWASActivation where Projectname = 'DemoProject' and Entrykey like '" + k + "%'")));
+
+                page = await Form.Post(site, page, new[] { "ddlProjects", "DemoProject", "hfBtnAction", "start" }, "uploadCSV", "Entrykey\r\n" + k + "3;1;2;3;4\r\n");
+                Assert.Contains("The import failed", page.Html);
+                Assert.DoesNotContain("keys imported.", page.Html);
+                Assert.Equal(2, Convert.ToInt32(Db.Scalar("select count(*) from tblWASActivation where Entrykey like '" + k + "%'")));
+            }
+            finally { Db.Scalar("delete from tblWASActivation where Entrykey like '" + k + "%'"); }
+        }
+
+        [Fact]
+        public async Task LogFileDownloads()
+        {
+            await Open("Tools.aspx");
+            var response = await site.Get("Tools.aspx?action=logfile");
+            Assert.Contains("ActivationServer.log", response.Content.Headers.ContentDisposition.ToString());
+            Assert.Contains("Tools.aspx", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task RestartLoadsANewShopWhoseArticleIsCreatedAndEdited()
+        {
+            string shop = Db.Unique("Shop"), article = Db.Unique("SA");
+            int idShop = LoginTests.Insert("insert into tblShop (Name, Description, Active) values ('" + shop + "', '" + shop + "', 1)", "Shop");
+            try
+            {
+                // the shops are read when the application starts
+                Assert.Contains("Login.aspx", (await Post(await Open("RestartService.aspx"), "hfBtnAction", "restart")).Url);
+                WebPage page = null;
+                for (int i = 0; i < 60 && (page == null || !page.Html.Contains(shop)); i++)
+                {
+                    await Task.Delay(2000);
+                    site = null;
+                    try { page = await Open("ShopArticle.aspx"); } catch (Exception) { }
+                }
+                Assert.Contains(shop, page.Html);
+
+                page = await Post(page, "ddlShops", idShop.ToString(), "__EVENTTARGET", Form.Name(page.Html, "ddlShops"));
+                Assert.Contains("shopId=" + idShop, page.Html);
+                page = await Post(page, "tbShopID", article, "chkNetworkLicense", "on", "hfBtnAction", "save");
+                string id = Db.Scalar("select idShopArticle from tblShopArticle where ShopId = '" + article + "' and idxShop = " + idShop)?.ToString();
+                Assert.NotNull(id);
+
+                page = await Post(await Open("ShopArticle.aspx"), "ddlShops", idShop.ToString(), "__EVENTTARGET", Form.Name(page.Html, "ddlShops"));
+                Assert.Contains(article, page.Html);
+                page = await Post(page, "hfLoadId", id);
+                Assert.Equal(article, Value(page.Html, "tbShopID"));
+                await Post(page, "tbDays", "30", "hfBtnAction", "save");
+                Assert.Equal(30, Convert.ToInt32(Db.Scalar("select Days from tblShopArticle where idShopArticle = " + id)));
+            }
+            finally
+            {
+                Db.Scalar("delete from tblShopArticle where idxShop = " + idShop);
+                Db.Scalar("delete from tblShop where idShop = " + idShop);
+            }
+        }
+
+        [Fact]
+        public async Task CompanyDataIsSaved()
+        {
+            string name = Db.Unique("Company"), old = Db.Scalar("select max(CompanyName) from tblCompanyInformation") as string;
+            try
+            {
+                var page = await Post(await Open("CompanyInformationView.aspx"), "tbCompanyName", name, "hfBtnAction", "save");
+                Assert.Contains("Company information successfully saved.", page.Html);
+                Assert.Equal(name, Value((await Open("CompanyInformationView.aspx")).Html, "tbCompanyName"));
+            }
+            finally
+            {
+                Db.Scalar(old == null ? "delete from tblCompanyInformation" : "update tblCompanyInformation set CompanyName = @n", "@n", old);
+            }
+        }
+
+        [Fact]
+        public async Task LicenceKeyEnteredIsRefused()
+        {
+            var page = await Open("CompanyInformationView.aspx");
+            Assert.Contains("Not activated", page.Html);
+            string button = Form.Name(page.Html, "imgbtnApplyKey");
+            page = await Post(page, "tbCompanyName", "Test company", "tbApplyKey", "AAAA-BBBB-CCCC-DDDD", button + ".x", "3", button + ".y", "4");
+            Assert.Matches("id=\"[^\"]*lblApplyKeyResult\"[^>]*>Error: \\d+", page.Html);
+            Assert.Contains("Not activated", page.Html);
+        }
+
+        [Fact]
+        public async Task EmailSettingsAreSavedAndReadBack()
+        {
+            string file = Path.Combine(Web.Root, "web", "pagecontent", "EmailSettings.xml"), sender = Db.Unique("as") + "@example.com";
+            byte[] before = File.ReadAllBytes(file);
+            try
+            {
+                var page = await Open("EmailSettings.aspx");
+                page = await Post(page, "tbSender", sender, "tbAccount", "mailer", "hfBtnAction", "save");
+                Assert.Contains("The e-mail settings have been saved.", page.Html);
+                site = null;
+                page = await Open("EmailSettings.aspx");
+                Assert.Equal(sender, Value(page.Html, "tbSender"));
+                Assert.Equal("mailer", Value(page.Html, "tbAccount"));
+                Assert.Equal("2525", Value(page.Html, "tbPort"));
+            }
+            finally { File.WriteAllBytes(file, before); }
+        }
+
+        [Fact]
+        public async Task SecuritySettingsAreSavedAndReadBack()
+        {
+            string dir = Path.Combine(Web.Root, "web", "pagecontent");
+            var files = new[] { "SecuritySettings.xml", "KeyGenerator.xml", "SendCustomerInfo.xml" }.Select(f => Path.Combine(dir, f))
+                .ToDictionary(f => f, f => File.Exists(f) ? File.ReadAllBytes(f) : null);
+            try
+            {
+                var page = await Post(await Open("SecuritySettings.aspx"), "tbIPAdresses", "10.1.2.3, 10.1.2.4", "chkKeyGeneratorLimitation", "on",
+                    "tbKeyGeneratorInterval", "5", "tbKeyGeneratorRequests", "7", "ddlKeyGeneratorIntervalType", "2", "hfBtnAction", "save");
+                Assert.Contains("The security settings have been saved.", page.Html);
+                site = null;
+                page = await Open("SecuritySettings.aspx");
+                Assert.Equal("10.1.2.3;10.1.2.4", Value(page.Html, "tbIPAdresses"));
+                Assert.Equal("7", Value(page.Html, "tbKeyGeneratorRequests"));
+                Assert.Matches("<option selected=\"selected\" value=\"2\">", page.Html);
+            }
+            finally
+            {
+                foreach (var f in files)
+                    if (f.Value == null) File.Delete(f.Key); else File.WriteAllBytes(f.Key, f.Value);
+            }
+        }
+
+        [Fact]
+        public async Task HiddenGridColumnStaysHidden()
+        {
+            string key = Db.Unique("DK");
+            Db.Scalar("insert into tblWASActivation (Projectname, ModuleID, Keytype, Entrykey, ExternalGroup, Created) values ('DemoProject', '', 3, '" + key + "', 'grp', now())");
+            try
+            {
+                Assert.Contains("External group", (await Open("Report.aspx?openreport=activation")).Html);
+                await Open("UserSettings.aspx?idUser=" + user.Id);
+                var page = await Open("DisplayFields.aspx?idUser=" + user.Id);
+                // the boxes posted are those ticked; the others are left out, as a browser leaves out unticked boxes
+                page = await Web.Post(site, page, new Dictionary<string, string> { { "chkEntrykey", "on" }, { "chkProjectnameAct", "on" }, { "hfBtnAction", "save" } });
+                Assert.Equal("39;85", Db.Scalar("select DisplayFieldsWASActivation from tblUser where idUser = " + user.Id));
+
+                site = null;
+                string html = (await Open("Report.aspx?openreport=activation")).Html;
+                Assert.Contains(key, html);
+                Assert.DoesNotContain("External group", html);
+            }
+            finally { Db.Scalar("delete from tblWASActivation where Entrykey = '" + key + "'"); }
+        }
+
+        [Fact]
+        public async Task ProjectSettingIsSaved()
+        {
+            string file = Path.Combine(Web.Root, "web", "pconfig", "DemoProject.config");
+            byte[] before = File.ReadAllBytes(file);
+            var page = await Open("ProjectConfig.aspx");
+            string old = Value(page.Html, "tbTicketValidMinutes"), changed = (int.Parse(old) + 7).ToString();
+            try
+            {
+                page = await Post(page, "tbTicketValidMinutes", changed, "hfBtnAction", "save");
+                Assert.Contains("The project configuration has been saved.", page.Html);
+                Assert.Contains("<TicketValidMinutes>" + changed + "</TicketValidMinutes>", File.ReadAllText(file));
+                Assert.Equal(changed, Value((await Open("ProjectConfig.aspx")).Html, "tbTicketValidMinutes"));
+            }
+            finally
+            {
+                await Post(await Open("ProjectConfig.aspx"), "tbTicketValidMinutes", old, "hfBtnAction", "save");
+                File.WriteAllBytes(file, before);
+            }
+        }
+    }
+
+    /// <summary>Posts a page's form the way the browser sends it: every field as it stands (hidden and text fields,
+    /// ticked boxes, chosen options), some changed (by the end of their name); with a file as multipart.</summary>
+    static class Form
+    {
+        public static async Task<WebPage> Post(Site site, WebPage page, string[] changes, string fileField = null, string fileText = null)
+        {
+            var response = await Submit(site, page, changes, fileField, fileText);
+            return new WebPage { Url = response.RequestMessage.RequestUri.ToString(), Html = await response.Content.ReadAsStringAsync() };
+        }
+
+        public static async Task<HttpResponseMessage> Submit(Site site, WebPage page, string[] changes, string fileField = null, string fileText = null)
+        {
+            var fields = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(page.Html, "<input[^>]*>"))
+            {
+                string type = Attr(m.Value, "type") ?? "text", name = Attr(m.Value, "name");
+                if (name != null && (type == "hidden" || type == "text" || type == "password" || m.Value.Contains("checked=\"checked\"")))
+                    fields[name] = Attr(m.Value, "value") ?? (type == "checkbox" ? "on" : "");
+            }
+            foreach (Match m in Regex.Matches(page.Html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
+            {
+                Match option = Regex.Match(m.Groups[2].Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
+                if (!option.Success) option = Regex.Match(m.Groups[2].Value, "<option[^>]*value=\"([^\"]*)\"");
+                fields[m.Groups[1].Value] = WebUtility.HtmlDecode(option.Groups[1].Value);
+            }
+            foreach (Match m in Regex.Matches(page.Html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>([^<]*)</textarea>"))
+                fields[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value.TrimStart('\r', '\n'));
+            for (int i = 0; i < changes.Length; i += 2)
+                fields[Name(page.Html, changes[i]) ?? changes[i]] = changes[i + 1];
+
+            string action = WebUtility.HtmlDecode(Regex.Match(page.Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
+            var url = new Uri(new Uri(page.Url), action);
+            if (fileField == null)
+                return await site.Http.PostAsync(url, new FormUrlEncodedContent(fields));
+            var multipart = new MultipartFormDataContent();
+            foreach (var f in fields)
+                multipart.Add(new StringContent(f.Value), f.Key);
+            multipart.Add(new ByteArrayContent(Encoding.UTF8.GetBytes(fileText)), Name(page.Html, fileField), "upload.csv");
+            return await site.Http.PostAsync(url, multipart);
+        }
+
+        /// <summary>The name in the form of the field whose server id is id.</summary>
+        public static string Name(string html, string id)
+        {
+            return Regex.Matches(html, "name=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value)
+                .FirstOrDefault(n => n == id || n.EndsWith("$" + id));
+        }
+
+        static string Attr(string tag, string name)
+        {
+            Match m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
+            return m.Success ? WebUtility.HtmlDecode(m.Groups[1].Value) : null;
+        }
+    }
+}
