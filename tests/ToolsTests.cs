@@ -92,13 +92,13 @@ namespace ActivationServer.Tests
                 }
                 Assert.Contains(shop, page.Html);
 
-                page = await Post(page, "ddlShops", idShop.ToString(), "__EVENTTARGET", Form.Name(page.Html, "ddlShops"));
+                page = await ShopPage(idShop);
                 Assert.Contains("shopId=" + idShop, page.Html);
                 page = await Post(page, "tbShopID", article, "chkNetworkLicense", "on", "hfBtnAction", "save");
                 string id = Db.Scalar("select idShopArticle from tblShopArticle where ShopId = '" + article + "' and idxShop = " + idShop)?.ToString();
                 Assert.NotNull(id);
 
-                page = await Post(await Open("ShopArticle.aspx"), "ddlShops", idShop.ToString(), "__EVENTTARGET", Form.Name(page.Html, "ddlShops"));
+                page = await ShopPage(idShop);
                 Assert.Contains(article, page.Html);
                 page = await Post(page, "hfLoadId", id);
                 Assert.Equal(article, Value(page.Html, "tbShopID"));
@@ -110,6 +110,14 @@ namespace ActivationServer.Tests
                 Db.Scalar("delete from tblShopArticle where idxShop = " + idShop);
                 Db.Scalar("delete from tblShop where idShop = " + idShop);
             }
+        }
+
+        /// <summary>ShopArticle.aspx with the shop chosen (the first shop is chosen when the page opens).</summary>
+        async Task<WebPage> ShopPage(int idShop)
+        {
+            var page = await Open("ShopArticle.aspx");
+            return page.Html.Contains("<option selected=\"selected\" value=\"" + idShop + "\"") ? page
+                : await Post(page, "ddlShops", idShop.ToString(), "__EVENTTARGET", Form.Name(page.Html, "ddlShops"));
         }
 
         [Fact]
@@ -249,7 +257,8 @@ namespace ActivationServer.Tests
             {
                 Match option = Regex.Match(m.Groups[2].Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
                 if (!option.Success) option = Regex.Match(m.Groups[2].Value, "<option[^>]*value=\"([^\"]*)\"");
-                fields[m.Groups[1].Value] = WebUtility.HtmlDecode(option.Groups[1].Value);
+                if (option.Success)
+                    fields[m.Groups[1].Value] = WebUtility.HtmlDecode(option.Groups[1].Value);
             }
             foreach (Match m in Regex.Matches(page.Html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>([^<]*)</textarea>"))
                 fields[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value.TrimStart('\r', '\n'));

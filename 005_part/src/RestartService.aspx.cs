@@ -106,6 +106,8 @@ public class RestartService : ActivationServerPage
             // locked.
             File.Create(file).Dispose();
         }
+        // A server that watches only the assemblies in bin (Mono) does not restart for the marker file.
+        HttpRuntime.UnloadAppDomain();
         Response.Redirect("Login.aspx");
     }
 

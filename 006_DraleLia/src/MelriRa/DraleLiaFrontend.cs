@@ -430,7 +430,7 @@ namespace MelriRa
             }
         }
 
-        /// <summary>Columns of the address list report.</summary>
+        /// <summary>Columns of the address list report (the report hides the project column when it shows one project).</summary>
         public DataFields AddressListFields
         {
             get
@@ -438,6 +438,7 @@ namespace MelriRa
                 DataFields f = new DataFields();
                 IdColumn(f, "idCustomerInfo");
                 LinkColumn(f, "CompanyName", 192, "ManageCustomer.aspx?Mode=1", null, null);
+                Column(f, "Projectname", 85, DataField.ControlType_Dropdownlist, TypeCode.String, null, DataManipulation.Projectname);
                 AddressColumns(f);
                 Column(f, "Phone1", 204, DataField.ControlType_Textfield, TypeCode.String, null, null);
                 return f;
@@ -561,18 +562,18 @@ namespace MelriRa
             return "SELECT vR.* FROM (SELECT * FROM vRequest WHERE " + condition + ") vR";
         }
 
-        /// <summary>vActivation rows meeting condition, as derived table vA.</summary>
+        /// <summary>vActivation rows meeting condition, as derived table vA, with the customer's country.</summary>
         private static string Activations(string condition)
         {
-            return "SELECT vA.* FROM (SELECT * FROM vActivation WHERE " + condition + ") vA";
+            return "SELECT vA.*, CI.Country FROM (SELECT * FROM vActivation WHERE " + condition + ") vA LEFT JOIN tblCustomerInfo CI ON CI.idCustomerInfo = vA.idCustomerInfo";
         }
 
-        /// <summary>All addresses (alias C) with the keys they are linked to (vA) for the project and key filters.</summary>
+        /// <summary>All addresses (alias C), once per project of the keys they are linked to (vA; for the project and key filters).</summary>
         public string Report_AddressListSQL
         {
             get
             {
-                return "SELECT DISTINCT C.idCustomerInfo, C.CompanyName, C.FirstName, C.LastName, C.StreetAddress1, C.ZIP, C.City, C.State, C.Country, C.eMail, C.Phone1 " +
+                return "SELECT DISTINCT C.idCustomerInfo, C.CompanyName, C.FirstName, C.LastName, C.StreetAddress1, C.ZIP, C.City, C.State, C.Country, C.eMail, C.Phone1, vA.Projectname " +
                     "FROM tblCustomerInfo C LEFT JOIN tblCustomerInfoWASActivation CA ON CA.idxCustomerInfo = C.idCustomerInfo " +
                     "LEFT JOIN vActivation vA ON vA.idWASActivation = CA.idxWASActivation";
             }
@@ -580,7 +581,7 @@ namespace MelriRa
 
         public string Report_ActivationsSQL
         {
-            get { return "SELECT vA.* FROM vActivation vA"; }
+            get { return ACTIVATIONS_SELECT; }
         }
 
         /// <summary>Keys whose last request failed.</summary>
