@@ -561,10 +561,10 @@ namespace MelriRa
             return "SELECT vR.* FROM (SELECT * FROM vRequest WHERE " + condition + ") vR";
         }
 
-        /// <summary>vActivation rows meeting condition, as derived table vA.</summary>
+        /// <summary>Key grid rows meeting condition (on alias vA), as derived table vA.</summary>
         private static string Activations(string condition)
         {
-            return "SELECT vA.* FROM (SELECT * FROM vActivation WHERE " + condition + ") vA";
+            return "SELECT vA.* FROM (" + ACTIVATIONS_SELECT + " WHERE " + condition + ") vA";
         }
 
         /// <summary>All addresses (alias C) with the keys they are linked to (vA) for the project and key filters.</summary>
@@ -580,19 +580,19 @@ namespace MelriRa
 
         public string Report_ActivationsSQL
         {
-            get { return "SELECT vA.* FROM vActivation vA"; }
+            get { return ACTIVATIONS_SELECT; }
         }
 
         /// <summary>Keys whose last request failed.</summary>
         public string Report_ErroneousActivationsSQL
         {
-            get { return Activations("Result <> " + (int)TASResult.AsOkay); }
+            get { return Activations("vA.Result <> " + (int)TASResult.AsOkay); }
         }
 
         /// <summary>Keys whose last request succeeded.</summary>
         public string Report_SuccessfulActivationsSQL
         {
-            get { return Activations("Result = " + (int)TASResult.AsOkay); }
+            get { return Activations("vA.Result = " + (int)TASResult.AsOkay); }
         }
 
         public string Report_RequestsSQL
@@ -659,12 +659,15 @@ namespace MelriRa
         }
 
         /// <summary>
-        /// The alias (with ".") under which sql selects field: none when sql names field as a
-        /// column alias ("AS field"), the table alias of the first "alias.field" in sql, else
-        /// defaultPrefix.
+        /// The alias (with ".") under which sql selects field, judged by the statement's own
+        /// level (not its subqueries): none when sql names field as a column alias ("AS field"),
+        /// the table alias of the first "alias.field", else defaultPrefix.
         /// </summary>
         public string GetFieldPrefix(string sql, string field, string defaultPrefix)
         {
+            sql = Regex.Replace(sql, @"'[^']*'", "''");
+            while (Regex.IsMatch(sql, @"\([^()]*\)"))
+                sql = Regex.Replace(sql, @"\([^()]*\)", " ");
             if (Regex.IsMatch(sql, @"\bAS\s+\[?" + Regex.Escape(field) + @"\]?(?![\w.])", RegexOptions.IgnoreCase))
                 return "";
             Match m = Regex.Match(sql, @"(?<![\w.\]])(\w+)\." + Regex.Escape(field) + @"(?![\w])", RegexOptions.IgnoreCase);
