@@ -1,8 +1,0 @@
-// Namespaces that pages of this part import (using MKDB; using LPWAS.BusinessLogic;) but take nothing from.
-namespace MKDB
-{
-}
-
-namespace LPWAS.BusinessLogic
-{
-}

@@ -1,8 +1,0 @@
-// Namespaces that files of this part import (using MKDataAccess; using MKAdminLib;) but take nothing from.
-namespace MKDataAccess
-{
-}
-
-namespace MKAdminLib
-{
-}
