@@ -3,7 +3,7 @@
 //------------------------------------------------------------------------------
 
 public partial class ManageCustomer {
-    protected global::System.Web.UI.WebControls.Button btnDelete;
+    protected global::System.Web.UI.HtmlControls.HtmlButton btnDelete;
     protected global::System.Web.UI.WebControls.CheckBox chkNewsletter1;
     protected global::System.Web.UI.WebControls.CheckBox chkNewsletter2;
     protected global::System.Web.UI.WebControls.CheckBox chkNewsletter3;
@@ -27,7 +27,7 @@ public partial class ManageCustomer {
     protected global::System.Web.UI.WebControls.HyperLink hlAddKey;
     protected global::System.Web.UI.WebControls.HyperLink hlCreateAK;
     protected global::System.Web.UI.WebControls.HyperLink hlCreateSN;
-    protected global::System.Web.UI.WebControls.Image imgDelete;
+    protected global::System.Web.UI.HtmlControls.HtmlImage imgDelete;
     protected global::System.Web.UI.WebControls.Label lblAcademicTitle;
     protected global::System.Web.UI.WebControls.Label lblActivationHeader;
     protected global::System.Web.UI.WebControls.Label lblCancel;

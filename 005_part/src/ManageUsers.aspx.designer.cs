@@ -3,7 +3,7 @@
 //------------------------------------------------------------------------------
 
 public partial class ManageUsers {
-    protected global::System.Web.UI.WebControls.Button btnNewUser;
+    protected global::System.Web.UI.HtmlControls.HtmlButton btnNewUser;
     protected global::System.Web.UI.WebControls.GridView gvManageUsers;
     protected global::System.Web.UI.WebControls.HyperLink hlNewUser;
     protected global::System.Web.UI.WebControls.Label lblError;
