@@ -55,5 +55,5 @@ public partial class CompanyInformationView {
     protected global::System.Web.UI.WebControls.TextBox tbHostingID;
     protected global::System.Web.UI.WebControls.TextBox tbHostingValidFrom;
     protected global::System.Web.UI.WebControls.TextBox tbHostingValidTo;
-    protected global::System.Web.UI.WebControls.FileUpload uploadLogo;
+    protected global::System.Web.UI.HtmlControls.HtmlInputFile uploadLogo;
 }
