@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds and runs the Activation Server on this machine, all on 127.0.0.1, state under var/.
-#   ./run.sh start   build, then start the database, the SQL Server stand-in and the web site (http://127.0.0.1:8080/)
+#   ./run.sh start   build, then start the database, the SQL Server stand-in and the web site (http://127.0.0.1:8080/,
+#                    also https://127.0.0.1:8443/ with a self-signed certificate)
 #   ./run.sh stop    end what start began (by the pids it wrote under var/)
 #   ./run.sh test    build, start, run the tests in tests/, stop; exits with the tests' result
 set -e
@@ -99,6 +100,9 @@ stop_db() {
 
 start_web() {
     mkdir -p "$VAR/nginx" "$ROOT/web/logs"
+    # ChkLic.aspx answers over HTTPS only: a self-signed certificate for https://127.0.0.1:8443/
+    [ -f "$VAR/nginx/cert.pem" ] || openssl req -x509 -newkey rsa:2048 -nodes -subj /CN=127.0.0.1 -days 3650 \
+        -keyout "$VAR/nginx/cert.key" -out "$VAR/nginx/cert.pem" >/dev/null 2>&1
     fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:9000 \
         /logfile="$VAR/fastcgi.log" /printlog=false >"$VAR/fastcgi.out" 2>&1 &
     echo $! > "$VAR/fastcgi.pid"
@@ -116,6 +120,9 @@ http {
     client_max_body_size 20m;
     server {
         listen 127.0.0.1:8080;
+        listen 127.0.0.1:8443 ssl;
+        ssl_certificate $VAR/nginx/cert.pem;
+        ssl_certificate_key $VAR/nginx/cert.key;
         root $ROOT/web;
         location / {
             index Login.aspx;

@@ -356,6 +356,11 @@ public class KeyGeneratorForm : System.Web.UI.Page, System.Web.SessionState.IReq
                                     }
                                 }
                             }
+                            catch (System.Threading.ThreadAbortException)
+                            {
+                                // the Response.End of a reply above: the request ends with that reply
+                                throw;
+                            }
                             catch (Exception ex)
                             {
                                 log.Error("Error while handling shop licensing:", ex);
@@ -951,6 +956,11 @@ public class KeyGeneratorForm : System.Web.UI.Page, System.Web.SessionState.IReq
                     Response.Flush();
                     Response.End();
                 }
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                // the Response.End after the keys: the request ends with them
+                throw;
             }
             catch (Exception ex)
             {

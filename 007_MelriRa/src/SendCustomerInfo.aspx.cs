@@ -40,6 +40,10 @@ public partial class SendCustomerInfo : System.Web.UI.Page {
                 Response.Flush();
                 Response.End();
             }
+            catch (System.Threading.ThreadAbortException) {
+                // the Response.End after the result: the request ends with it
+                throw;
+            }
             catch (Exception ex) {
                 Response.Clear();
                 Response.Write("SendCustomerInfo ends with: " + ex.Message);
