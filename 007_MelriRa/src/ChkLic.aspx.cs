@@ -49,6 +49,11 @@ public partial class ChkLic : System.Web.UI.Page
                 Response.End();
             }
         }
+        catch (System.Threading.ThreadAbortException)
+        {
+            // the Response.End after the answer: the request ends with it
+            throw;
+        }
         catch (Exception ex)
         {
             log.Error("ChkLic.aspx caused an exception:", ex);

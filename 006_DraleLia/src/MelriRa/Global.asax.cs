@@ -42,6 +42,8 @@ namespace MelriRa
 
                 log.Debug("---------------------------------------");
                 log.Debug("LicenceProtector WebService " + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString() + " started...");
+                // texts of the pages that answer without a login (ChkLic, SendCustomerInfo)
+                LPWASLanguageCollection.ReadLanguageFile();
 
 
 
