@@ -1,8 +1,0 @@
-// Namespaces the DraleLia files import (using MKDataAccess; using MKAdminLib;) and take nothing from.
-namespace MKDataAccess
-{
-}
-
-namespace MKAdminLib
-{
-}
