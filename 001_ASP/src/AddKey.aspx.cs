@@ -171,9 +171,9 @@ public partial class AddKey : ActivationServerPage
                     try
                     {
                         // The default may be a project id or description, but the combo is keyed
-                        // by description. An unknown project throws, and the exception is
+                        // by project id. An unknown project throws, and the exception is
                         // swallowed, leaving the current selection.
-                        ddlProjects.SelectedValue = ASConfiguration.Projects.getProjectByIdOrDesc(maFields.Get(i).DefaultValue).ProjectDescription;
+                        ddlProjects.SelectedValue = ASConfiguration.Projects.getProjectByIdOrDesc(maFields.Get(i).DefaultValue).ProjectID;
                     }
                     catch (Exception)
                     {

@@ -785,7 +785,7 @@ public partial class AddActivationRequest : ActivationServerPage, IRequiresSessi
                     // An unknown default project is ignored and the current selection stays.
                     try
                     {
-                        ddlProjects.SelectedValue = ASConfiguration.Projects.getProjectByIdOrDesc(mrFields.Get(i).DefaultValue).ProjectDescription;
+                        ddlProjects.SelectedValue = ASConfiguration.Projects.getProjectByIdOrDesc(mrFields.Get(i).DefaultValue).ProjectID;
                     }
                     catch (Exception)
                     {

@@ -338,7 +338,7 @@ public partial class CreateAdditionalKey : ActivationServerPage, System.Web.Sess
 				// Setting SelectedValue to a value not in the list throws, as does a project that
 				// cannot be resolved. In either case saving is disabled so no key is made for an
 				// unknown project.
-				this.ddlProjects.SelectedValue = ASConfiguration.Projects.getProjectByIdOrDesc(kdField.DefaultValue).ProjectDescription;
+				this.ddlProjects.SelectedValue = ASConfiguration.Projects.getProjectByIdOrDesc(kdField.DefaultValue).ProjectID;
 				// This must run before the ModuleID and InstCodeType fields are applied, because
 				// it refills both lists for the selected project.
 				DetermineModules(this.ddlProjects.SelectedValue);
