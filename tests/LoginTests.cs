@@ -210,6 +210,16 @@ namespace ActivationServer.Tests
                 if (Attribute(input.Value, "type") == "hidden")
                     form[name] = Attribute(input.Value, "value") ?? "";
             }
+            // a list posts its selected option (the first one when none is marked)
+            foreach (Match select in Regex.Matches(page.Html, "<select[^>]*>.*?</select>", RegexOptions.Singleline))
+            {
+                string name = Attribute(select.Value, "name");
+                Match option = Regex.Match(select.Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
+                if (!option.Success) option = Regex.Match(select.Value, "<option value=\"([^\"]*)\"");
+                if (name == null || !option.Success) continue;
+                names.Add(name);
+                form[name] = System.Net.WebUtility.HtmlDecode(option.Groups[1].Value);
+            }
             foreach (var v in values)
                 form[names.FirstOrDefault(n => n == v.Key || n.EndsWith("$" + v.Key)) ?? v.Key] = v.Value;
             string action = Regex.Match(page.Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value;
