@@ -13,7 +13,6 @@ using MelriRa;
 using BrimeVik;
 using log4net;
 using System.Reflection;
-using MKDB;
 
 
 public partial class ManageUsers : ActivationServerPage, System.Web.SessionState.IRequiresSessionState
@@ -222,4 +221,14 @@ public partial class ManageUsers : ActivationServerPage, System.Web.SessionState
         FillGrid(0, e.SortExpression);
     }
     #endregion
+}
+
+/// <summary>
+/// Column kinds of the user grid, as BrimeVik.DataField control types: read-only text, and
+/// read-only text that links to the user.
+/// </summary>
+public enum myGVFEnums
+{
+    GVF_BoundFieldReadOnly = BrimeVik.DataField.ControlType_Label,
+    GVF_BoundFieldReadOnlyMOUSEOVER = BrimeVik.DataField.ControlType_Link
 }
