@@ -217,7 +217,37 @@ namespace ActivationServer.Tests
                     Assert.NotNull(request);
                     Assert.Equal(sent, Db.Scalar("select Sentkey from tblAnswer where idxWASRequest = @r", "@r", request));
                     Assert.Equal("0A1B2C3D", Db.Scalar("select Instcode from tblInstcode where idxWASRequest = @r and Code = 1", "@r", request));
+                    Assert.NotNull(Db.Scalar("select idHistory from tblHistory where idxWASRequest = @r", "@r", request));
                     Assert.Equal(1, Convert.ToInt32(Db.Scalar("select Tries from tblWASActivation where EntryKey = @k", "@k", key)));
+                }
+                finally
+                {
+                    Db.Scalar("delete from tblWASActivation where EntryKey = @k", "@k", key);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task ManualActivationOfAUsedUpKeyRaisesItsMaxTriesWhenConfirmed()
+        {
+            using (new TestUser("admin", "right-pw1"))
+            {
+                string key = Db.Unique("MAX-");
+                Db.Scalar("insert into tblWASActivation (Projectname, ModuleID, EntryKey, Keytype, MaxTries, Tries) values ('DemoProject', 'DEMO01', @k, 2, 1, 1)", "@k", key);
+                try
+                {
+                    var site = await LoggedIn();
+                    var page = await Web.Get(site, "AddActivationRequest.aspx");
+                    var form = Form("hfBtnAction", "save", "tbEntrykey", key, "tbCustomername", "Customer M", "chkCopyProtection", "on", "ddmbHF", "#r_r#0#c_c#4#v_v#0A1B2C3D");
+                    page = await Web.Post(site, page, form);
+                    Assert.Equal("true", Site.HiddenField(page.Html, "ctl00$ContentPlaceHolder1$hfRaiseMaxTries"));
+                    Assert.Equal("", Label(page, "lblKeys"));
+
+                    form["hfBtnAction"] = "";
+                    form["hfRaiseMaxTriesConfirmResult"] = "create";
+                    page = await Web.Post(site, page, form);
+                    Assert.Matches(KeyPattern, Label(page, "lblKeys"));
+                    Assert.Equal(2, Convert.ToInt32(Db.Scalar("select MaxTries from tblWASActivation where EntryKey = @k", "@k", key)));
                 }
                 finally
                 {

@@ -5,6 +5,7 @@
 // Fills a select with the items of an Ajax reply, "text-|-value" joined by ";" (DraleLiaFrontend.DetermineModules).
 function crFillList(id, items) {
     var ddl = asField(id);
+    if (!ddl) return { options: [] };
     ddl.options.length = 0;
     var list = items ? items.split(";") : [];
     for (var i = 0; i < list.length; i++) {
