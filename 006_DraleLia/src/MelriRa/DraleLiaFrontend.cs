@@ -562,10 +562,10 @@ namespace MelriRa
             return "SELECT vR.* FROM (SELECT * FROM vRequest WHERE " + condition + ") vR";
         }
 
-        /// <summary>vActivation rows meeting condition, as derived table vA, with the customer's country.</summary>
+        /// <summary>Key grid rows meeting condition (on alias vA), as derived table vA.</summary>
         private static string Activations(string condition)
         {
-            return "SELECT vA.*, CI.Country FROM (SELECT * FROM vActivation WHERE " + condition + ") vA LEFT JOIN tblCustomerInfo CI ON CI.idCustomerInfo = vA.idCustomerInfo";
+            return "SELECT vA.* FROM (" + ACTIVATIONS_SELECT + " WHERE " + condition + ") vA";
         }
 
         /// <summary>All addresses (alias C), once per project of the keys they are linked to (vA; for the project and key filters).</summary>
@@ -587,13 +587,13 @@ namespace MelriRa
         /// <summary>Keys whose last request failed.</summary>
         public string Report_ErroneousActivationsSQL
         {
-            get { return Activations("Result <> " + (int)TASResult.AsOkay); }
+            get { return Activations("vA.Result <> " + (int)TASResult.AsOkay); }
         }
 
         /// <summary>Keys whose last request succeeded.</summary>
         public string Report_SuccessfulActivationsSQL
         {
-            get { return Activations("Result = " + (int)TASResult.AsOkay); }
+            get { return Activations("vA.Result = " + (int)TASResult.AsOkay); }
         }
 
         public string Report_RequestsSQL
@@ -660,12 +660,15 @@ namespace MelriRa
         }
 
         /// <summary>
-        /// The alias (with ".") under which sql selects field: none when sql names field as a
-        /// column alias ("AS field"), the table alias of the first "alias.field" in sql, else
-        /// defaultPrefix.
+        /// The alias (with ".") under which sql selects field, judged by the statement's own
+        /// level (not its subqueries): none when sql names field as a column alias ("AS field"),
+        /// the table alias of the first "alias.field", else defaultPrefix.
         /// </summary>
         public string GetFieldPrefix(string sql, string field, string defaultPrefix)
         {
+            sql = Regex.Replace(sql, @"'[^']*'", "''");
+            while (Regex.IsMatch(sql, @"\([^()]*\)"))
+                sql = Regex.Replace(sql, @"\([^()]*\)", " ");
             if (Regex.IsMatch(sql, @"\bAS\s+\[?" + Regex.Escape(field) + @"\]?(?![\w.])", RegexOptions.IgnoreCase))
                 return "";
             Match m = Regex.Match(sql, @"(?<![\w.\]])(\w+)\." + Regex.Escape(field) + @"(?![\w])", RegexOptions.IgnoreCase);
