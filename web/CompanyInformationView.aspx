@@ -17,7 +17,7 @@
         <div class="row">
             <asp:Label ID="lblLogo" runat="server" />
             <div id="divUplLogo" runat="server">
-                <asp:FileUpload ID="uploadLogo" runat="server" />
+                <input type="file" id="uploadLogo" runat="server" />
                 <asp:ImageButton ID="imgbtnUpload" runat="server" ImageUrl="pagecontent/img/newlayout/submenu_group_icons/newicon_upload.png" OnClick="imgbtnUpload_Click" />
             </div>
             <div id="divImgLogo" runat="server">
