@@ -152,6 +152,40 @@ namespace ActivationServer.Tests
         }
 
         [Fact]
+        public async Task QuickSearchOnTheStartPageFindsACustomer()
+        {
+            using (new TestUser("admin", "right-pw1"))
+            {
+                int id = Insert("insert into tblCustomerInfo (CompanyName, LastName, AddressType) values ('Zyxwv Test Ltd', 'Quux', 1)", "CustomerInfo");
+                try
+                {
+                    var site = new Site();
+                    var page = await Web.Login(site, "admin", "right-pw1");
+                    page = await Web.Post(site, page, new Dictionary<string, string> { { "hfBtnAction", "search" }, { "tbSearchValue", "Zyxwv" } });
+                    Assert.Contains("Customers (1)", page.Html);
+                    Assert.Contains("Zyxwv Test Ltd", page.Html);
+                }
+                finally
+                {
+                    Db.Scalar("delete from tblCustomerInfo where idCustomerInfo = " + id);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task UserSettingsAreSaved()
+        {
+            using (var user = new TestUser("admin", "right-pw1"))
+            {
+                var site = new Site();
+                await Web.Login(site, "admin", "right-pw1");
+                var page = await Web.Get(site, "UserSettings.aspx?idUser=" + user.Id);
+                await Web.Post(site, page, new Dictionary<string, string> { { "hfBtnAction", "save" }, { "TextBoxGridItemsCount", "33" } });
+                Assert.Equal(33, Convert.ToInt32(Db.Scalar("select GridRowCount from tblUser where idUser = " + user.Id)));
+            }
+        }
+
+        [Fact]
         public async Task MenuListsTheTabsForTheLoggedInUser()
         {
             using (var user = new TestUser("admin", "right-pw1"))
