@@ -4,6 +4,9 @@ using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
+// The tests share one database and log in as the same users: they run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ActivationServer.Tests
 {
     /// <summary>The running site of ./run.sh start, driven over HTTP the way a browser does.</summary>
