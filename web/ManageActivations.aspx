@@ -73,5 +73,5 @@
 <asp:HiddenField ID="hfSearchValue" runat="server" />
 <asp:HiddenField ID="hfCustomerResult" runat="server" />
 <asp:HiddenField ID="hfResellerResult" runat="server" />
-<script type="text/javascript">mgSearchField(mgEl('ddlSearchField'));</script>
+<script type="text/javascript">mgSearchField(asField('ddlSearchField'));</script>
 </asp:Content>

@@ -1,29 +1,20 @@
 // Page script of the "Manage" pages (activations, requests, keys, licence files, customers, users): the
-// action verbs, confirmations, lookup and multi-select popups and the AjaxPro calls of these pages.
-// Client ids carry the prefixes of their naming containers, so elements are found by the end of their id.
-
-function mgEl(id) {
-    return document.getElementById(id) || document.querySelector('[id$="_' + id + '"]') || document.querySelector('[id$="$' + id + '"]');
-}
+// confirmations, side channels, lookups and the AjaxPro calls of these pages (on top of js/as.js).
 
 function mgVal(id) {
-    var e = mgEl(id);
+    var e = asField(id);
     return e ? e.value : '';
 }
 
 function mgSet(id, value) {
-    var e = mgEl(id);
+    var e = asField(id);
     if (!e) return;
     if (e.tagName == 'INPUT' || e.tagName == 'SELECT' || e.tagName == 'TEXTAREA') e.value = value; else e.textContent = value;
 }
 
-// Writes the verb into the master's hfBtnAction and posts the form; with the id of a hidden field holding a
-// question, only when the user confirms it.
+// btnAction with the question the server put into a hidden field.
 function mgAction(verb, questionId) {
-    if (questionId && !confirm(mgVal(questionId))) return false;
-    mgSet('hfBtnAction', verb);
-    document.forms[0].submit();
-    return false;
+    return btnAction(verb, questionId ? mgVal(questionId) : null);
 }
 
 // The side channels of ManageCustomer: hfDoDelete says what the postback deletes.
@@ -47,7 +38,7 @@ function mgShow(id, show) {
 }
 
 function mgCopyText(fromId, toId) {
-    var f = mgEl(fromId), t = mgEl(toId);
+    var f = asField(fromId), t = asField(toId);
     if (f && t) t.value = f.innerText || f.textContent;
 }
 
@@ -60,32 +51,13 @@ function mgScrollTo(anchor) {
     if (anchor && document.getElementById(anchor)) document.getElementById(anchor).scrollIntoView();
 }
 
-// Opens a popup and calls done() once it reports that its work is finished (Lookup.aspx sets txtStatus to
-// "done", FormMultipleSelection.aspx sets tbToDo to "close"), then closes it.
-function mgPopup(url, done) {
-    var w = window.open(url, 'mgPopup', 'width=800,height=600,resizable=yes,scrollbars=yes');
-    var timer = setInterval(function () {
-        var state = '';
-        try {
-            if (w.closed) { clearInterval(timer); return; }
-            var s = w.document.querySelector('[id$="txtStatus"]') || w.document.querySelector('[id$="tbToDo"]');
-            state = s ? s.value : '';
-        } catch (e) { }
-        if (state == 'done' || state == 'close') {
-            clearInterval(timer);
-            w.close();
-            done();
-        }
-    }, 500);
-}
-
 // Lookup through the page's AjaxPro methods PrepareLookup(field[, project]) and GetLookupResult(field):
 // the result "id#_#text[#_#...]" (or a single value) goes to hidden field hfId and text element tbId;
 // with post the form is posted afterwards so the server takes the result over.
 function mgLookup(proxy, field, hfId, tbId, project, post) {
     var opened = function (r) {
         if (r && r.error) { alert(r.error.Message); return; }
-        mgPopup('Lookup.aspx', function () {
+        asOpenPopup('Lookup.aspx', function () {
             proxy.GetLookupResult(field, function (res) {
                 if (res.error || !res.value) return;
                 var parts = String(res.value).split('#_#');
@@ -99,27 +71,14 @@ function mgLookup(proxy, field, hfId, tbId, project, post) {
     else proxy.PrepareLookup(field, opened);
 }
 
-// LicenseView: the grids' delete icons call these with the row's key cells (the last is the id to delete).
-function deleteModule() {
-    if (!confirm(mgVal('hfDeleteModuleQuestion'))) return;
-    mgSet('hfIdModule', arguments[arguments.length - 1]);
-    document.forms[0].submit();
-}
-
-function deleteData() {
-    if (!confirm(mgVal('hfDeleteDataQuestion'))) return;
-    mgSet('hfIdData', arguments[arguments.length - 1]);
-    document.forms[0].submit();
-}
-
 // ManageActivations: show the input that fits the chosen search field (SearchEngine.SearchfieldChanged).
 function mgSearchField(ddl) {
     if (!ddl) return;
     var show = function (kind) {
-        mgEl('tbSearchvalue').style.display = kind == 'txt' || kind == 'lup' ? '' : 'none';
-        mgEl('ddlSearchvalue').style.display = kind == 'ddl' ? '' : 'none';
-        mgEl('tbCalendarvalue').style.display = kind == 'cal' ? '' : 'none';
-        var chk = mgEl('chkSearchvalue');
+        asField('tbSearchvalue').style.display = kind == 'txt' || kind == 'lup' ? '' : 'none';
+        asField('ddlSearchvalue').style.display = kind == 'ddl' ? '' : 'none';
+        asField('tbCalendarvalue').style.display = kind == 'cal' ? '' : 'none';
+        var chk = asField('chkSearchvalue');
         (chk.parentNode.tagName == 'SPAN' ? chk.parentNode : chk).style.display = kind == 'chk' ? '' : 'none';
     };
     if (ddl.value == '' || typeof SearchEngine == 'undefined') { show('txt'); return; }
@@ -130,7 +89,7 @@ function mgSearchField(ddl) {
         if (kind != 'ddl') return;
         SearchEngine.InitDDL4Search(ddl.value, type, function (o) {
             if (o.error || !o.value) return;
-            var parts = String(o.value).split('#_#'), list = mgEl('ddlSearchvalue');
+            var parts = String(o.value).split('#_#'), list = asField('ddlSearchvalue');
             list.options.length = 0;
             parts[0].split(';').forEach(function (item) {
                 if (!item) return;
@@ -153,13 +112,13 @@ function mgPreView(span) {
 
 // ModuleView: a new module id fills name and type (ModuleView.ModuleChanged) and picks the value input.
 function mgModuleTypeShow(yn) {
-    mgEl('ddlValue').style.display = yn ? '' : 'none';
-    mgEl('tbNumberOfLicenses').style.display = yn ? 'none' : '';
+    asField('ddlValue').style.display = yn ? '' : 'none';
+    asField('tbNumberOfLicenses').style.display = yn ? 'none' : '';
     mgSet('hfModuleType', yn ? 'yn' : 'std');
 }
 
 function mgModuleTypeInit() {
-    mgModuleTypeShow(mgEl('ddlValue').style.display != 'none');
+    mgModuleTypeShow(asField('ddlValue').style.display != 'none');
 }
 
 function mgModuleChanged(ddl) {
@@ -178,7 +137,7 @@ function mgModuleChanged(ddl) {
 function mgProjects() {
     ManageUser.PrepareMultipleSelection('projects', function (r) {
         if (r.error) { alert(r.error.Message); return; }
-        mgPopup('FormMultipleSelection.aspx', function () {
+        asOpenPopup('FormMultipleSelection.aspx', function () {
             ManageUser.GetMultipleSelectionResult('projects', function (res) {
                 if (res.error) return;
                 ManageUser.AssignProjects(mgVal('hfUserId'), res.value || '', function (a) {
