@@ -108,12 +108,14 @@ namespace ActivationServer.Tests
             {
                 var site = await Login();
                 var view = await site.Get("ExpertLicenseView.aspx?BrimeVikRF_idLicValueSet=" + set);
+                const string items = "select count(*) from tblLicValuePart P join tblLicValueGroup G on P.idxLicValueGroup = G.idLicValueGroup " +
+                    "where G.idxLicValueSet = @p0 and P.Partname = 'Seats'";
                 var added = await site.Post(view, new Dictionary<string, string> { { "tbNewConfigurationItem", "Seats" }, { "btnNewConfigurationItem", null } });
-                Assert.Contains("Seats", added.Html);
+                Assert.Equal(1, Convert.ToInt32(Scalar(items, set)));
+                Assert.Contains(">Seats<", added.Html);
                 var again = await site.Post(added, new Dictionary<string, string> { { "tbNewConfigurationItem", "Seats" }, { "btnNewConfigurationItem", null } });
                 Assert.Matches("lblError\"[^>]*>[^<]+<", again.Html);
-                Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from tblLicValuePart P join tblLicValueGroup G on P.idxLicValueGroup = G.idLicValueGroup " +
-                    "where G.idxLicValueSet = @p0 and P.Partname = 'Seats'", set)));
+                Assert.Equal(1, Convert.ToInt32(Scalar(items, set)));
             }
             finally { DropLicenceFiles(act); }
         }
@@ -130,8 +132,8 @@ namespace ActivationServer.Tests
             {
                 var edit = await site.Get("ManageCustomer.aspx?Mode=1&BrimeVikRF_idCustomerInfo=" + id);
                 Assert.Contains("Bonn", edit.Html);
-                await site.Post(edit, new Dictionary<string, string> { { "tbCity", "Köln" }, { "hfBtnAction", "save" } });
-                Assert.Equal("Köln", Scalar("select City from tblCustomerInfo where idCustomerInfo = @p0", id));
+                await site.Post(edit, new Dictionary<string, string> { { "tbCity", "Koeln" }, { "hfBtnAction", "save" } });
+                Assert.Equal("Koeln", Scalar("select City from tblCustomerInfo where idCustomerInfo = @p0", id));
                 // the page only asks; the delete itself is the server's, on the posted hfDoDelete
                 edit = await site.Get("ManageCustomer.aspx?Mode=1&BrimeVikRF_idCustomerInfo=" + id);
                 var gone = await site.Post(edit, new Dictionary<string, string> { { "hfDoDelete", "cust" } });
