@@ -430,34 +430,26 @@ namespace MelriRa
         }
 
         /// <summary>
-        /// Deletes this key: its customer and reseller links, the history's pointer to it, and
-        /// the tblWASActivation row, in one transaction on the shared sqlConn.
+        /// Deletes the shown key: its customer, reseller and licence file links, the key row, and
+        /// the key reference of its history (the requests themselves stay).
         /// </summary>
         private bool DeleteKey()
         {
             bool bret = true;
-            SqlTransaction trans = null;
-
             try
             {
                 sqlConn.Open();
-                trans = sqlConn.BeginTransaction();
-                foreach (String sCommand in new String[] {
-                    "delete from tblCustomerInfoWASActivation where idxWASActivation = @idxWASActivation",
-                    "update tblHistory set idxWASActivation = NULL where idxWASActivation = @idxWASActivation",
-                    "delete from tblWASActivation where idWASActivation = @idxWASActivation" })
-                {
-                    SqlCommand myCommand = new SqlCommand(sCommand, sqlConn, trans);
-                    myCommand.Parameters.AddWithValue("@idxWASActivation", sIdWASActivation ?? "");
-                    myCommand.ExecuteNonQuery();
-                }
-                trans.Commit();
+                SqlCommand myCommand = new SqlCommand(
+                    "delete from tblCustomerInfoWASActivation where idxWASActivation = @idWASActivation; " +
+                    "delete from tblLVSActivation where idxWASActivation = @idWASActivation; " +
+                    "update tblHistory set idxWASActivation = NULL where idxWASActivation = @idWASActivation; " +
+                    "delete from tblWASActivation where idWASActivation = @idWASActivation", sqlConn);
+                myCommand.Parameters.AddWithValue("@idWASActivation", sIdWASActivation ?? "");
+                myCommand.ExecuteNonQuery();
             }
             catch (Exception e)
             {
                 log.Error("LPWASEditKey.DeleteKey causes an exception: ", e);
-                if (trans != null)
-                    trans.Rollback();
                 bret = false;
             }
             finally

@@ -1,0 +1,20 @@
+// Namespaces that files of this part import (using MKDataAccess; using MKAdminLib;) but take nothing from.
+namespace MKDataAccess
+{
+}
+
+namespace MKAdminLib
+{
+}
+
+namespace LicTypes
+{
+}
+
+namespace BrimeVik.MultipleSelect
+{
+}
+
+namespace BrimeVik.Administration.WebBasics
+{
+}
