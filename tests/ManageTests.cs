@@ -57,7 +57,7 @@ namespace ActivationServer.Tests
         public async Task ALockedKeyIsRefusedByTheCheck()
         {
             // a licence key (key type 3) as the check of a client program asks for it
-            int id = Insert("insert into tblWASActivation (Projectname, ModuleID, Keytype, Entrykey, IsLocked, Tries, MaxTries, Created) values ('DemoProject', '', 3, @p0, 0, 0, -1, getdate())", tag + "-KEY");
+            int id = Insert("insert into tblWASActivation (Projectname, ModuleID, Keytype, Entrykey, IsLocked, Tries, MaxTries, Created) values ('DemoProject', '', 3, @p0, 0, 0, 5, getdate())", tag + "-KEY");
             try
             {
                 var site = await Login();

@@ -101,13 +101,13 @@
 </Columns>
 </asp:DataGrid>
 </div>
-<asp:SqlDataSource ID="dsLicenseView" runat="server" ConnectionString="<%$ ConnectionStrings:AS3 %>" ProviderName="System.Data.SqlClient" />
-<asp:SqlDataSource ID="dsLicenseKeys" runat="server" ConnectionString="<%$ ConnectionStrings:AS3 %>" ProviderName="System.Data.SqlClient" />
-<asp:SqlDataSource ID="dsConfiguration" runat="server" ConnectionString="<%$ ConnectionStrings:AS3 %>" ProviderName="System.Data.SqlClient" />
-<asp:SqlDataSource ID="dsModules" runat="server" ConnectionString="<%$ ConnectionStrings:AS3 %>" ProviderName="System.Data.SqlClient" />
-<asp:SqlDataSource ID="dsModuleDetail" runat="server" ConnectionString="<%$ ConnectionStrings:AS3 %>" ProviderName="System.Data.SqlClient" />
-<asp:SqlDataSource ID="dsModuleDetailKeys" runat="server" ConnectionString="<%$ ConnectionStrings:AS3 %>" ProviderName="System.Data.SqlClient" />
-<asp:SqlDataSource ID="dsModuleDetailUsers" runat="server" ConnectionString="<%$ ConnectionStrings:AS3 %>" ProviderName="System.Data.SqlClient" />
+<asp:SqlDataSource ID="dsLicenseView" runat="server" EnableViewState="false" ConnectionString="<%$ ConnectionStrings:AS3 %>" ProviderName="System.Data.SqlClient" />
+<asp:SqlDataSource ID="dsLicenseKeys" runat="server" EnableViewState="false" ConnectionString="<%$ ConnectionStrings:AS3 %>" ProviderName="System.Data.SqlClient" />
+<asp:SqlDataSource ID="dsConfiguration" runat="server" EnableViewState="false" ConnectionString="<%$ ConnectionStrings:AS3 %>" ProviderName="System.Data.SqlClient" />
+<asp:SqlDataSource ID="dsModules" runat="server" EnableViewState="false" ConnectionString="<%$ ConnectionStrings:AS3 %>" ProviderName="System.Data.SqlClient" />
+<asp:SqlDataSource ID="dsModuleDetail" runat="server" EnableViewState="false" ConnectionString="<%$ ConnectionStrings:AS3 %>" ProviderName="System.Data.SqlClient" />
+<asp:SqlDataSource ID="dsModuleDetailKeys" runat="server" EnableViewState="false" ConnectionString="<%$ ConnectionStrings:AS3 %>" ProviderName="System.Data.SqlClient" />
+<asp:SqlDataSource ID="dsModuleDetailUsers" runat="server" EnableViewState="false" ConnectionString="<%$ ConnectionStrings:AS3 %>" ProviderName="System.Data.SqlClient" />
 <asp:HiddenField ID="hfIdLicValueSet" runat="server" />
 <asp:HiddenField ID="hfIdHistory" runat="server" />
 <asp:HiddenField ID="hfScroll" runat="server" />

@@ -386,7 +386,7 @@ namespace MelriRa
             DataFields f = new DataFields();
             StatusImageColumn(f);
             IdColumn(f, "idWASRequest");
-            LinkColumn(f, "RequestTime", 100, "EditActivationRequest.aspx", shown, DataManipulation.DateTime);
+            LinkColumn(f, "RequestTime", 100, "EditActivationRequest.aspx", shown, null);
             Column(f, "Projectname", 85, DataField.ControlType_Dropdownlist, TypeCode.String, shown, DataManipulation.Projectname);
             Column(f, "ModuleID", 46, DataField.ControlType_Textfield, TypeCode.String, shown, ModuleNames);
             Column(f, "Requesttype", 68, DataField.ControlType_Dropdownlist, TypeCode.Int32, shown, DataManipulation.RequestType);
