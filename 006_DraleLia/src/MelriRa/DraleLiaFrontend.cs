@@ -561,10 +561,10 @@ namespace MelriRa
             return "SELECT vR.* FROM (SELECT * FROM vRequest WHERE " + condition + ") vR";
         }
 
-        /// <summary>vActivation rows meeting condition, as derived table vA.</summary>
+        /// <summary>Key grid rows meeting condition (on alias vA), as derived table vA.</summary>
         private static string Activations(string condition)
         {
-            return "SELECT vA.* FROM (SELECT * FROM vActivation WHERE " + condition + ") vA";
+            return "SELECT vA.* FROM (" + ACTIVATIONS_SELECT + " WHERE " + condition + ") vA";
         }
 
         /// <summary>All addresses (alias C) with the keys they are linked to (vA) for the project and key filters.</summary>
@@ -580,19 +580,19 @@ namespace MelriRa
 
         public string Report_ActivationsSQL
         {
-            get { return "SELECT vA.* FROM vActivation vA"; }
+            get { return ACTIVATIONS_SELECT; }
         }
 
         /// <summary>Keys whose last request failed.</summary>
         public string Report_ErroneousActivationsSQL
         {
-            get { return Activations("Result <> " + (int)TASResult.AsOkay); }
+            get { return Activations("vA.Result <> " + (int)TASResult.AsOkay); }
         }
 
         /// <summary>Keys whose last request succeeded.</summary>
         public string Report_SuccessfulActivationsSQL
         {
-            get { return Activations("Result = " + (int)TASResult.AsOkay); }
+            get { return Activations("vA.Result = " + (int)TASResult.AsOkay); }
         }
 
         public string Report_RequestsSQL
@@ -659,12 +659,15 @@ namespace MelriRa
         }
 
         /// <summary>
-        /// The alias (with ".") under which sql selects field: none when sql names field as a
-        /// column alias ("AS field"), the table alias of the first "alias.field" in sql, else
-        /// defaultPrefix.
+        /// The alias (with ".") under which sql selects field, judged by the statement's own
+        /// level (not its subqueries): none when sql names field as a column alias ("AS field"),
+        /// the table alias of the first "alias.field", else defaultPrefix.
         /// </summary>
         public string GetFieldPrefix(string sql, string field, string defaultPrefix)
         {
+            sql = Regex.Replace(sql, @"'[^']*'", "''");
+            while (Regex.IsMatch(sql, @"\([^()]*\)"))
+                sql = Regex.Replace(sql, @"\([^()]*\)", " ");
             if (Regex.IsMatch(sql, @"\bAS\s+\[?" + Regex.Escape(field) + @"\]?(?![\w.])", RegexOptions.IgnoreCase))
                 return "";
             Match m = Regex.Match(sql, @"(?<![\w.\]])(\w+)\." + Regex.Escape(field) + @"(?![\w])", RegexOptions.IgnoreCase);
@@ -675,18 +678,19 @@ namespace MelriRa
 
         /// <summary>
         /// Adds searchCondition (" WHERE ..." or " AND ...") to sql in front of its GROUP BY and
-        /// ORDER BY, and orders by the sort remembered for gridKey. A sortExpression given by a
-        /// click on a column header (not a page change) becomes the grid's sort: ascending, or
-        /// the other direction when it is the current sort column. Without a remembered sort the
+        /// ORDER BY, and orders by the sort remembered for gridKey. A new sortExpression becomes
+        /// the grid's sort, ascending; the current one turns the direction round unless the call
+        /// changes the page (pageChanged), which keeps the sort. Without a remembered sort the
         /// ORDER BY of sql stays.
         /// </summary>
         public string IntegrateSearchNSortInSQL(string sql, string searchCondition, string sortExpression, bool pageChanged, string gridKey, string tablePrefix)
         {
-            if (!string.IsNullOrEmpty(sortExpression) && !pageChanged && IsSqlName(sortExpression))
+            if (!string.IsNullOrEmpty(sortExpression) && IsSqlName(sortExpression))
             {
                 if (sortExpression == getLastSortExpression(gridKey))
                 {
-                    setLastSortDirection(gridKey, getLastSortDirection(gridKey) == SortDirection.Ascending ? SortDirection.Descending : SortDirection.Ascending);
+                    if (!pageChanged)
+                        setLastSortDirection(gridKey, getLastSortDirection(gridKey) == SortDirection.Ascending ? SortDirection.Descending : SortDirection.Ascending);
                 }
                 else
                 {
@@ -998,23 +1002,20 @@ namespace MelriRa
         }
 
         /// <summary>
-        /// Fills ddl with the modules of project (value: module id, text: id and name):
-        /// selectFirst selects the first module, serialOnly lists only the project's serial number
-        /// modules, generatorOnly only the modules configured for the key generator.
+        /// Fills ddl with the modules of project (value: module id): selectFirst selects the first
+        /// module, withNames shows "id (name)" instead of the id, generatorOnly lists only the
+        /// modules configured for the key generator.
         /// </summary>
-        public void FillModuleCombo(DropDownList ddl, WebProject project, bool selectFirst, bool serialOnly, bool generatorOnly)
+        public void FillModuleCombo(DropDownList ddl, WebProject project, bool selectFirst, bool withNames, bool generatorOnly)
         {
             ddl.Items.Clear();
             if (project == null || project.ProjectXMLFile == null)
                 return;
-            ArrayList serials = String2ArrayList(project.IsSerial ?? "", ";");
             foreach (LPModule module in project.ProjectXMLFile)
             {
-                if (serialOnly && module.IsSerial != 1 && !serials.Contains(module.ModuleID) && !serials.Contains(module.ModuleName))
-                    continue;
                 if (generatorOnly && !module.IsConfiguredForALG)
                     continue;
-                string text = string.IsNullOrEmpty(module.ModuleName) || module.ModuleName == module.ModuleID
+                string text = !withNames || string.IsNullOrEmpty(module.ModuleName) || module.ModuleName == module.ModuleID
                     ? module.ModuleID : module.ModuleID + " (" + module.ModuleName + ")";
                 ddl.Items.Add(new ListItem(text, module.ModuleID));
             }
@@ -1054,9 +1055,9 @@ namespace MelriRa
         /// for an Ajax reply: the modules as "text-|-value" joined by ';', followed by "-~-" and
         /// the installation code types in the same form when ddlInstCodeTypes is given.
         /// </summary>
-        public string DetermineModules(WebProject project, DropDownList ddlModules, DropDownList ddlInstCodeTypes, bool selectFirst, bool serialOnly, bool generatorOnly)
+        public string DetermineModules(WebProject project, DropDownList ddlModules, DropDownList ddlInstCodeTypes, bool selectFirst, bool withNames, bool generatorOnly)
         {
-            FillModuleCombo(ddlModules, project, selectFirst, serialOnly, generatorOnly);
+            FillModuleCombo(ddlModules, project, selectFirst, withNames, generatorOnly);
             string reply = DDLString(ddlModules);
             if (ddlInstCodeTypes != null)
             {
