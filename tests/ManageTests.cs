@@ -69,7 +69,7 @@ namespace ActivationServer.Tests
                 await site.Post(key, new Dictionary<string, string> { { "chkIsLocked", "on" }, { "hfBtnAction", "save" } });
                 Assert.True(Convert.ToBoolean(Scalar("select IsLocked from tblWASActivation where idWASActivation = @p0", id)));
                 string after = await Check(tag + "-KEY");
-                Assert.Equal("3015", after);             // TASResult.ASKeyLocked
+                Assert.Equal(((int)DraleLia.TASResult.ASKeyLocked).ToString(), after);
                 Assert.NotEqual(after, before);
             }
             finally

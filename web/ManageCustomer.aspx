@@ -41,8 +41,7 @@
 <div class="buttons">
   <a href="#" onclick="return mgAction('save')"><asp:Label ID="lblSave" runat="server" /></a>
   <a href="#" onclick="return mgAction('cancel')"><asp:Label ID="lblCancel" runat="server" /></a>
-  <asp:Button ID="btnDelete" runat="server" UseSubmitBehavior="false" OnClientClick="return mgDoDelete('cust', 'hfDeleteQuestion');" />
-  <span style="display:none"><asp:Image ID="imgDelete" runat="server" ImageUrl="pagecontent/img/grid_column/garbage.png" /><asp:Label ID="lblDelete" runat="server" /></span>
+  <button id="btnDelete" runat="server" type="button" onclick="mgDoDelete('cust', 'hfDeleteQuestion')"><img id="imgDelete" runat="server" src="pagecontent/img/grid_column/garbage.png" alt="" /><asp:Label ID="lblDelete" runat="server" /></button>
 </div>
 <p>
   <asp:HyperLink ID="hlAddKey" runat="server" /> | <asp:HyperLink ID="hlCreateSN" runat="server" /> | <asp:HyperLink ID="hlCreateAK" runat="server" />
@@ -76,5 +75,5 @@
 <asp:HiddenField ID="hfRefAlreadyExist" runat="server" />
 <asp:HiddenField ID="hfReferencedIds" runat="server" />
 <asp:HiddenField ID="tbKey" runat="server" />
-<script type="text/javascript">mgCopyText('lblDelete', 'btnDelete'); mgAskKeyDelete();</script>
+<script type="text/javascript">mgAskKeyDelete();</script>
 </asp:Content>

@@ -3,7 +3,7 @@
 <asp:Content ID="Content1" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
 <asp:Label ID="lblError" runat="server" CssClass="error" />
 <div class="buttons">
-  <asp:Button ID="btnNewUser" runat="server" Text="+" UseSubmitBehavior="false" OnClientClick="location.href=this.nextSibling.href;return false;" /><asp:HyperLink ID="hlNewUser" runat="server" />
+  <button id="btnNewUser" runat="server" type="button"><asp:HyperLink ID="hlNewUser" runat="server" /></button>
 </div>
 <asp:GridView ID="gvManageUsers" runat="server" CssClass="BasicGrid" AutoGenerateColumns="false"
   OnPageIndexChanging="GridViewManageUsers_PageIndexChanging" OnSorting="GridViewManageUsers_Sorting" />

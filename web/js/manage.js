@@ -37,11 +37,6 @@ function mgShow(id, show) {
     return false;
 }
 
-function mgCopyText(fromId, toId) {
-    var f = asField(fromId), t = asField(toId);
-    if (f && t) t.value = f.innerText || f.textContent;
-}
-
 function mgFromQuery(id, param) {
     var m = new RegExp('[?&]' + param + '=([^&]*)', 'i').exec(location.search);
     if (m && mgVal(id) == '') mgSet(id, decodeURIComponent(m[1]));
