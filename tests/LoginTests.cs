@@ -9,10 +9,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
-// The tests share one running site, its database and its two users allowed under the basic licence (admin,
-// supervisor): they run one after the other.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace ActivationServer.Tests
 {
     /// <summary>Login, logout, the forgotten-password mail and the menu (Login.aspx, ChangePassword.aspx, ASMenu.aspx).</summary>
