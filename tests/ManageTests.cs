@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using Xunit;
 
 // The tests of all classes share one running site and database (and the user "admin"): one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ActivationServer.Tests
 {
