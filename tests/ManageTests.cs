@@ -10,8 +10,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
-// The tests of all classes share one running site and database (and the user "admin"): one at a time.
-
 namespace ActivationServer.Tests
 {
     /// <summary>The Manage tab (requests, keys, licence files, customers, users) over HTTP, as its user drives it.
