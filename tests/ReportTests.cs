@@ -113,6 +113,7 @@ namespace ActivationServer.Tests
             var site = await Login();
             var page = await Web.Post(site, await Web.Get(site, "Report.aspx?openreport=erractivations"), new Dictionary<string, string> { { "hfBtnAction", "export" } });
             Assert.Contains("GenerateExport.aspx?type=report", page.Url);
+            Assert.Contains("ajaxpro/GenerateExport,ActivationServer.ashx", page.Html);   // the page's script calls DoExport so
             var call = new HttpRequestMessage(HttpMethod.Post, "ajaxpro/GenerateExport,ActivationServer.ashx") {
                 Content = new StringContent("{\"type\":\"report\"}", Encoding.UTF8, "application/json") };
             call.Headers.Add("X-AjaxPro-Method", "DoExport");
