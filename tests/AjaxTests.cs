@@ -1,5 +1,6 @@
 using System.Net.Http;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -8,9 +9,9 @@ namespace ActivationServer.Tests
     /// <summary>The AjaxPro handler as page script calls it: the grids' info box (LPWASAjaxHandler, registered by the master page).</summary>
     public class AjaxTests
     {
-        static async Task<string> Call(Site site, string method, string json)
+        static async Task<string> Call(Site site, string method, string json, string type = "MelriRa.LPWASAjaxHandler")
         {
-            var call = new HttpRequestMessage(HttpMethod.Post, "ajaxpro/MelriRa.LPWASAjaxHandler,ActivationServer.ashx")
+            var call = new HttpRequestMessage(HttpMethod.Post, "ajaxpro/" + type + ",ActivationServer.ashx")
             { Content = new StringContent(json, Encoding.UTF8, "application/json") };
             call.Headers.Add("X-AjaxPro-Method", method);
             return await (await site.Http.SendAsync(call)).Content.ReadAsStringAsync();
@@ -32,6 +33,21 @@ namespace ActivationServer.Tests
                 string box = await site.Http.GetStringAsync(answer.Split('"')[3]);
                 Assert.Contains(key, box);
                 Assert.Contains("\"error\"", await Call(site, "NoSuchMethod", "{}"));
+            }
+        }
+
+        [Fact]
+        public async Task SearchOnAListFieldOffersItsValuesFromTheSession()
+        {
+            var site = new Site();
+            using (new TestUser("admin", "right-pw1"))
+            {
+                await Web.Login(site, "admin", "right-pw1");
+                var page = await Web.Get(site, "ManageActivations.aspx?showgrid=activations");
+                string type = Regex.Match(page.Html, "name=\"[^\"]*tbSearchType\"[^>]*value=\"([^\"]*)\"").Groups[1].Value;
+                string args = "{\"field\":\"Projectname\",\"searchType\":\"" + type + "\"}";
+                Assert.Equal("{\"value\":\"ddl\"}", await Call(site, "SearchfieldChanged", args, "MelriRa.SearchEngine"));
+                Assert.Contains("DemoProject", await Call(site, "InitDDL4Search", args, "MelriRa.SearchEngine"));
             }
         }
     }

@@ -12,7 +12,7 @@ using System.Web.Configuration;
 namespace MelriRa {
     public class SearchEngine : System.Web.UI.Page {
         DraleLiaFrontend lpwebfrontend;
-        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.None)]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string SearchfieldChanged(string field, string searchType)
         {
             string controlType = "";
@@ -88,7 +88,7 @@ namespace MelriRa {
         }
 
         //Generic Function for a field value changed
-        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.None)]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.ReadWrite)]
         public void SearchvalueChanged(string field, string searchValue, string searchType)
         {
             string sessionString;
@@ -108,7 +108,7 @@ namespace MelriRa {
         }//SearchvalueChanged
         // init for DropDown filling. e.g. for ProjectName
 
-        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.None)]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string InitDDL4Search(string field, string searchType)
         {
             string ddlOptions = "";
@@ -154,7 +154,7 @@ namespace MelriRa {
         } //InitDDL4Search
 
         // function to prepare a lookup field for Search
-        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.None)]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.ReadWrite)]
         public void PrepareLookup(string field)
         {
             clLookup.PrepareLookup(field, "", "", Session, 1);
