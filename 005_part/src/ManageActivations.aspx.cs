@@ -1224,7 +1224,7 @@ public partial class ManageActivations : ActivationServerPage, System.Web.Sessio
         ASReportGenerator asReportGenerator = new ASReportGenerator();
         GridViewFrame gvFrame;
         
-        if (gvfActivations != null)
+        if (ViewAndModify != VIEW_REQUESTS)
         {
             DoSearch(gvActivations.PageIndex, "", false);
             gvFrame = gvfActivations;
