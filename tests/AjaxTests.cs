@@ -1,5 +1,4 @@
-using System.Net.Http;
-using System.Text;
+using System;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -8,19 +7,16 @@ namespace ActivationServer.Tests
     /// <summary>The AjaxPro handler as page script calls it: the grids' info box (LPWASAjaxHandler, registered by the master page).</summary>
     public class AjaxTests
     {
-        static async Task<string> Call(Site site, string method, string json)
+        static Task<string> Call(Site site, string method, string json)
         {
-            var call = new HttpRequestMessage(HttpMethod.Post, "ajaxpro/MelriRa.LPWASAjaxHandler,ActivationServer.ashx")
-            { Content = new StringContent(json, Encoding.UTF8, "application/json") };
-            call.Headers.Add("X-AjaxPro-Method", method);
-            return await (await site.Http.SendAsync(call)).Content.ReadAsStringAsync();
+            return Web.Ajax(site, new Uri("ajaxpro/MelriRa.LPWASAjaxHandler,ActivationServer.ashx", UriKind.Relative), method, json);
         }
 
         [Fact]
         public async Task InfoBoxOfAKeyIsWrittenForTheSessionsUser()
         {
             string key = Db.Unique("INFO-");
-            string id = Db.Scalar("INSERT INTO tblWASActivation (Projectname, ModuleID, Entrykey, Keytype) VALUES (N'DemoProject', N'DEMO01', @k, 2);SELECT @@IDENTITY AS id", "@k", key).ToString();
+            string id = Db.Insert("INSERT INTO tblWASActivation (Projectname, ModuleID, Entrykey, Keytype) VALUES (N'DemoProject', N'DEMO01', @k, 2)", "@k", key).ToString();
             string json = "{\"url\":\"ManageActivations.aspx?BrimeVikRF_idWASActivation=" + id + "\",\"browser\":\"x\"}";
             var site = new Site();
             Assert.Equal("{\"value\":\"\"}", await Call(site, "CreateXML4InfoBox", json));

@@ -19,22 +19,12 @@ namespace ActivationServer.Tests
     {
         const string KeyPattern = @"[A-Z2-9]{5}(-[A-Z2-9]{5}){5}";
 
-        static async Task<Site> LoggedIn()
-        {
-            var site = new Site();
-            Assert.Contains("Start.aspx", (await Web.Login(site, "admin", "right-pw1")).Url);
-            return site;
-        }
-
         /// <summary>Calls an [AjaxMethod] of the page as its script does, through the proxy the page references.</summary>
         static async Task<string> Ajax(Site site, WebPage page, string type, string method, string json)
         {
             string proxy = Regex.Match(page.Html, "src=\"([^\"]*ajaxpro/" + type + ",[^\"]*\\.ashx)\"").Groups[1].Value;
             Assert.NotEqual("", proxy);
-            var request = new HttpRequestMessage(HttpMethod.Post, new Uri(new Uri(page.Url), proxy));
-            request.Headers.Add("X-AjaxPro-Method", method);
-            request.Content = new StringContent(json, Encoding.UTF8, "application/json");
-            string answer = await (await site.Http.SendAsync(request)).Content.ReadAsStringAsync();
+            string answer = await Web.Ajax(site, new Uri(new Uri(page.Url), proxy), method, json);
             Assert.DoesNotContain("\"error\"", answer);
             return Regex.Unescape(Regex.Match(answer, "\"value\":\"?(.*?)\"?}$").Groups[1].Value);
         }
@@ -50,20 +40,12 @@ namespace ActivationServer.Tests
             return Regex.Matches(select, "value=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
         }
 
-        static Dictionary<string, string> Form(params string[] nameValues)
-        {
-            var form = new Dictionary<string, string>();
-            for (int i = 0; i < nameValues.Length; i += 2)
-                form[nameValues[i]] = nameValues[i + 1];
-            return form;
-        }
-
         [Fact]
         public async Task TwoSerialNumbersForAModuleAreGeneratedAndStored()
         {
             using (new TestUser("admin", "right-pw1"))
             {
-                var site = await LoggedIn();
+                var site = await Web.LoggedIn("admin", "right-pw1");
                 string group = Db.Unique("sn");
                 var page = await Web.Get(site, "CreateSerialnumber.aspx");
                 await Ajax(site, page, "CreateSerialnumber", "DetermineModules", "{\"project\":\"SampleProject\"}");
@@ -71,7 +53,7 @@ namespace ActivationServer.Tests
                 var keys = new List<string>();
                 for (int i = 0; i < 2; i++)
                 {
-                    page = await Web.Post(site, page, Form("hfBtnAction", "save", "tbAmount", "5", "tbExternalGroup", group));
+                    page = await Web.Post(site, page, Web.Values("hfBtnAction", "save", "tbAmount", "5", "tbExternalGroup", group));
                     Assert.Equal("", Label(page, "lblError"));
                     keys.Add(Regex.Match(Label(page, "lblKeys"), KeyPattern).Value);
                 }
@@ -94,18 +76,18 @@ namespace ActivationServer.Tests
         {
             using (new TestUser("admin", "right-pw1"))
             {
-                var site = await LoggedIn();
+                var site = await Web.LoggedIn("admin", "right-pw1");
                 var page = await Web.Get(site, "CreateAdditionalKey.aspx");
                 Assert.Contains("akProjectChanged()", page.Html);
 
                 string answer = await Ajax(site, page, "CreateAdditionalKey", "DetermineModules", "{\"project\":\"SampleProject\"}");
                 Assert.StartsWith("SMP01 (Sample Users)-|-SMP01;SMP02 (Sample Counter)-|-SMP02-~-", answer);
-                page = await Web.Post(site, page, Form("hfBtnAction", ""));
+                page = await Web.Post(site, page, Web.Values("hfBtnAction", ""));
                 Assert.Equal(new[] { "SMP01", "SMP02" }, Options(page, "ddlModules"));
                 Assert.Equal(new[] { "0", "1", "2" }, Options(page, "ddlInstCodeType"));
 
                 await Ajax(site, page, "CreateAdditionalKey", "DetermineModules", "{\"project\":\"DemoProject\"}");
-                page = await Web.Post(site, page, Form("hfBtnAction", ""));
+                page = await Web.Post(site, page, Web.Values("hfBtnAction", ""));
                 Assert.Equal(new[] { "DEMO01" }, Options(page, "ddlModules"));
                 Assert.Equal(new[] { "0", "1" }, Options(page, "ddlInstCodeType"));
             }
@@ -121,20 +103,20 @@ namespace ActivationServer.Tests
             {
                 try
                 {
-                    var site = await LoggedIn();
+                    var site = await Web.LoggedIn("admin", "right-pw1");
                     var page = await Web.Get(site, "CreateAdditionalKey.aspx");
                     await Ajax(site, page, "CreateAdditionalKey", "DetermineModules", "{\"project\":\"SampleProject\"}");
                     await Ajax(site, page, "CreateAdditionalKey", "ModuleChange", "{\"project\":\"SampleProject\",\"module\":\"SMP02\"}");
                     await Ajax(site, page, "CreateAdditionalKey", "InstCodeTypeChange", "{\"instCodeTypeIndex\":2}");
-                    page = await Web.Post(site, page, Form("hfBtnAction", "saveTemplate", "tbTemplateName", name,
+                    page = await Web.Post(site, page, Web.Values("hfBtnAction", "saveTemplate", "tbTemplateName", name,
                         "tbInstCode", "0A1B2C3D", "tbAdditionalLicences", "7"));
                     Assert.Contains("<Name>" + name + "</Name>", File.ReadAllText(file));
 
-                    site = await LoggedIn();
+                    site = await Web.LoggedIn("admin", "right-pw1");
                     page = await Web.Get(site, "CreateAdditionalKey.aspx");
-                    page = await Web.Post(site, page, Form("__EVENTTARGET", "ddlKeyDefinitions", "ddlKeyDefinitions", name));
+                    page = await Web.Post(site, page, Web.Values("__EVENTTARGET", "ddlKeyDefinitions", "ddlKeyDefinitions", name));
                     Assert.Equal("", Label(page, "lblError"));
-                    page = await Web.Post(site, page, Form("hfBtnAction", "save", "tbExternalGroup", group));
+                    page = await Web.Post(site, page, Web.Values("hfBtnAction", "save", "tbExternalGroup", group));
                     Assert.Equal("", Label(page, "lblError"));
                     string key = Regex.Match(Label(page, "lblKeys"), KeyPattern).Value;
                     Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from tblWASActivation where EntryKey = @k and Projectname = 'SampleProject' " +
@@ -154,14 +136,14 @@ namespace ActivationServer.Tests
             using (new TestUser("admin", "right-pw1"))
             {
                 string group = Db.Unique("ic");
-                var site = await LoggedIn();
+                var site = await Web.LoggedIn("admin", "right-pw1");
                 var page = await Web.Get(site, "CreateAdditionalKey.aspx");
                 await Ajax(site, page, "CreateAdditionalKey", "InstCodeTypeChange", "{\"instCodeTypeIndex\":1}");
-                page = await Web.Post(site, page, Form("hfBtnAction", "save", "tbInstCode", "", "tbExternalGroup", group));
+                page = await Web.Post(site, page, Web.Values("hfBtnAction", "save", "tbInstCode", "", "tbExternalGroup", group));
                 Assert.Equal("Please specify the field 'Installation codes'.", Label(page, "lblError"));
-                page = await Web.Post(site, page, Form("hfBtnAction", "save", "tbInstCode", "12XY", "tbExternalGroup", group));
+                page = await Web.Post(site, page, Web.Values("hfBtnAction", "save", "tbInstCode", "12XY", "tbExternalGroup", group));
                 Assert.Equal("The field 'Installation codes (1)' must be between 00000000 and FFFFFFFF.", Label(page, "lblError"));
-                page = await Web.Post(site, page, Form("hfBtnAction", "save", "tbInstCode", "12XY56ZZ", "tbExternalGroup", group));
+                page = await Web.Post(site, page, Web.Values("hfBtnAction", "save", "tbInstCode", "12XY56ZZ", "tbExternalGroup", group));
                 Assert.StartsWith("The field 'Installation codes (1)' must be of type hexadecimal", Label(page, "lblError"));
                 Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from tblWASActivation where ExternalGroup = @g", "@g", group)));
             }
@@ -173,19 +155,19 @@ namespace ActivationServer.Tests
             using (new TestUser("admin", "right-pw1"))
             {
                 string key = Db.Unique("ADD-");
-                var site = await LoggedIn();
+                var site = await Web.LoggedIn("admin", "right-pw1");
                 var page = await Web.Get(site, "AddKey.aspx");
                 await Ajax(site, page, "AddKey", "DetermineModules", "{\"project\":\"SampleProject\",\"activationType\":\"MA\"}");
-                page = await Web.Post(site, page, Form("__EVENTTARGET", "ddlActivation", "ddlActivation", "MA", "ddlProjects", "SampleProject"));
+                page = await Web.Post(site, page, Web.Values("__EVENTTARGET", "ddlActivation", "ddlActivation", "MA", "ddlProjects", "SampleProject"));
                 await Ajax(site, page, "AddKey", "ModuleChange", "{\"module\":\"SMP02\"}");
                 try
                 {
-                    page = await Web.Post(site, page, Form("hfBtnAction", "save", "tbEntrykey", key, "tbMaxTries", "4"));
+                    page = await Web.Post(site, page, Web.Values("hfBtnAction", "save", "tbEntrykey", key, "tbMaxTries", "4"));
                     Assert.Equal("The key has been saved.", Label(page, "lblError"));
                     Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from tblWASActivation where EntryKey = @k and Projectname = 'SampleProject' " +
                         "and ModuleID = 'SMP02' and Keytype = 2 and MaxTries = 4", "@k", key)));
 
-                    page = await Web.Post(site, page, Form("hfBtnAction", "save", "tbEntrykey", key));
+                    page = await Web.Post(site, page, Web.Values("hfBtnAction", "save", "tbEntrykey", key));
                     Assert.Equal("This key already exists.", Label(page, "lblError"));
                     Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from tblWASActivation where EntryKey = @k", "@k", key)));
                 }
@@ -205,9 +187,9 @@ namespace ActivationServer.Tests
                 Db.Scalar("insert into tblWASActivation (Projectname, ModuleID, EntryKey, Keytype, MaxTries, Tries) values ('DemoProject', 'DEMO01', @k, 2, 3, 0)", "@k", key);
                 try
                 {
-                    var site = await LoggedIn();
+                    var site = await Web.LoggedIn("admin", "right-pw1");
                     var page = await Web.Get(site, "AddActivationRequest.aspx");
-                    page = await Web.Post(site, page, Form("hfBtnAction", "save", "ddlProjects", "DemoProject", "tbEntrykey", key, "tbCustomername", customer,
+                    page = await Web.Post(site, page, Web.Values("hfBtnAction", "save", "ddlProjects", "DemoProject", "tbEntrykey", key, "tbCustomername", customer,
                         "chkCopyProtection", "on", "ddmbHF", "#r_r#0#c_c#4#v_v#0A1B2C3D"));
                     Assert.Equal("", Label(page, "lblError"));
                     string sent = Regex.Match(Label(page, "lblKeys"), KeyPattern).Value;
@@ -236,9 +218,9 @@ namespace ActivationServer.Tests
                 Db.Scalar("insert into tblWASActivation (Projectname, ModuleID, EntryKey, Keytype, MaxTries, Tries) values ('DemoProject', 'DEMO01', @k, 2, 1, 1)", "@k", key);
                 try
                 {
-                    var site = await LoggedIn();
+                    var site = await Web.LoggedIn("admin", "right-pw1");
                     var page = await Web.Get(site, "AddActivationRequest.aspx");
-                    var form = Form("hfBtnAction", "save", "tbEntrykey", key, "tbCustomername", "Customer M", "chkCopyProtection", "on", "ddmbHF", "#r_r#0#c_c#4#v_v#0A1B2C3D");
+                    var form = Web.Values("hfBtnAction", "save", "tbEntrykey", key, "tbCustomername", "Customer M", "chkCopyProtection", "on", "ddmbHF", "#r_r#0#c_c#4#v_v#0A1B2C3D");
                     page = await Web.Post(site, page, form);
                     Assert.Equal("true", Site.HiddenField(page.Html, "ctl00$ContentPlaceHolder1$hfRaiseMaxTries"));
                     Assert.Equal("", Label(page, "lblKeys"));
@@ -261,9 +243,9 @@ namespace ActivationServer.Tests
         {
             using (new TestUser("admin", "right-pw1"))
             {
-                var site = await LoggedIn();
+                var site = await Web.LoggedIn("admin", "right-pw1");
                 var page = await Web.Get(site, "TamperDetection.aspx");
-                page = await Web.Post(site, page, Form("hfBtnAction", "create", "ddlProjects", "SampleProject", "ddlTamperDetection", "reset global",
+                page = await Web.Post(site, page, Web.Values("hfBtnAction", "create", "ddlProjects", "SampleProject", "ddlTamperDetection", "reset global",
                     "tbInstCode", "0A1B2C3D", "tbDays", "5"));
                 Assert.Equal("", Label(page, "lblError"));
                 Assert.Matches("^" + KeyPattern + "$", Label(page, "lblKeys"));

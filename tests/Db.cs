@@ -20,6 +20,12 @@ namespace ActivationServer.Tests
             }
         }
 
+        /// <summary>Runs an insert and answers the id of its row.</summary>
+        public static int Insert(string sql, params object[] nameValuePairs)
+        {
+            return Convert.ToInt32(Scalar(sql + ";SELECT @@IDENTITY AS id", nameValuePairs));
+        }
+
         public static string Unique(string prefix)
         {
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);

@@ -46,7 +46,7 @@ namespace ActivationServer.Tests
         public async Task ShopOrderFromAllowedCallerGetsAStoredKeyOthersAreRefused()
         {
             string article = Db.Unique("ART"), company = Db.Unique("Shop customer ");
-            int shop = Convert.ToInt32(Db.Scalar("insert into tblShop (Name, Active) values (@n, 1); SELECT @@IDENTITY", "@n", article));
+            int shop = Db.Insert("insert into tblShop (Name, Active) values (@n, 1)", "@n", article);
             Db.Scalar("insert into tblFieldMapping (idxShop, Field, Control) values (@s, 'shopid', 'article'), (@s, 'quantity', 'qty'), (@s, 'company', 'buyer')", "@s", shop);
             Db.Scalar("insert into tblShopArticle (idxShop, idxProject, ModuleId, ShopId, Days, ExpiryDate, NetworkLicense, SingleUserLicense) " +
                 "select @s, idProject, 'DEMO01', @a, 0, '', 0, 2 from tblProject where ProjectId = 'DemoProject'", "@s", shop, "@a", article);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -69,8 +68,8 @@ namespace ActivationServer.Tests
         {
             using (var user = new TestUser("admin", "right-pw1"))
             {
-                int list = Insert("insert into tblAccessList (Name, isBlacklist, Internal, Type) values ('ValidIPAddresses', 0, 1, 0)", "AccessList");
-                int item = Insert("insert into tblAccessListItem (idxAccessList, Value) values (" + list + ", '10.1.*.*')", "AccessListItem");
+                int list = Db.Insert("insert into tblAccessList (Name, isBlacklist, Internal, Type) values ('ValidIPAddresses', 0, 1, 0)");
+                int item = Db.Insert("insert into tblAccessListItem (idxAccessList, Value) values (" + list + ", '10.1.*.*')");
                 Db.Scalar("insert into tblUserAccessList (idxUser, idxAccessList) values (" + user.Id + ", " + list + ")");
                 try
                 {
@@ -122,13 +121,6 @@ namespace ActivationServer.Tests
             }
         }
 
-        /// <summary>Inserts a row into tbl[table] and answers its id.</summary>
-        internal static int Insert(string sql, string table)
-        {
-            Db.Scalar(sql);
-            return Convert.ToInt32(Db.Scalar("select max(id" + table + ") from tbl" + table));
-        }
-
         /// <summary>The text of a mail as the sink stored it (body base64 or quoted-printable).</summary>
         static string MailBody(string raw)
         {
@@ -156,7 +148,7 @@ namespace ActivationServer.Tests
         {
             using (new TestUser("admin", "right-pw1"))
             {
-                int id = Insert("insert into tblCustomerInfo (CompanyName, LastName, AddressType) values ('Zyxwv Test Ltd', 'Quux', 1)", "CustomerInfo");
+                int id = Db.Insert("insert into tblCustomerInfo (CompanyName, LastName, AddressType) values ('Zyxwv Test Ltd', 'Quux', 1)");
                 try
                 {
                     var site = new Site();
@@ -200,98 +192,6 @@ namespace ActivationServer.Tests
                 Assert.Equal(new[] { "Start", "Reports", "View and modify", "Create", "Tools" }, titles);
                 Assert.Contains("UserSettings.aspx?idUser=" + user.Id, json);
             }
-        }
-    }
-
-    /// <summary>A page as the browser has it after following redirects.</summary>
-    class WebPage
-    {
-        public string Url, Html;
-    }
-
-    static class Web
-    {
-        public static readonly string Root = FindRoot();
-
-        static string FindRoot()
-        {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "run.sh")))
-                dir = dir.Parent;
-            return dir.FullName;
-        }
-
-        public static async Task<WebPage> Get(Site site, string path)
-        {
-            return await Read(await site.Http.GetAsync(path));
-        }
-
-        static async Task<WebPage> Read(HttpResponseMessage response)
-        {
-            return new WebPage { Url = response.RequestMessage.RequestUri.ToString(), Html = await response.Content.ReadAsStringAsync() };
-        }
-
-        /// <summary>Posts the page's form back: its hidden fields, with the given values for the fields whose name ends in the key.</summary>
-        public static async Task<WebPage> Post(Site site, WebPage page, Dictionary<string, string> values)
-        {
-            var form = new Dictionary<string, string>();
-            var names = new List<string>();
-            foreach (Match input in Regex.Matches(page.Html, "<input[^>]*>"))
-            {
-                string name = Attribute(input.Value, "name");
-                if (name == null) continue;
-                names.Add(name);
-                if (Attribute(input.Value, "type") == "hidden")
-                    form[name] = Attribute(input.Value, "value") ?? "";
-            }
-            // a list posts its selected option (the first one when none is marked)
-            foreach (Match select in Regex.Matches(page.Html, "<select[^>]*>.*?</select>", RegexOptions.Singleline))
-            {
-                string name = Attribute(select.Value, "name");
-                Match option = Regex.Match(select.Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
-                if (!option.Success) option = Regex.Match(select.Value, "<option value=\"([^\"]*)\"");
-                if (name == null || !option.Success) continue;
-                names.Add(name);
-                form[name] = System.Net.WebUtility.HtmlDecode(option.Groups[1].Value);
-            }
-            foreach (var v in values)
-                form[names.FirstOrDefault(n => n == v.Key || n.EndsWith("$" + v.Key)) ?? v.Key] = v.Value;
-            string action = Regex.Match(page.Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value;
-            var url = new Uri(new Uri(page.Url), System.Net.WebUtility.HtmlDecode(action));
-            return await Read(await site.Http.PostAsync(url, new FormUrlEncodedContent(form)));
-        }
-
-        static string Attribute(string tag, string name)
-        {
-            Match m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
-            return m.Success ? System.Net.WebUtility.HtmlDecode(m.Groups[1].Value) : null;
-        }
-
-        public static async Task<WebPage> Login(Site site, string user, string password)
-        {
-            var page = await Get(site, "Login.aspx");
-            return await Post(site, page, new Dictionary<string, string> {
-                { "tbUsername", user }, { "tbPassword", password }, { "Login", "Login" } });
-        }
-    }
-
-    /// <summary>An active user with every right and a password, removed again at the end.</summary>
-    class TestUser : IDisposable
-    {
-        public readonly int Id;
-
-        public TestUser(string name, string password)
-        {
-            string hash = string.Concat(SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes(password)).Select(b => b.ToString("X2")));
-            Db.Scalar("delete from tblUser where Username = '" + name + "'");
-            Id = LoginTests.Insert("insert into tblUser (Username, Password, FirstName, LastName, Alias, eMail, IsAdministrator, ViewAndModify, Tools, IsActive, " +
-                "ChangePassword, CreateKeys, Reports, Language, DateFormat, AllProjects) values ('" + name + "', '" + hash + "', 'Test', '" + name +
-                "', '" + name + "', '" + name + "-test@example.com', 1, 1, 1, 1, 0, 1, 1, 'english', 'MM/DD/YYYY', 1)", "User");
-        }
-
-        public void Dispose()
-        {
-            Db.Scalar("delete from tblUser where idUser = " + Id);
         }
     }
 }

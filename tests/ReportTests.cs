@@ -29,9 +29,9 @@ namespace ActivationServer.Tests
             Request(keyOk, ok, 2, 0, 1, 3);
             Request(keyOk, ok, 5, 0, 0, 1);
             Request(keyFailed, failed, 4, 3020, 0, 1);
-            int customer = LoginTests.Insert("insert into tblCustomerInfo (CompanyName, AddressType, Created) values ('" + company + "', 1, now())", "CustomerInfo");
+            int customer = Db.Insert("insert into tblCustomerInfo (CompanyName, AddressType, Created) values ('" + company + "', 1, now())");
             Db.Scalar("insert into tblCustomerInfoWASActivation (idxCustomerInfo, idxWASActivation) values (" + customer + ", " + keyOk + ")");
-            int set = LoginTests.Insert("insert into tblLicValueSet (LVSName, Created) values ('" + ok + "-file', now())", "LicValueSet");
+            int set = Db.Insert("insert into tblLicValueSet (LVSName, Created) values ('" + ok + "-file', now())");
             Db.Scalar("insert into tblLVSActivation (idxLicValueSet, idxWASActivation, Created) values (" + set + ", " + keyOk + ", now())");
             cleanup.Add("delete from tblCustomerInfoWASActivation where idxCustomerInfo = " + customer);
             cleanup.Add("delete from tblCustomerInfo where idCustomerInfo = " + customer);
@@ -41,8 +41,8 @@ namespace ActivationServer.Tests
 
         int Key(string entrykey)
         {
-            int id = LoginTests.Insert("insert into tblWASActivation (Projectname, ModuleID, Keytype, Entrykey, IsLocked, Tries, MaxTries, Created) " +
-                "values ('DemoProject', '', 3, '" + entrykey + "', 0, 1, 5, now())", "WASActivation");
+            int id = Db.Insert("insert into tblWASActivation (Projectname, ModuleID, Keytype, Entrykey, IsLocked, Tries, MaxTries, Created) " +
+                "values ('DemoProject', '', 3, '" + entrykey + "', 0, 1, 5, now())");
             cleanup.Add("delete from tblHistory where idxWASActivation = " + id);
             cleanup.Add("delete from tblWASRequest where TheKey = '" + entrykey + "'");
             cleanup.Add("delete from tblWASActivation where idWASActivation = " + id);
@@ -51,8 +51,8 @@ namespace ActivationServer.Tests
 
         static void Request(int key, string entrykey, int type, int result, int reactivation, int attempt)
         {
-            int id = LoginTests.Insert("insert into tblWASRequest (Projectname, TheKey, Customername, RequestTime, Requesttype, Result, IsReactivation) " +
-                "values ('DemoProject', '" + entrykey + "', 'Report customer', now(), " + type + ", " + result + ", " + reactivation + ")", "WASRequest");
+            int id = Db.Insert("insert into tblWASRequest (Projectname, TheKey, Customername, RequestTime, Requesttype, Result, IsReactivation) " +
+                "values ('DemoProject', '" + entrykey + "', 'Report customer', now(), " + type + ", " + result + ", " + reactivation + ")");
             Db.Scalar("insert into tblHistory (idxWASRequest, idxWASActivation, Try, Result, Created) values (" + id + ", " + key + ", " + attempt + ", " + result + ", now())");
         }
 
@@ -63,17 +63,10 @@ namespace ActivationServer.Tests
             user.Dispose();
         }
 
-        async Task<Site> Login()
-        {
-            var site = new Site();
-            Assert.Contains("Start.aspx", (await Web.Login(site, "admin", Password)).Url);
-            return site;
-        }
-
         [Fact]
         public async Task EveryReportOfTheMenuListsItsRows()
         {
-            var site = await Login();
+            var site = await Web.LoggedIn("admin", Password);
             var reports = Regex.Matches((await Web.Get(site, "ASMenu.aspx")).Html, "Report\\.aspx\\?openreport=(\\w+)\"")
                 .Cast<Match>().Select(m => m.Groups[1].Value).Concat(new[] { "movedlics" }).ToList();
             // the report and what it shows of the test's data (and, where it filters, what it leaves out)
@@ -95,9 +88,9 @@ namespace ActivationServer.Tests
         [Fact]
         public async Task ReportAsExcelFileHoldsTheRows()
         {
-            var site = await Login();
+            var site = await Web.LoggedIn("admin", Password);
             var page = await Web.Get(site, "Report.aspx?openreport=succactivations");
-            var response = await Form.Submit(site, page, new[] { "hfBtnAction", "report" });
+            var response = await Web.Submit(site, page, Web.Values("hfBtnAction", "report"), whole: true);
             Assert.EndsWith(".xlsx", response.RequestMessage.RequestUri.AbsolutePath);
             using (var xlsx = SpreadsheetDocument.Open(new MemoryStream(await response.Content.ReadAsByteArrayAsync()), false))
             {
@@ -110,14 +103,11 @@ namespace ActivationServer.Tests
         [Fact]
         public async Task ExportWritesTheReportRowsAsCsv()
         {
-            var site = await Login();
+            var site = await Web.LoggedIn("admin", Password);
             var page = await Web.Post(site, await Web.Get(site, "Report.aspx?openreport=erractivations"), new Dictionary<string, string> { { "hfBtnAction", "export" } });
             Assert.Contains("GenerateExport.aspx?type=report", page.Url);
             Assert.Contains("ajaxpro/GenerateExport,ActivationServer.ashx", page.Html);   // the page's script calls DoExport so
-            var call = new HttpRequestMessage(HttpMethod.Post, "ajaxpro/GenerateExport,ActivationServer.ashx") {
-                Content = new StringContent("{\"type\":\"report\"}", Encoding.UTF8, "application/json") };
-            call.Headers.Add("X-AjaxPro-Method", "DoExport");
-            string answer = await (await site.Http.SendAsync(call)).Content.ReadAsStringAsync();
+            string answer = await Web.Ajax(site, new Uri("ajaxpro/GenerateExport,ActivationServer.ashx", UriKind.Relative), "DoExport", "{\"type\":\"report\"}");
             string path = Regex.Match(answer, "\"value\":\"([^\"#]+\\.csv)\"").Groups[1].Value;
             Assert.True(path != "", answer);
             string csv = await site.Http.GetStringAsync(path);

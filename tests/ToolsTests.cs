@@ -27,16 +27,13 @@ namespace ActivationServer.Tests
         async Task<WebPage> Open(string path)
         {
             if (site == null)
-            {
-                site = new Site();
-                Assert.Contains("Start.aspx", (await Web.Login(site, "admin", Password)).Url);
-            }
+                site = await Web.LoggedIn("admin", Password);
             return await Web.Get(site, path);
         }
 
         Task<WebPage> Post(WebPage page, params string[] changes)
         {
-            return Form.Post(site, page, changes);
+            return Web.Post(site, page, Web.Values(changes), whole: true);
         }
 
         /// <summary>The value of the text field (or text area) whose server id is id.</summary>
@@ -53,11 +50,11 @@ namespace ActivationServer.Tests
             try
             {
                 var page = await Open("Import.aspx");
-                page = await Form.Post(site, page, new[] { "ddlProjects", "DemoProject", "hfBtnAction", "start" }, "uploadCSV", "Entrykey;MaxTries\r\n" + k + "1;3\r\n" + k + "2;4\r\n");
+                page = await Web.Post(site, page, Web.Values("ddlProjects", "DemoProject", "hfBtnAction", "start"), whole: true, fileField: "uploadCSV", fileText: "Entrykey;MaxTries\r\n" + k + "1;3\r\n" + k + "2;4\r\n");
                 Assert.Contains("2 keys imported.", page.Html);
                 Assert.Equal(7, Convert.ToInt32(Db.Scalar("select sum(MaxTries) from tblWASActivation where Projectname = 'DemoProject' and Entrykey like '" + k + "%'")));
 
-                page = await Form.Post(site, page, new[] { "ddlProjects", "DemoProject", "hfBtnAction", "start" }, "uploadCSV", "Entrykey\r\n" + k + "3;1;2;3;4\r\n");
+                page = await Web.Post(site, page, Web.Values("ddlProjects", "DemoProject", "hfBtnAction", "start"), whole: true, fileField: "uploadCSV", fileText: "Entrykey\r\n" + k + "3;1;2;3;4\r\n");
                 Assert.Contains("The import failed", page.Html);
                 Assert.DoesNotContain("keys imported.", page.Html);
                 Assert.Equal(2, Convert.ToInt32(Db.Scalar("select count(*) from tblWASActivation where Entrykey like '" + k + "%'")));
@@ -78,7 +75,7 @@ namespace ActivationServer.Tests
         public async Task RestartLoadsANewShopWhoseArticleIsCreatedAndEdited()
         {
             string shop = Db.Unique("Shop"), article = Db.Unique("SA");
-            int idShop = LoginTests.Insert("insert into tblShop (Name, Description, Active) values ('" + shop + "', '" + shop + "', 1)", "Shop");
+            int idShop = Db.Insert("insert into tblShop (Name, Description, Active) values ('" + shop + "', '" + shop + "', 1)");
             try
             {
                 // the shops are read when the application starts
@@ -117,7 +114,7 @@ namespace ActivationServer.Tests
         {
             var page = await Open("ShopArticle.aspx");
             return page.Html.Contains("<option selected=\"selected\" value=\"" + idShop + "\"") ? page
-                : await Post(page, "ddlShops", idShop.ToString(), "__EVENTTARGET", Form.Name(page.Html, "ddlShops"));
+                : await Post(page, "ddlShops", idShop.ToString(), "__EVENTTARGET", Web.Name(page.Html, "ddlShops"));
         }
 
         [Fact]
@@ -141,7 +138,7 @@ namespace ActivationServer.Tests
         {
             var page = await Open("CompanyInformationView.aspx");
             Assert.Contains("Not activated", page.Html);
-            string button = Form.Name(page.Html, "imgbtnApplyKey");
+            string button = Web.Name(page.Html, "imgbtnApplyKey");
             page = await Post(page, "tbCompanyName", "Test company", "tbApplyKey", "AAAA-BBBB-CCCC-DDDD", button + ".x", "3", button + ".y", "4");
             Assert.Matches("id=\"[^\"]*lblApplyKeyResult\"[^>]*>Error: \\d+", page.Html);
             Assert.Contains("Not activated", page.Html);
@@ -231,62 +228,6 @@ namespace ActivationServer.Tests
                 await Post(await Open("ProjectConfig.aspx"), "tbTicketValidMinutes", old, "hfBtnAction", "save");
                 File.WriteAllBytes(file, before);
             }
-        }
-    }
-
-    /// <summary>Posts a page's form the way the browser sends it: every field as it stands (hidden and text fields,
-    /// ticked boxes, chosen options), some changed (by the end of their name); with a file as multipart.</summary>
-    static class Form
-    {
-        public static async Task<WebPage> Post(Site site, WebPage page, string[] changes, string fileField = null, string fileText = null)
-        {
-            var response = await Submit(site, page, changes, fileField, fileText);
-            return new WebPage { Url = response.RequestMessage.RequestUri.ToString(), Html = await response.Content.ReadAsStringAsync() };
-        }
-
-        public static async Task<HttpResponseMessage> Submit(Site site, WebPage page, string[] changes, string fileField = null, string fileText = null)
-        {
-            var fields = new Dictionary<string, string>();
-            foreach (Match m in Regex.Matches(page.Html, "<input[^>]*>"))
-            {
-                string type = Attr(m.Value, "type") ?? "text", name = Attr(m.Value, "name");
-                if (name != null && (type == "hidden" || type == "text" || type == "password" || m.Value.Contains("checked=\"checked\"")))
-                    fields[name] = Attr(m.Value, "value") ?? (type == "checkbox" ? "on" : "");
-            }
-            foreach (Match m in Regex.Matches(page.Html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
-            {
-                Match option = Regex.Match(m.Groups[2].Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
-                if (!option.Success) option = Regex.Match(m.Groups[2].Value, "<option[^>]*value=\"([^\"]*)\"");
-                if (option.Success)
-                    fields[m.Groups[1].Value] = WebUtility.HtmlDecode(option.Groups[1].Value);
-            }
-            foreach (Match m in Regex.Matches(page.Html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>([^<]*)</textarea>"))
-                fields[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value.TrimStart('\r', '\n'));
-            for (int i = 0; i < changes.Length; i += 2)
-                fields[Name(page.Html, changes[i]) ?? changes[i]] = changes[i + 1];
-
-            string action = WebUtility.HtmlDecode(Regex.Match(page.Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
-            var url = new Uri(new Uri(page.Url), action);
-            if (fileField == null)
-                return await site.Http.PostAsync(url, new FormUrlEncodedContent(fields));
-            var multipart = new MultipartFormDataContent();
-            foreach (var f in fields)
-                multipart.Add(new StringContent(f.Value), f.Key);
-            multipart.Add(new ByteArrayContent(Encoding.UTF8.GetBytes(fileText)), Name(page.Html, fileField), "upload.csv");
-            return await site.Http.PostAsync(url, multipart);
-        }
-
-        /// <summary>The name in the form of the field whose server id is id.</summary>
-        public static string Name(string html, string id)
-        {
-            return Regex.Matches(html, "name=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value)
-                .FirstOrDefault(n => n == id || n.EndsWith("$" + id));
-        }
-
-        static string Attr(string tag, string name)
-        {
-            Match m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
-            return m.Success ? WebUtility.HtmlDecode(m.Groups[1].Value) : null;
         }
     }
 }
