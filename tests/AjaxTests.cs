@@ -1,5 +1,4 @@
-using System.Net.Http;
-using System.Text;
+using System;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
@@ -9,19 +8,16 @@ namespace ActivationServer.Tests
     /// <summary>The AjaxPro handler as page script calls it: the grids' info box (LPWASAjaxHandler, registered by the master page).</summary>
     public class AjaxTests
     {
-        static async Task<string> Call(Site site, string method, string json, string type = "MelriRa.LPWASAjaxHandler")
+        static Task<string> Call(Site site, string method, string json, string type = "MelriRa.LPWASAjaxHandler")
         {
-            var call = new HttpRequestMessage(HttpMethod.Post, "ajaxpro/" + type + ",ActivationServer.ashx")
-            { Content = new StringContent(json, Encoding.UTF8, "application/json") };
-            call.Headers.Add("X-AjaxPro-Method", method);
-            return await (await site.Http.SendAsync(call)).Content.ReadAsStringAsync();
+            return Web.Ajax(site, new Uri("ajaxpro/" + type + ",ActivationServer.ashx", UriKind.Relative), method, json);
         }
 
         [Fact]
         public async Task InfoBoxOfAKeyIsWrittenForTheSessionsUser()
         {
             string key = Db.Unique("INFO-");
-            string id = Db.Scalar("INSERT INTO tblWASActivation (Projectname, ModuleID, Entrykey, Keytype) VALUES (N'DemoProject', N'DEMO01', @k, 2);SELECT @@IDENTITY AS id", "@k", key).ToString();
+            string id = Db.Insert("INSERT INTO tblWASActivation (Projectname, ModuleID, Entrykey, Keytype) VALUES (N'DemoProject', N'DEMO01', @k, 2)", "@k", key).ToString();
             string json = "{\"url\":\"ManageActivations.aspx?BrimeVikRF_idWASActivation=" + id + "\",\"browser\":\"x\"}";
             var site = new Site();
             Assert.Equal("{\"value\":\"\"}", await Call(site, "CreateXML4InfoBox", json));
@@ -39,10 +35,9 @@ namespace ActivationServer.Tests
         [Fact]
         public async Task SearchOnAListFieldOffersItsValuesFromTheSession()
         {
-            var site = new Site();
             using (new TestUser("admin", "right-pw1"))
             {
-                await Web.Login(site, "admin", "right-pw1");
+                var site = await Web.LoggedIn("admin", "right-pw1");
                 var page = await Web.Get(site, "ManageActivations.aspx?showgrid=activations");
                 string type = Regex.Match(page.Html, "name=\"[^\"]*tbSearchType\"[^>]*value=\"([^\"]*)\"").Groups[1].Value;
                 string args = "{\"field\":\"Projectname\",\"searchType\":\"" + type + "\"}";
