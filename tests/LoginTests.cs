@@ -138,9 +138,12 @@ namespace ActivationServer.Tests
         [Fact]
         public async Task PageOpenedWithoutLoginGoesToLoginWithTimeout()
         {
-            var page = await Web.Get(new Site(), "UserSettings.aspx?idUser=1");
-            Assert.Contains("Login.aspx?timeout=true", page.Url);
-            Assert.Contains("Your session has expired", page.Html);
+            foreach (string path in new[] { "UserSettings.aspx?idUser=1", "ManageActivations.aspx?showgrid=activations" })
+            {
+                var page = await Web.Get(new Site(), path);
+                Assert.Contains("Login.aspx?timeout=true", page.Url);
+                Assert.Contains("Your session has expired", page.Html);
+            }
         }
 
         [Fact]

@@ -1125,6 +1125,11 @@ public partial class ManageActivations : ActivationServerPage, System.Web.Sessio
                 Response.Redirect("Start.aspx?access=denied");
             }
         }
+        catch (System.Threading.ThreadAbortException)
+        {
+            // the Response.Redirect of the login check: the request ends with it
+            throw;
+        }
         catch (Exception ex)
         {
             log.Error("ManageActivations.PageLoad caused an exception:", ex);
