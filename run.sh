@@ -33,17 +33,22 @@ build() {
     dotnet build "$ROOT/stubs/SqlServer/SqlServer.csproj" -nologo -v q
 }
 
+# waits until something listens on 127.0.0.1:$1 (up to 30 s); $2 names it in the error
+wait_port() {
+    for i in $(seq 1 60); do
+        if (echo >/dev/tcp/127.0.0.1/"$1") 2>/dev/null; then return 0; fi
+        sleep 0.5
+    done
+    echo "$2 did not start" >&2
+    return 1
+}
+
 # SMTP sink for the password mail (pagecontent/EmailSettings.xml): keeps every message as a file in var/mail/new/
 start_mail() {
     mkdir -p "$VAR/mail/new" "$VAR/mail/cur" "$VAR/mail/tmp"
     /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$VAR/mail" >"$VAR/mail.log" 2>&1 &
     echo $! > "$VAR/mail.pid"
-    for i in $(seq 1 30); do
-        if (echo >/dev/tcp/127.0.0.1/2525) 2>/dev/null; then return 0; fi
-        sleep 0.5
-    done
-    echo "mail sink did not start" >&2
-    return 1
+    wait_port 2525 "mail sink"
 }
 
 stop_mail() {
@@ -78,12 +83,7 @@ start_db() {
     dotnet "$ROOT/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll" "Server=$sock;Protocol=Unix;User ID=root;Database=$db" \
         >"$VAR/sqlserver.log" 2>&1 &
     echo $! > "$VAR/sqlserver.pid"
-    for i in $(seq 1 60); do
-        if (echo >/dev/tcp/127.0.0.1/1433) 2>/dev/null; then return 0; fi
-        sleep 0.5
-    done
-    echo "SQL Server stand-in did not start" >&2
-    return 1
+    wait_port 1433 "SQL Server stand-in"
 }
 
 stop_db() {
