@@ -181,6 +181,34 @@ namespace ActivationServer.Tests
         }
 
         [Fact]
+        public async Task DueNotificationIsShownAfterLoginUntilAcknowledged()
+        {
+            string file = Path.Combine(Web.Root, "web", "pagecontent", "Notification.xml"), original = File.ReadAllText(file);
+            File.WriteAllText(file, "<Notifications xmlns=\"http://www.activation.example/ActivationServer/4.0/Notification\">" +
+                "<Notification id=\"test-once\"><ShowType>once</ShowType><Users all=\"true\" /><Languages><Language code=\"en\">" +
+                "<Title>Maintenance tonight</Title><NotificationText>The server restarts at 22:00.</NotificationText></Language>" +
+                "</Languages></Notification></Notifications>");
+            using (var user = new TestUser("admin", "right-pw1"))
+                try
+                {
+                    var site = new Site();
+                    var page = await Web.Login(site, "admin", "right-pw1");
+                    Assert.Contains("Notification.aspx", page.Url);
+                    Assert.Contains("Maintenance tonight", page.Html);
+
+                    page = await Web.Post(site, page, Web.Values("btnOk", null));
+                    Assert.Contains("Start.aspx", page.Url);
+                    Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from tblUserNotification where NotificationId = 'test-once' and idxUser = " + user.Id)));
+                    Assert.Contains("Start.aspx", (await Web.Login(new Site(), "admin", "right-pw1")).Url);
+                }
+                finally
+                {
+                    File.WriteAllText(file, original);
+                    Db.Scalar("delete from tblUserNotification where idxUser = " + user.Id);
+                }
+        }
+
+        [Fact]
         public async Task MenuListsTheTabsForTheLoggedInUser()
         {
             using (var user = new TestUser("admin", "right-pw1"))

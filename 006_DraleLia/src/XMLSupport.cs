@@ -129,18 +129,17 @@ public static class XMLSupport
 			string schemaFile
 		)
 	{
-		//set up new XmlValidatingReader
-		XmlTextReader tr = new XmlTextReader(xmlFile);
-		XmlValidatingReader vr = new XmlValidatingReader(tr);
-		//set up XmlValidatingReader
-		vr.ValidationType = ValidationType.Schema;
-		vr.XmlResolver = null;
+		//set up the validating reader (an XmlValidatingReader without resolver never looks in its schemas)
+		XmlReaderSettings settings = new XmlReaderSettings();
+		settings.ValidationType = ValidationType.Schema;
+		settings.ValidationFlags |= XmlSchemaValidationFlags.ReportValidationWarnings;
+		settings.DtdProcessing = DtdProcessing.Parse;
+		settings.XmlResolver = null;
 			
 		//add schema
-		XmlSchemaCollection xsc = new XmlSchemaCollection();
-		xsc.Add(null, schemaFile); 
-		vr.Schemas.Add(xsc);
-		vr.ValidationEventHandler += new ValidationEventHandler(ValidationEventHandler);
+		settings.Schemas.Add(null, schemaFile); 
+		settings.ValidationEventHandler += new ValidationEventHandler(ValidationEventHandler);
+		XmlReader vr = XmlReader.Create(xmlFile, settings);
 		// Reset before reading so an earlier failure does not carry over; only the handler and the
 		// catch clear it.
 		Valid = true;
