@@ -53,7 +53,9 @@ namespace ActivationServer.Tests
                 var keys = new List<string>();
                 for (int i = 0; i < 2; i++)
                 {
-                    page = await Web.Post(site, page, Web.Values("hfBtnAction", "save", "tbAmount", "5", "tbExternalGroup", group));
+                    // the project and module lists as the page's script filled them
+                    page = await Web.Post(site, page, Web.Values("hfBtnAction", "save", "tbAmount", "5", "tbExternalGroup", group,
+                        "ddlProjects", "SampleProject", "ddlModules", "SMP02"));
                     Assert.Equal("", Label(page, "lblError"));
                     keys.Add(Regex.Match(Label(page, "lblKeys"), KeyPattern).Value);
                 }
@@ -125,6 +127,32 @@ namespace ActivationServer.Tests
                 finally
                 {
                     File.WriteAllText(file, templates);
+                    Db.Scalar("delete from tblWASActivation where ExternalGroup = @g", "@g", group);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task ABatchOfKeysWithKeyDetailsStoresEachShownKeyOnce()
+        {
+            string group = Db.Unique("kd");
+            using (new TestUser("admin", "right-pw1"))
+            {
+                try
+                {
+                    var site = await Web.LoggedIn("admin", "right-pw1");
+                    var page = await Web.Get(site, "CreateAdditionalKey.aspx");
+                    page = await Web.Post(site, page, Web.Values("hfBtnAction", "save", "tbExternalGroup", group, "ddlNumberOfKeys", "10", "chkKeyDetails", "on"));
+                    Assert.Equal("", Label(page, "lblError"));
+                    var shown = Regex.Matches(Label(page, "lblKeys"), KeyPattern).Cast<Match>().Select(m => m.Value).OrderBy(k => k).ToList();
+                    Assert.Equal(10, shown.Distinct().Count());
+                    var stored = new List<string>();
+                    foreach (string key in shown)
+                        stored.Add((string)Db.Scalar("select EntryKey from tblWASActivation where EntryKey = @k and ExternalGroup = @g", "@k", key, "@g", group));
+                    Assert.Equal(shown, stored);
+                }
+                finally
+                {
                     Db.Scalar("delete from tblWASActivation where ExternalGroup = @g", "@g", group);
                 }
             }
@@ -224,11 +252,14 @@ namespace ActivationServer.Tests
                     page = await Web.Post(site, page, form);
                     Assert.Equal("true", Site.HiddenField(page.Html, "ctl00$ContentPlaceHolder1$hfRaiseMaxTries"));
                     Assert.Equal("", Label(page, "lblKeys"));
+                    Assert.StartsWith("The activation failed", Label(page, "lblError"));   // what stays when the user answers No
+                    Assert.Contains("addEventListener(\"load\", arRaiseMaxTries)", page.Html);  // asked once the form is complete
 
                     form["hfBtnAction"] = "";
                     form["hfRaiseMaxTriesConfirmResult"] = "create";
                     page = await Web.Post(site, page, form);
                     Assert.Matches(KeyPattern, Label(page, "lblKeys"));
+                    Assert.Equal("", Label(page, "lblError"));
                     Assert.Equal(2, Convert.ToInt32(Db.Scalar("select MaxTries from tblWASActivation where EntryKey = @k", "@k", key)));
                 }
                 finally

@@ -60,6 +60,16 @@ namespace ActivationServer.Tests
             Assert.Equal("Access denied: your IP address is not allowed.", PostFrom("127.0.0.2", "KeyGenerator.aspx", order + "&password=shop"));
             Assert.Equal("The password is incorrect.", await Post("KeyGenerator.aspx", order + "&password=wrong"));
             Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from tblCustomerInfo where CompanyName = @c", "@c", company)));
+
+            // past the request limit of KeyGenerator.xml (here 0 a minute) an order is refused
+            string settings = Path.Combine(Web.Root, "web", "pagecontent", "KeyGenerator.xml"), limit = File.ReadAllText(settings);
+            try
+            {
+                File.WriteAllText(settings, limit.Replace("<id>maxrequests</id><value>30</value>", "<id>maxrequests</id><value>0</value>"));
+                Assert.StartsWith("The maximum number of requests per minute has been reached.", await Post("KeyGenerator.aspx", order + "&password=shop"));
+            }
+            finally { File.WriteAllText(settings, limit); }
+            Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from tblCustomerInfo where CompanyName = @c", "@c", company)));
         }
 
         [Fact]

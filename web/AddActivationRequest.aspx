@@ -33,7 +33,7 @@
             <asp:TextBox ID="tbCustomer" runat="server" ReadOnly="true" />
             <asp:Image ID="imgSearch" runat="server" ImageUrl="pagecontent/img/magnifying_glass_small.png" CssClass="link"
                 onclick="crLookup(AddActivationRequest, 'customer', 'hfCustomerResult', 'tbCustomer', function (p) { asField('tbCustomername').value = p[1]; }, asField('tbCustomer').value, asField('ddlProjects').value)" />
-            <asp:Image ID="imgClearCustomer" runat="server" ImageUrl="pagecontent/img/pseudo.png" CssClass="link" onclick="crClear('hfCustomerResult', 'tbCustomer')" />
+            <asp:Image ID="imgClearCustomer" runat="server" ImageUrl="pagecontent/img/grid_column/delete.png" CssClass="link" onclick="crClear('hfCustomerResult', 'tbCustomer')" />
         </div>
         <div id="divEntrykey" runat="server" class="row">
             <asp:Label ID="lblEntrykey" runat="server" AssociatedControlID="tbEntrykey" />
@@ -62,7 +62,7 @@
             <asp:TextBox ID="tbReseller" runat="server" ReadOnly="true" />
             <asp:Image ID="imgSearchReseller" runat="server" ImageUrl="pagecontent/img/magnifying_glass_small.png" CssClass="link"
                 onclick="crLookup(AddActivationRequest, 'reseller', 'hfResellerResult', 'tbReseller', null, asField('tbReseller').value, asField('ddlProjects').value)" />
-            <asp:Image ID="imgClearReseller" runat="server" ImageUrl="pagecontent/img/pseudo.png" CssClass="link" onclick="crClear('hfResellerResult', 'tbReseller')" />
+            <asp:Image ID="imgClearReseller" runat="server" ImageUrl="pagecontent/img/grid_column/delete.png" CssClass="link" onclick="crClear('hfResellerResult', 'tbReseller')" />
         </div>
         <div class="row">
             <asp:Label ID="lblVersion" runat="server" AssociatedControlID="tbVersion" />
@@ -93,6 +93,6 @@
     </div>
     <script type="text/javascript">
         crShow("divInstCodes", asField("chkCopyProtection").checked);
-        arRaiseMaxTries();
+        window.addEventListener("load", arRaiseMaxTries);
     </script>
 </asp:Content>

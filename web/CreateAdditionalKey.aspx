@@ -1,4 +1,4 @@
-<%@ Page Language="C#" MasterPageFile="~/ASMaster.master" AutoEventWireup="true" Inherits="CreateAdditionalKey" %>
+<%@ Page Language="C#" MasterPageFile="~/ASMaster.master" AutoEventWireup="true" Inherits="CreateAdditionalKey" EnableEventValidation="false" %>
 <%@ MasterType VirtualPath="~/ASMaster.master" %>
 <%@ Register Assembly="AjaxControlToolkit" Namespace="AjaxControlToolkit" TagPrefix="ajaxToolkit" %>
 <asp:Content ID="Content1" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
@@ -118,13 +118,13 @@
             <asp:Label ID="lblCustomer" runat="server" AssociatedControlID="tbCustomer" />
             <asp:TextBox ID="tbCustomer" runat="server" ReadOnly="true" />
             <img src="pagecontent/img/magnifying_glass_small.png" alt="" class="link" onclick="crLookup(CreateAdditionalKey, 'customer', 'hfCustomerResult', 'tbCustomer')" />
-            <img src="pagecontent/img/pseudo.png" alt="" class="link" onclick="crClear('hfCustomerResult', 'tbCustomer')" />
+            <img src="pagecontent/img/grid_column/delete.png" alt="" class="link" onclick="crClear('hfCustomerResult', 'tbCustomer')" />
         </div>
         <div class="row">
             <asp:Label ID="lblReseller" runat="server" AssociatedControlID="tbReseller" />
             <asp:TextBox ID="tbReseller" runat="server" ReadOnly="true" />
             <img src="pagecontent/img/magnifying_glass_small.png" alt="" class="link" onclick="crLookup(CreateAdditionalKey, 'reseller', 'hfResellerResult', 'tbReseller')" />
-            <img src="pagecontent/img/pseudo.png" alt="" class="link" onclick="crClear('hfResellerResult', 'tbReseller')" />
+            <img src="pagecontent/img/grid_column/delete.png" alt="" class="link" onclick="crClear('hfResellerResult', 'tbReseller')" />
         </div>
         <div class="row">
             <asp:Label ID="lblNotice" runat="server" AssociatedControlID="tbNotice" />

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" MasterPageFile="~/ASMaster.master" AutoEventWireup="true" Inherits="CreateSerialnumber" %>
+<%@ Page Language="C#" MasterPageFile="~/ASMaster.master" AutoEventWireup="true" Inherits="CreateSerialnumber" EnableEventValidation="false" %>
 <%@ MasterType VirtualPath="~/ASMaster.master" %>
 <%@ Register Assembly="AjaxControlToolkit" Namespace="AjaxControlToolkit" TagPrefix="ajaxToolkit" %>
 <asp:Content ID="Content1" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
@@ -28,7 +28,7 @@
             <asp:Label ID="lblCustomer" runat="server" AssociatedControlID="tbCustomer" />
             <asp:TextBox ID="tbCustomer" runat="server" ReadOnly="true" />
             <asp:Image ID="imgSearch" runat="server" ImageUrl="pagecontent/img/magnifying_glass_small.png" CssClass="link" onclick="crLookup(CreateSerialnumber, 'customer', 'hfCustomerResult', 'tbCustomer')" />
-            <asp:Image ID="imgClearCustomer" runat="server" ImageUrl="pagecontent/img/pseudo.png" CssClass="link" onclick="crClear('hfCustomerResult', 'tbCustomer')" />
+            <asp:Image ID="imgClearCustomer" runat="server" ImageUrl="pagecontent/img/grid_column/delete.png" CssClass="link" onclick="crClear('hfCustomerResult', 'tbCustomer')" />
         </div>
         <div id="divAdditionalDays" runat="server" class="row">
             <asp:Label ID="lblAdditionalDays" runat="server" AssociatedControlID="tbAdditionalDays" />
@@ -82,7 +82,7 @@
             <asp:Label ID="lblReseller" runat="server" AssociatedControlID="tbReseller" />
             <asp:TextBox ID="tbReseller" runat="server" ReadOnly="true" />
             <asp:Image ID="imgSearchReseller" runat="server" ImageUrl="pagecontent/img/magnifying_glass_small.png" CssClass="link" onclick="crLookup(CreateSerialnumber, 'reseller', 'hfResellerResult', 'tbReseller')" />
-            <asp:Image ID="imgClearReseller" runat="server" ImageUrl="pagecontent/img/pseudo.png" CssClass="link" onclick="crClear('hfResellerResult', 'tbReseller')" />
+            <asp:Image ID="imgClearReseller" runat="server" ImageUrl="pagecontent/img/grid_column/delete.png" CssClass="link" onclick="crClear('hfResellerResult', 'tbReseller')" />
         </div>
         <div class="row">
             <asp:Label ID="lblNotice" runat="server" AssociatedControlID="tbNotice" />

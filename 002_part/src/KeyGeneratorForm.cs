@@ -583,6 +583,7 @@ public class KeyGeneratorForm : System.Web.UI.Page, System.Web.SessionState.IReq
     private void ActivateModule()
     {
         string strErr = CheckRequired();
+        if (string.IsNullOrEmpty(strErr)) strErr = CheckRequest();
 
         if (string.IsNullOrEmpty(strErr))
         {
@@ -761,6 +762,7 @@ public class KeyGeneratorForm : System.Web.UI.Page, System.Web.SessionState.IReq
     {
 
         string strErr = CheckPasswordKG();
+        if (string.IsNullOrEmpty(strErr)) strErr = CheckRequest();
 
         if (string.IsNullOrEmpty(strErr))
         {

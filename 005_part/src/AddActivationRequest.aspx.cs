@@ -167,26 +167,22 @@ public partial class AddActivationRequest : ActivationServerPage, IRequiresSessi
 
                 log.Debug("...returns " + rc);
 
-                // Return code 3010 only sets the hidden raise-max-tries flag and shows no error
-                // label. When hfRaiseMaxTriesConfirmResult comes back as "create", Page_Load hooks
-                // up RaiseMaxTriesAndSend.
+                // Return code 3010 also sets the hidden raise-max-tries flag: the page asks, and when
+                // hfRaiseMaxTriesConfirmResult comes back as "create", Page_Load hooks up
+                // RaiseMaxTriesAndSend.
                 if (rc == 3010)
                 {
                     hfRaiseMaxTries.Value = "true";
                 }
-                else
+                // Any non-zero code shows text 262 plus the result string. Key display
+                // and the notice still run afterwards.
+                if (rc != 0)
                 {
-                    // Any other non-zero code shows text 262 plus the result string. Key display
-                    // and the notice still run afterwards.
-                    if (rc != 0)
-                    {
-                        lblError.Text = LanguageCollection.getTextForID(lpwebfrontend.Language, 262)
-                          + " " + DraleLiaFrontend.GetRequestResultString(Convert.ToString(rc), request.Requesttype);
+                    lblError.Text = LanguageCollection.getTextForID(lpwebfrontend.Language, 262)
+                      + " " + DraleLiaFrontend.GetRequestResultString(Convert.ToString(rc), request.Requesttype);
 
-                        lblError.Visible = true;
-                        log.Debug("AddActReq: Send failed with: '" + lblError.Text + "'");
-                    }
-
+                    lblError.Visible = true;
+                    log.Debug("AddActReq: Send failed with: '" + lblError.Text + "'");
                 }
                 // remember creator infos
                 if ((waActivations != null) && (waActivations.Count == 0))

@@ -393,7 +393,7 @@ public partial class CreateAdditionalKey : ActivationServerPage, System.Web.Sess
 			{
 				this.ddlInstCodeType.SelectedValue = kdField.DefaultValue;
 				this.ddlInstCodeType.Attributes.Add("class", kdField.Visible ? "visible" : "invisible");
-				this.divInstCode.Attributes.Add("class", this.tbInstCode.Attributes["class"] == "inherit" || this.ddlInstCodeType.Attributes["class"] == "inherit" ? "visible" : "invisible");
+				this.divInstCode.Attributes.Add("class", this.tbInstCode.Attributes["class"] == "visible" || this.ddlInstCodeType.Attributes["class"] == "visible" ? "visible" : "invisible");
 				this.chkInstCodeVisible.Checked = kdField.Visible;
 			}
 			catch (Exception ex)
@@ -423,7 +423,7 @@ public partial class CreateAdditionalKey : ActivationServerPage, System.Web.Sess
                     this.tbInstCode.Text = kdField.DefaultValue;
                 }
                 this.tbInstCode.Attributes.Add("class", kdField.Visible ? "visible" : "invisible");
-				this.divInstCode.Attributes.Add("class", this.tbInstCode.Attributes["class"] == "inherit" || this.ddlInstCodeType.Attributes["class"] == "inherit" ? "visible" : "invisible");
+				this.divInstCode.Attributes.Add("class", this.tbInstCode.Attributes["class"] == "visible" || this.ddlInstCodeType.Attributes["class"] == "visible" ? "visible" : "invisible");
 				this.chkInstCodeVisible.Checked = kdField.Visible;
 			}
 			catch (Exception ex)

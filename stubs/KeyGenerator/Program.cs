@@ -1,8 +1,8 @@
 // Stand-in for the external licence key generator that the projects name (GeneratorApp, default
 // AutoLicGenerator.exe), run by DraleLia.ALGWorker and MelriRa.LPWASALGInterface as
 //   AutoLicGenerator -o <order> -c <config> -xk <keyfile> -l <log> [-xml yes] [-xl <licfile>] -tck <ticket>
-// It reads the LP-Order and the Connector configuration those callers write, computes one key for each
-// ordered module from the order's own values and writes the keys as <ActKey> XML (-xml yes) or as text
+// It reads the LP-Order and the Connector configuration those callers write, computes one new key for each
+// ordered module from the order's own values and a random part and writes the keys as <ActKey> XML (-xml yes) or as text
 // lines in UTF-7. The exit codes are the ones the callers handle (DraleLia.lpConnConst).
 using System;
 using System.Collections.Generic;
@@ -133,8 +133,7 @@ namespace KeyGenerator
                     return found;
                 }
 
-                // A serial number is a new number on every run; every other key follows from its values only.
-                bool serial = Text(product, "MakeSerial", "").Equals("true", StringComparison.OrdinalIgnoreCase);
+                // Every key is new: its values and a fresh random part (the callers store and find keys by their text).
                 for (int i = 0; i < quantity; i++)
                 {
                     for (int m = 0; m < parts.Count; m++)
@@ -145,10 +144,7 @@ namespace KeyGenerator
                         AppendValues(values, "config", parts[m]);
                         values.Append("module=").Append(ids[m]).Append('\n');
                         values.Append("index=").Append(i).Append('\n');
-                        if (serial)
-                        {
-                            values.Append("serial=").Append(Guid.NewGuid().ToString("N")).Append('\n');
-                        }
+                        values.Append("random=").Append(Guid.NewGuid().ToString("N")).Append('\n');
                         GeneratedKey key = new GeneratedKey();
                         key.ModuleID = ids[m];
                         key.Modulename = Text(parts[m], "ModuleName", productName == "" ? ids[m] : productName);
@@ -329,7 +325,7 @@ namespace KeyGenerator
 
         /// <summary>
         /// the form MelriRa.LPWASALGInterface reads: UTF-7 lines, one key a line; with KeyOutputStyle 1 each
-        /// key follows a line naming its module
+        /// key follows an information line "Module: name (id)"
         /// </summary>
         private static void WriteTextKeys(string keyFile, List<GeneratedKey> keys, bool keyDetails)
         {
@@ -339,7 +335,7 @@ namespace KeyGenerator
                 {
                     if (keyDetails)
                     {
-                        writer.WriteLine(key.Modulename + " (" + key.ModuleID + ")");
+                        writer.WriteLine("Module: " + key.Modulename + " (" + key.ModuleID + ")");
                     }
                     writer.WriteLine(key.TheKey);
                 }

@@ -17,7 +17,10 @@ function crFillList(id, items) {
 
 function crShow(id, show) {
     var e = asField(id);
-    if (e) e.style.display = show ? "" : "none";
+    if (!e) return;
+    e.style.display = show ? "" : "none";
+    // a row the server hid with the class "invisible"
+    if (show && e.className == "invisible") e.className = "visible";
 }
 
 // The lookup popup (Lookup.aspx) for a customer, reseller or key: the page prepares it in the session,
