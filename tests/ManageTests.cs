@@ -187,6 +187,100 @@ namespace ActivationServer.Tests
             Assert.DoesNotContain("access=denied", (await Web.Get(restricted, "ManageCustomers.aspx")).Url);
         }
 
+        [Fact]
+        public async Task ACustomerListsItsKeysAndLicenceFileAndAKeyIsUnlinked()
+        {
+            int customer = Db.Insert("insert into tblCustomerInfo (CompanyName, AddressType, Created) values (@p0, 1, getdate())", "@p0", tag + " Keys");
+            var (set, first) = LicenceFile(tag + "-K1");
+            int second = Db.Insert("insert into tblWASActivation (Projectname, Entrykey, Created) values ('DemoProject', @p0, getdate())", "@p0", tag + "-K2");
+            Db.Scalar("insert into tblCustomerInfoWASActivation (idxCustomerInfo, idxWASActivation) values (@p0, @p1), (@p0, @p2)", "@p0", customer, "@p1", first, "@p2", second);
+            try
+            {
+                var site = await Web.LoggedIn("admin", Password);
+                var page = await Web.Get(site, "ManageCustomer.aspx?Mode=1&BrimeVikRF_idCustomerInfo=" + customer);
+                Assert.DoesNotContain("An unexpected error occurred", page.Html);
+                Assert.Contains(tag + "-K1", page.Html);
+                Assert.Contains(tag + "-K2", page.Html);
+                Assert.Contains("BrimeVikRF_idLicValueSet=" + set, page.Html);
+                // the key's delete icon: the page asks, the confirmed postback unlinks
+                var ask = await Web.Get(site, "ManageCustomer.aspx?action=del&Mode=1&BrimeVikRF_idWASActivation=" + second + "&BrimeVikRF_idCustomerInfo=" + customer + "&PI=0");
+                Assert.Contains(tag + "-K2", Site.HiddenField(ask.Html, Web.Name(ask.Html, "hfDelQ")));
+                await Web.Post(site, ask, Web.Values("hfDoDelete", "key"), whole: true);
+                Assert.Equal(first.ToString(), Db.Scalar("select group_concat(idxWASActivation) from tblCustomerInfoWASActivation where idxCustomerInfo = @p0", "@p0", customer).ToString());
+            }
+            finally
+            {
+                Db.Scalar("delete from tblCustomerInfoWASActivation where idxCustomerInfo = @p0", "@p0", customer);
+                Db.Scalar("delete from tblCustomerInfo where idCustomerInfo = @p0", "@p0", customer);
+                DropLicenceFiles(first, second);
+            }
+        }
+
+        [Fact]
+        public async Task TheKeyEditorMovesTheCustomerLinkAndClearsIt()
+        {
+            int a = Db.Insert("insert into tblCustomerInfo (CompanyName, AddressType, Created) values (@p0, 1, getdate())", "@p0", tag + " A");
+            int b = Db.Insert("insert into tblCustomerInfo (CompanyName, AddressType, Created) values (@p0, 1, getdate())", "@p0", tag + " B");
+            int key = Db.Insert("insert into tblWASActivation (Projectname, ModuleID, Entrykey, Keytype, Created) values ('DemoProject', 'DEMO01', @p0, 2, getdate())", "@p0", tag + "-EK");
+            Db.Scalar("insert into tblCustomerInfoWASActivation (idxCustomerInfo, idxWASActivation) values (@p0, @p1)", "@p0", a, "@p1", key);
+            const string links = "select group_concat(idxCustomerInfo) from tblCustomerInfoWASActivation where idxWASActivation = @p0";
+            try
+            {
+                var site = await Web.LoggedIn("admin", Password);
+                var page = await Web.Get(site, "EditKey.aspx?BrimeVikRF_idWASActivation=" + key);
+                page = await Web.Post(site, page, Web.Values("hfCustomerResult", b.ToString(), "hfBtnAction", "save"), whole: true);
+                Assert.Equal(b.ToString(), Db.Scalar(links, "@p0", key).ToString());
+                page = await Web.Get(site, "EditKey.aspx?BrimeVikRF_idWASActivation=" + key);
+                string clear = Web.Name(page.Html, "imgbtnClearCustomer");
+                await Web.Post(site, page, Web.Values(clear + ".x", "3", clear + ".y", "4"), whole: true);
+                Assert.Equal(DBNull.Value, Db.Scalar(links, "@p0", key));
+            }
+            finally
+            {
+                Db.Scalar("delete from tblCustomerInfoWASActivation where idxWASActivation = @p0", "@p0", key);
+                Db.Scalar("delete from tblCustomerInfo where CompanyName like @p0", "@p0", tag + "%");
+                Db.Scalar("delete from tblWASActivation where idWASActivation = @p0", "@p0", key);
+            }
+        }
+
+        [Fact]
+        public async Task AUserAddedAfterLoginIsOpened()
+        {
+            var site = await Web.LoggedIn("admin", Password);
+            Assert.Contains("ManageUsers", (await Web.Get(site, "ManageUsers.aspx")).Url);
+            int id = Db.Insert("insert into tblUser (Username, Alias, IsActive, Language, DateFormat, Created) values (@p0, @p0, 1, 'english', 'MM/DD/YYYY', getdate())", "@p0", tag + "u");
+            try
+            {
+                var response = await site.Get("ManageUser.aspx?BrimeVikRF_idUser=" + id);
+                Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
+                Assert.Contains(tag + "u", await response.Content.ReadAsStringAsync());
+            }
+            finally { Db.Scalar("delete from tblUser where idUser = @p0", "@p0", id); }
+        }
+
+        [Fact]
+        public async Task ADeactivationWithATypedInstallationCodeReachesTheEngine()
+        {
+            int key = Db.Insert("insert into tblWASActivation (Projectname, ModuleID, Entrykey, Keytype, Tries, MaxTries, Created) values ('DemoProject', 'DEMO01', @p0, 2, 1, 5, getdate())", "@p0", tag + "-DM");
+            try
+            {
+                var site = await Web.LoggedIn("admin", Password);
+                var page = await Web.Get(site, "DeactivateModule.aspx?idWasActivation=" + key);
+                page = await Web.Post(site, page, Web.Values("hfIdWASActivation", key.ToString(), "tbToken", "1234", "ddmbHF", "#r_r#0#c_c#4#v_v#0A1B2C3D", "hfBtnAction", "save"), whole: true);
+                Assert.DoesNotContain("at least one of the installation codes", page.Html);
+                Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from tblHistory H join tblWASRequest R on R.idWASRequest = H.idxWASRequest " +
+                    "where H.idxWASActivation = @p0 and R.Requesttype = 5", "@p0", key)));
+            }
+            finally
+            {
+                Db.Scalar("delete from tblInstcode where idxWASRequest in (select idWASRequest from tblWASRequest where TheKey = @p0)", "@p0", tag + "-DM");
+                foreach (string table in new[] { "tblToAcknowledge", "tblHistory" })
+                    Db.Scalar("delete from " + table + " where idxWASActivation = @p0", "@p0", key);
+                Db.Scalar("delete from tblWASRequest where TheKey = @p0", "@p0", tag + "-DM");
+                Db.Scalar("delete from tblWASActivation where idWASActivation = @p0", "@p0", key);
+            }
+        }
+
         // ---- helpers ----
 
         // The check a client program makes: ChkLic of the SOAP service (HTTP POST binding), answered by WSWorker.ChkLic.

@@ -75,5 +75,5 @@
 <asp:HiddenField ID="hfRefAlreadyExist" runat="server" />
 <asp:HiddenField ID="hfReferencedIds" runat="server" />
 <asp:HiddenField ID="tbKey" runat="server" />
-<script type="text/javascript">mgAskKeyDelete();</script>
+<script type="text/javascript">window.addEventListener("load", mgAskKeyDelete);</script>
 </asp:Content>

@@ -68,6 +68,17 @@ public class DeactivateModule : ActivationServerPage, System.Web.SessionState.IR
                 // in the catch, which shows the generic error text.
                 WebProject aProject = ASConfiguration.Projects.getProjectByIdOrDesc(lblProjectTxt.Text);
                 LPAdvResult adRes = null;
+
+                // The deactivation's request, with the typed installation codes, is stored first: the
+                // history and the acknowledgement point at it, and the codes find this computer's activation.
+                LPAdvRequest req = new LPAdvRequest();
+                req.Projectname = aProject.ProjectID;
+                req.Modulename = DraleLiaFrontend.AcquireModuleID(lblModuleIDTxt.Text);
+                req.EntryKey = tbEntrykey.Text;
+                req.Requesttype = req.Modulename.ToLower() == "licence" ? TRequestType.LPRT_DeactivateLicence : TRequestType.LPRT_DeactivateModule;
+                req.InstCodes = GenerateInstCodeString();
+                req.Code = tbToken.Text;
+                dw.protocolAdvRequest(Request.UserHostAddress, req);
 		
                 if (dw.createObjects())
                 {
@@ -94,6 +105,8 @@ public class DeactivateModule : ActivationServerPage, System.Web.SessionState.IR
                         {
                             log.Error("deactivate failed with " + adRes.Returncode + ": " + adRes.Errormessage);
                         }
+                        int ackId = -1;
+                        dw.storeAll(adRes.Returncode, ref ackId);
                     }
                 }
                 else
@@ -685,6 +698,8 @@ public class DeactivateModule : ActivationServerPage, System.Web.SessionState.IR
                 if (!string.IsNullOrEmpty(this.hfIdWASActivation.Value))
                 {
                     LoadActivationInformation(this.hfIdWASActivation.Value);
+                    // the rebuilt code table takes the posted codes (as AddActivationRequest does)
+                    this.ddmbInstCodes_DM.Initialize();
                 }
 
                 // Save and cancel arrive through the master page's BtnAction. The value is cleared

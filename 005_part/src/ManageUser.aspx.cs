@@ -24,6 +24,8 @@ public partial class ManageUser : ActivationServerPage
         set
         {
             sUserID = value;
+            // a user added since the list was read: read it again
+            if (lpwebfrontend.Users.GetByID(sUserID) == null) lpwebfrontend.Users = null;
             lpwebfrontend.user4settings = lpwebfrontend.Users.GetByID(sUserID);
             hlUserSettings2.NavigateUrl = "UserSettings.aspx?idUser=" + sUserID + "&action=manage";
             hlCustomizeViewAndModifyScreen.NavigateUrl = "DisplayFields.aspx?action=manage&idUser=" + sUserID;

@@ -9,7 +9,7 @@
   <tr><td><asp:Label ID="lblTries" runat="server" /></td><td><asp:Label ID="lblTriesTxt" runat="server" /></td>
       <td><asp:Label ID="lblMaxTries" runat="server" /></td><td><asp:TextBox ID="tbMaxTries" runat="server" /></td></tr>
   <tr><td><asp:Label ID="lblCheckLicenceDays" runat="server" /></td><td><asp:TextBox ID="tbCheckLicenceDays" runat="server" />
-        <asp:CheckBox ID="chkCancelCheckLic" runat="server" /></td>
+        <asp:CheckBox ID="chkCancelCheckLic" runat="server" onclick="mgCancelCheckLic()" /></td>
       <td colspan="2"><asp:CheckBox ID="chkIsLocked" runat="server" /> <asp:CheckBox ID="chkAbuse" runat="server" /></td></tr>
   <tr><td><asp:Label ID="lblCustomernameAct" runat="server" /></td>
       <td><asp:HyperLink ID="hlCustomernameAct" runat="server" /><asp:Label ID="lblCustomernameActTxt" runat="server" />

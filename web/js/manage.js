@@ -32,6 +32,11 @@ function mgAskKeyDelete() {
     else mgSet('hfDelId', '');
 }
 
+// Key editor: "Cancel licence check" is stored as -1 in the days box (lpwaseditkey ticks it for -1).
+function mgCancelCheckLic() {
+    mgSet('tbCheckLicenceDays', asField('chkCancelCheckLic').checked ? '-1' : '0');
+}
+
 function mgShow(id, show) {
     document.getElementById(id).style.display = show ? '' : 'none';
     return false;

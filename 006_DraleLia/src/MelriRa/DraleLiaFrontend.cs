@@ -512,7 +512,9 @@ namespace MelriRa
         /// <summary>Keys (alias vA); has a WHERE clause, so searches add " AND ...".</summary>
         public string ActivationsSQL(string idCustomerInfo, string mode, string customername, string reseller)
         {
-            return ACTIVATIONS_SELECT + " WHERE 1 = 1" + KeyFilter(idCustomerInfo, customername, reseller);
+            // the keys of a customer can be unlinked from it: column "delete" (1, DeleteKeyImage)
+            string select = string.IsNullOrEmpty(idCustomerInfo) ? ACTIVATIONS_SELECT : ACTIVATIONS_SELECT.Replace("CI.Country", "CI.Country, 1 AS \"delete\"");
+            return select + " WHERE 1 = 1" + KeyFilter(idCustomerInfo, customername, reseller);
         }
 
         /// <summary>Licence files with their keys (aliases LVS, LVSA, vA, CI, CIR); has a WHERE clause.</summary>

@@ -44,8 +44,9 @@ namespace MelriRa
         private int iMode = -1;
         public int Mode { get { return iMode; } set { iMode = value; } }
         private int iReqCount;
-        private String idCustomerInfo = "";
-        private String idCustomerInfoReseller = "";
+        // the linked customer and reseller as loaded, kept across the postback that saves or clears them
+        private String idCustomerInfo { get { return (String)ViewState["idCustomerInfo"] ?? ""; } set { ViewState["idCustomerInfo"] = value; } }
+        private String idCustomerInfoReseller { get { return (String)ViewState["idCustomerInfoReseller"] ?? ""; } set { ViewState["idCustomerInfoReseller"] = value; } }
 
         private SqlConnection sqlConn = new SqlConnection(ASConfiguration.ConnectionString);
 
