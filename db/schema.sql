@@ -225,9 +225,9 @@ SELECT A.*, C.idCustomerInfo, C.CompanyName, C.eMail,
        RS.idCustomerInfo AS idCustomerInfoReseller, RS.CompanyName AS CompanyNameReseller,
        (SELECT MAX(H.idxWASRequest) FROM tblHistory H WHERE H.idxWASActivation = A.idWASActivation) AS idWASRequest,
        (SELECT R.Customername FROM tblHistory H JOIN tblWASRequest R ON R.idWASRequest = H.idxWASRequest
-         WHERE H.idxWASActivation = A.idWASActivation ORDER BY R.RequestTime DESC LIMIT 1) AS Customername,
+         WHERE H.idxWASActivation = A.idWASActivation ORDER BY R.RequestTime DESC, R.idWASRequest DESC LIMIT 1) AS Customername,
        (SELECT R.Result FROM tblHistory H JOIN tblWASRequest R ON R.idWASRequest = H.idxWASRequest
-         WHERE H.idxWASActivation = A.idWASActivation ORDER BY R.RequestTime DESC LIMIT 1) AS Result,
+         WHERE H.idxWASActivation = A.idWASActivation ORDER BY R.RequestTime DESC, R.idWASRequest DESC LIMIT 1) AS Result,
        (SELECT H.Result FROM tblHistory H WHERE H.idxWASActivation = A.idWASActivation
          ORDER BY H.idHistory DESC LIMIT 1) AS tblHistory_Result
 FROM tblWASActivation A

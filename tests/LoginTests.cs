@@ -26,6 +26,12 @@ namespace ActivationServer.Tests
                 var page = await Web.Login(site, "supervisor", "");
                 Assert.Contains("ChangePassword.aspx", page.Url);
 
+                // a password with the user name inside is refused (text 146)
+                var refused = await Web.Post(site, page, new Dictionary<string, string> {
+                    { "hfBtnAction", "save" }, { "tbNewPassword", "my-Supervisor-1" }, { "tbRepetition", "my-Supervisor-1" } });
+                Assert.Contains("The password must not contain the username.", refused.Html);
+                Assert.Equal(DBNull.Value, Db.Scalar("select Password from tblUser where Username = 'supervisor'"));
+
                 page = await Web.Post(site, page, new Dictionary<string, string> {
                     { "hfBtnAction", "save" }, { "tbNewPassword", "Geheim-42" }, { "tbRepetition", "Geheim-42" } });
                 Assert.Contains("Start.aspx", page.Url);
@@ -143,6 +149,25 @@ namespace ActivationServer.Tests
                 var page = await Web.Get(new Site(), path);
                 Assert.Contains("Login.aspx?timeout=true", page.Url);
                 Assert.Contains("Your session has expired", page.Html);
+            }
+        }
+
+        [Fact]
+        public async Task LoginAfterATimeoutLandsOnThePageItCameFrom()
+        {
+            using (new TestUser("admin", "Login-pw-1"))
+            {
+                const string origin = Site.BaseUrl + "ManageCustomers.aspx?Mode=1";
+                var site = new Site();
+                await Web.Get(site, "Login.aspx?originUrl=" + Uri.EscapeDataString(origin));
+                // the logged-out page hands the address on, encoded once, to the login page it opens next
+                var loggedOut = await Web.Get(site, "Login.aspx?doLogout=true");
+                string next = "Login.aspx?timeout=true&originUrl=" + Site.HiddenField(loggedOut.Html, Web.Name(loggedOut.Html, "hfOriginURL"));
+                Assert.Contains("\"Login.aspx?timeout=true&originUrl=\" + origin", loggedOut.Html);
+                site = new Site();
+                var page = await Web.Get(site, next);
+                page = await Web.Post(site, page, Web.Values("tbUsername", "admin", "tbPassword", "Login-pw-1", "Login", "Login"));
+                Assert.Equal(origin, page.Url);
             }
         }
 

@@ -86,6 +86,33 @@ namespace ActivationServer.Tests
         }
 
         [Fact]
+        public async Task EachMenuItemOpensTheReportOfItsTitle()
+        {
+            var site = await Web.LoggedIn("admin", Password);
+            string menu = (await Web.Get(site, "ASMenu.aspx")).Html;
+            foreach (string title in new[] { "Reused keys", "Reactivations" })
+            {
+                string url = Regex.Match(menu, "\"title\":\"" + title + "\",\"description\":\"[^\"]*\",\"url\":\"([^\"]*)\"").Groups[1].Value;
+                Assert.Contains(">" + title + "<", (await Web.Get(site, url)).Html);
+            }
+        }
+
+        [Fact]
+        public async Task AKeyWhoseRequestsShareASecondIsClassifiedByTheLastOne()
+        {
+            string key = Db.Unique("RT");
+            int id = Key(key);
+            foreach (int result in new[] { 3020, 0 })
+            {
+                int request = Db.Insert("insert into tblWASRequest (Projectname, TheKey, RequestTime, Requesttype, Result) values ('DemoProject', @k, '2026-01-02 03:04:05', 2, @r)", "@k", key, "@r", result);
+                Db.Scalar("insert into tblHistory (idxWASRequest, idxWASActivation, Try, Result, Created) values (@q, @a, 1, @r, now())", "@q", request, "@a", id, "@r", result);
+            }
+            var site = await Web.LoggedIn("admin", Password);
+            Assert.Contains(key, (await Web.Get(site, "Report.aspx?openreport=succactivations")).Html);
+            Assert.DoesNotContain(key, (await Web.Get(site, "Report.aspx?openreport=erractivations")).Html);
+        }
+
+        [Fact]
         public async Task ReportAsExcelFileHoldsTheRows()
         {
             var site = await Web.LoggedIn("admin", Password);
@@ -113,6 +140,13 @@ namespace ActivationServer.Tests
             string csv = await site.Http.GetStringAsync(path);
             Assert.Contains(failed, csv);
             Assert.DoesNotContain(ok, csv);
+
+            // the licence files report exports its own rows
+            await Web.Post(site, await Web.Get(site, "Report.aspx?openreport=licensefiles"), new Dictionary<string, string> { { "hfBtnAction", "export" } });
+            answer = await Web.Ajax(site, new Uri("ajaxpro/GenerateExport,ActivationServer.ashx", UriKind.Relative), "DoExport", "{\"type\":\"report\"}");
+            path = Regex.Match(answer, "\"value\":\"([^\"#]+\\.csv)\"").Groups[1].Value;
+            Assert.True(path != "", answer);
+            Assert.Contains(ok + "-file", await site.Http.GetStringAsync(path));
         }
     }
 }

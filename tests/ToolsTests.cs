@@ -66,9 +66,14 @@ namespace ActivationServer.Tests
         public async Task LogFileDownloads()
         {
             await Open("Tools.aspx");
+            var tools = await Open("Tools.aspx");
             var response = await site.Get("Tools.aspx?action=logfile");
             Assert.Contains("ActivationServer.log", response.Content.Headers.ContentDisposition.ToString());
             Assert.Contains("Tools.aspx", await response.Content.ReadAsStringAsync());
+            // the page's script asks for the cleanup once the download has started: the copy is gone
+            Assert.Contains("asField(\"hfAction\").value = \"cleanup\"", tools.Html);
+            await Post(tools, "hfAction", "cleanup");
+            Assert.False(File.Exists(Path.Combine(Web.Root, "web", "lpwslfdwn.txt")));
         }
 
         [Fact]
@@ -139,6 +144,8 @@ namespace ActivationServer.Tests
             var page = await Open("CompanyInformationView.aspx");
             Assert.Contains("Not activated", page.Html);
             string button = Web.Name(page.Html, "imgbtnApplyKey");
+            // Enter in the key box clicks the apply button (never the logo's upload or delete)
+            Assert.Matches("tbApplyKey\"[^>]*onkeypress=\"[^\"]*imgbtnApplyKey[^\"]*\\.click\\(\\)", page.Html);
             page = await Post(page, "tbCompanyName", "Test company", "tbApplyKey", "AAAA-BBBB-CCCC-DDDD", button + ".x", "3", button + ".y", "4");
             Assert.Matches("id=\"[^\"]*lblApplyKeyResult\"[^>]*>Error: \\d+", page.Html);
             Assert.Contains("Not activated", page.Html);
@@ -159,6 +166,10 @@ namespace ActivationServer.Tests
                 Assert.Equal(sender, Value(page.Html, "tbSender"));
                 Assert.Equal("mailer", Value(page.Html, "tbAccount"));
                 Assert.Equal("2525", Value(page.Html, "tbPort"));
+                // a port that is no number is refused, and nothing is saved
+                page = await Post(page, "tbPort", "25x", "tbSender", "other@example.com", "hfBtnAction", "save");
+                Assert.DoesNotContain("The e-mail settings have been saved.", page.Html);
+                Assert.Contains(sender, File.ReadAllText(file));
             }
             finally { File.WriteAllBytes(file, before); }
         }

@@ -12,7 +12,7 @@
     <asp:Label ID="lblInfo" runat="server" CssClass="info" />
     <asp:Label ID="lblBasicHosting" runat="server" CssClass="info" />
     <div class="Section Form">
-        <div class="row"><asp:Label ID="lblCompanyName" runat="server" AssociatedControlID="tbCompanyName" /><asp:TextBox ID="tbCompanyName" runat="server" /></div>
+        <div class="row"><asp:Label ID="lblCompanyName" runat="server" AssociatedControlID="tbCompanyName" /><asp:TextBox ID="tbCompanyName" runat="server" onkeypress="return btnActionOnEnter(event, 'save')" /></div>
         <div class="row"><asp:Label ID="lblTimezone" runat="server" AssociatedControlID="ddlTimezone" /><asp:DropDownList ID="ddlTimezone" runat="server" /></div>
         <div class="row">
             <asp:Label ID="lblLogo" runat="server" />
@@ -56,7 +56,7 @@
     <div class="Section Form">
         <div class="row">
             <asp:Label ID="lblApplyKey" runat="server" AssociatedControlID="tbApplyKey" />
-            <asp:TextBox ID="tbApplyKey" runat="server" />
+            <asp:TextBox ID="tbApplyKey" runat="server" onkeypress="if (event.keyCode == 13) { asField('imgbtnApplyKey').click(); return false; }" />
             <asp:ImageButton ID="imgbtnApplyKey" runat="server" ImageUrl="pagecontent/img/newlayout/submenu_group_icons/keyicon.png" OnClick="imgbtnApplyKey_Click" />
         </div>
         <asp:Label ID="lblApplyKeyResult" runat="server" CssClass="error" />

@@ -64,7 +64,7 @@
         if (asField("tbInfo").value == "logged out") {
             var origin = asField("hfOriginURL").value;
             window.setTimeout(function () {
-                location.replace(origin ? "Login.aspx?timeout=true&originUrl=" + encodeURIComponent(origin) : "Login.aspx");
+                location.replace(origin ? "Login.aspx?timeout=true&originUrl=" + origin : "Login.aspx");
             }, 1500);
         }
     </script>

@@ -469,7 +469,7 @@ public partial class ChangePassword : ActivationServerPage, System.Web.SessionSt
             lblError.Visible = true;
             result = false;
         }
-        else if (Value.ToLower().LastIndexOf(lblUsername.Text.ToLower()) != -1)
+        else if (Value.ToLower().LastIndexOf(lblUsernameTxt.Text.ToLower()) != -1)
         {
             lblError.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 146);
             lblError.Visible = true;

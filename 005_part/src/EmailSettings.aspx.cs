@@ -150,6 +150,7 @@ public partial class EmailSettings : ActivationServerPage, IRequiresSessionState
                 lblError.Text = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "wrong.type", lblPort.Text.Replace(":", ""), LanguageCollection.getTextForID(lpwebfrontend.Language, 61));
                 lblError.Visible = true;
                 esObj.Port = -1;
+                bSuccess = false;
             }
         }else
         {

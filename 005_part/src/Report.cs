@@ -1106,7 +1106,7 @@ public class Report : ActivationServerPage
                 break;
             case REPORT_LICENSE_FILES:
                 DoSearch(gvReports.PageIndex, "", false);
-                exportInformation.Query = lpwebfrontend.IntegrateSearchNSortInSQL(strRepSQL, sSearchCondition.Replace("WHERE", "AND"), "", false, "rep_l", "vA");
+                exportInformation.Query = lpwebfrontend.IntegrateSearchNSortInSQL(lpwebfrontend.LicenseFileSQL("", "", "", ""), sSearchCondition.Replace("WHERE", "AND"), "", false, "rep_l", "vA");
                 break;
             case REPORT_ADRESS_LIST:
                 DoSearch(gvReports.PageIndex, "", false);

@@ -77,11 +77,11 @@ public class ASMenu
 		ASMenuItem repRedeLgnKey = new ASMenuItem(nextId(),
 			LanguageCollection.getTextForID(language, 288),
 			LanguageCollection.getTextForID(language, 289),
-			"Report.aspx?openreport=reactivations", "");
+			"Report.aspx?openreport=reusedactivations", "");
 		ASMenuItem repAddLgnKeysUsed = new ASMenuItem(nextId(),
 			LanguageCollection.getTextForID(language, 286),
 			LanguageCollection.getTextForID(language, 287),
-			"Report.aspx?openreport=reusedactivations", "");
+			"Report.aspx?openreport=reactivations", "");
 		multipleUnlGroup.items = new ASMenuItem[] { repRedeLgnKey, repAddLgnKeysUsed };
 
 		ASMenuItemGroup licInfoGroup = new ASMenuItemGroup(nextId(),
