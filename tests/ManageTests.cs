@@ -77,14 +77,7 @@ namespace ActivationServer.Tests
                 Assert.Equal(((int)DraleLia.TASResult.ASKeyLocked).ToString(), after);
                 Assert.NotEqual(after, before);
             }
-            finally
-            {
-                const string requests = "select idWASRequest from tblWASRequest where TheKey = @p0";
-                foreach (string table in new[] { "tblInstcode", "tblAnswer", "tblToAcknowledge", "tblHistory" })
-                    Db.Scalar("delete from " + table + " where idxWASRequest in (" + requests + ")", "@p0", tag + "-KEY");
-                Db.Scalar("delete from tblWASRequest where TheKey = @p0", "@p0", tag + "-KEY");
-                Db.Scalar("delete from tblWASActivation where idWASActivation = @p0", "@p0", id);
-            }
+            finally { DropKeyAndRequests(id, tag + "-KEY"); }
         }
 
         [Fact]
@@ -271,14 +264,7 @@ namespace ActivationServer.Tests
                 Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from tblHistory H join tblWASRequest R on R.idWASRequest = H.idxWASRequest " +
                     "where H.idxWASActivation = @p0 and R.Requesttype = 5", "@p0", key)));
             }
-            finally
-            {
-                Db.Scalar("delete from tblInstcode where idxWASRequest in (select idWASRequest from tblWASRequest where TheKey = @p0)", "@p0", tag + "-DM");
-                foreach (string table in new[] { "tblToAcknowledge", "tblHistory" })
-                    Db.Scalar("delete from " + table + " where idxWASActivation = @p0", "@p0", key);
-                Db.Scalar("delete from tblWASRequest where TheKey = @p0", "@p0", tag + "-DM");
-                Db.Scalar("delete from tblWASActivation where idWASActivation = @p0", "@p0", key);
-            }
+            finally { DropKeyAndRequests(key, tag + "-DM"); }
         }
 
         // ---- helpers ----
@@ -289,6 +275,16 @@ namespace ActivationServer.Tests
             var answer = await new Site().Http.PostAsync("LpWs.asmx/ChkLic", new FormUrlEncodedContent(new Dictionary<string, string> {
                 { "projectname", "DemoProject" }, { "ctype", "83" }, { "entrykey", key }, { "sysid", "SYS-1" }, { "customer", "" }, { "email", "" }, { "version", "1.0" } }));
             return Regex.Match(await answer.Content.ReadAsStringAsync(), "<string[^>]*>([^<]*)</string>").Groups[1].Value;
+        }
+
+        /// <summary>The key and the requests made for it, with what the engine stored for them.</summary>
+        static void DropKeyAndRequests(int id, string entrykey)
+        {
+            const string requests = "select idWASRequest from tblWASRequest where TheKey = @p0";
+            foreach (string table in new[] { "tblInstcode", "tblAnswer", "tblToAcknowledge", "tblHistory" })
+                Db.Scalar("delete from " + table + " where idxWASRequest in (" + requests + ")", "@p0", entrykey);
+            Db.Scalar("delete from tblWASRequest where TheKey = @p0", "@p0", entrykey);
+            Db.Scalar("delete from tblWASActivation where idWASActivation = @p0", "@p0", id);
         }
 
         (int set, int act) LicenceFile(string key)

@@ -85,7 +85,7 @@ public class DeactivateModule : ActivationServerPage, System.Web.SessionState.IR
                     // An empty module id skips the deactivation and shows no message. The value
                     // "licence", in any letter case, deactivates the whole licence instead of a
                     // module.
-                    string strModuleId = DraleLiaFrontend.AcquireModuleID(lblModuleIDTxt.Text);
+                    string strModuleId = req.Modulename;
 
                     if (!string.IsNullOrEmpty(strModuleId))
                     {
