@@ -255,7 +255,9 @@ namespace ASP {
                 this.divCreatedKey.Visible = (string.IsNullOrEmpty(this.lblKeys.Text) == false);
             }
             catch (System.Exception exc) {
-                // An exception leaves no message on the page; only the false result records it.
+                // An exception is logged and a general error message is shown on the page.
+                log.Error("TamperDetection.GenerateKey causes an exception:", exc);
+                ErrorMessage(MelriRa.LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "unexpected.error"));
                 result = false;
             }
             return result;
@@ -693,7 +695,7 @@ namespace ASP {
                 sqlData = new System.Data.SqlClient.SqlDataAdapter(requestSQL, sqlConn);
                 dtRequests = new System.Data.DataTable();
                 sqlData.Fill(dtRequests);
-                lpwebfrontend.AddImageColumn(dtRequests,gvfRequests.Grid.PageIndex, gvfRequests.Grid.PageSize);
+                lpwebfrontend.AddImageColumn(dtRequests,pageIndexReq, gvfRequests.Grid.PageSize);
                 gvfRequests.Grid.DataSource = dtRequests;
                 gvfRequests.GenerateColumns();
                 gvfRequests.Grid.PageIndex = pageIndexReq;
