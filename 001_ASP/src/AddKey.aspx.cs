@@ -526,11 +526,15 @@ public partial class AddKey : ActivationServerPage
             errorMsg = CheckProjectname();
         }
 
-        // The duplicate-key check lives in CheckEntryKey, so it runs only when the entrykey field
-        // is configured as required.
+        // The duplicate-key check lives in CheckEntryKey for a required entrykey field. For an
+        // optional field a given key is still checked for duplicates.
         if (errorMsg == "" && maFields.Get("entrykey").IsRequired)
         {
             errorMsg = CheckEntryKey();
+        }
+        else if (errorMsg == "" && tbEntrykey.Text != "" && KeyAlreadyExists())
+        {
+            errorMsg = LanguageCollection.getTextForID(lpwebfrontend.Language, 347);
         }
 
         if (errorMsg == "" && maFields.Get("moduleid").IsRequired)
