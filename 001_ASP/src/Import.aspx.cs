@@ -22,6 +22,9 @@ using log4net;
 public partial class Import : ActivationServerPage, System.Web.SessionState.IRequiresSessionState
 {
     private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+    // Header name for a Projectname or KeyType column of the file; no file header holds it, as
+    // the header is split at ';'.
+    private const string IgnoredColumn = ";";
     private DraleLiaFrontend lpwebfrontend = null;
 
     private bool SumVisibility {
@@ -198,6 +201,9 @@ public partial class Import : ActivationServerPage, System.Web.SessionState.IReq
                                 // the outer catch.
                                 switch (aCSVHeader[i].ToString().ToLower())
                                 {
+                                    case IgnoredColumn:
+                                        break;
+
                                     case "entrykey":
                                         if (string.IsNullOrEmpty(csvLineValues.GetValue(i).ToString()))
                                         {
@@ -431,15 +437,20 @@ public partial class Import : ActivationServerPage, System.Web.SessionState.IReq
                         }
                         else
                         {
-                            // Projectname and KeyType are dropped from the file header and
-                            // appended at the end, because both are always set from the selected
-                            // project and import type. A header "Entrykey;MaxTries" becomes
-                            // Entrykey, MaxTries, Projectname, KeyType.
+                            // Projectname and KeyType keep their place in the file header, where
+                            // their values are ignored, and are appended at the end, because both
+                            // are always set from the selected project and import type. A header
+                            // "Entrykey;MaxTries" becomes Entrykey, MaxTries, Projectname, KeyType.
                             for (int i = 0; i < csvLineValues.GetLength(0); i++)
                             {
                                 if (csvLineValues[i].ToString().ToLower() != "projectname" && csvLineValues[i].ToString().ToLower() != "keytype")
                                 {
                                     aCSVHeader.Add(csvLineValues.GetValue(i).ToString());
+                                }
+                                else
+                                {
+                                    // Keep the position so later values stay on their own fields.
+                                    aCSVHeader.Add(IgnoredColumn);
                                 }
                             }
 
