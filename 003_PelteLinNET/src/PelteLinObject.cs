@@ -1,6 +1,8 @@
 namespace PelteLin.NET
 {
     using System;
+    using System.Collections.Generic;
+    using System.Text;
     using System.Data;
     using System.Data.SqlClient;
     using System.Reflection;
@@ -277,7 +279,7 @@ namespace PelteLin.NET
                             query.open();
 
                             // Read moves to the first row. The warnings below only log, and
-                            // execution carries on to read column "id" either way.
+                            // column "id" is read only when a row with a non-null value exists.
                             query.ResultSet.Read();
 
                             // test if result is zero
@@ -288,17 +290,16 @@ namespace PelteLin.NET
                             log.Debug("No of fields: " + Convert.ToInt32(query.ResultSet.FieldCount));
                             
                             //get db-null
-                            if (query.ResultSet.IsDBNull(0))
+                            if (query.ResultSet.HasRows && query.ResultSet.IsDBNull(0))
                             {
                                 log.Warn("identity value is null!");
                             }
 
                             // The key is taken from the column named "id". It is copied into the
                             // ID field only when column 0 is not null.
-                            int newId = Convert.ToInt32(query.ResultSet["id"]);
-
-                            if (!query.ResultSet.IsDBNull(0))
+                            if (query.ResultSet.HasRows && !query.ResultSet.IsDBNull(0))
                             {
+                                int newId = Convert.ToInt32(query.ResultSet["id"]);
                                 this.fFields.valueToIDField(newId);
                             }
                             else
@@ -414,9 +415,12 @@ namespace PelteLin.NET
                 }
             }
 
-            // This runs on every path, including failures and when no statement ran. The current
+            // This runs on every path except failures, including when no statement ran. The current
             // field values become the originals, so hasChanges no longer sees the earlier edits.
-            this.setOrgData();
+            if (retVal)
+            {
+                this.setOrgData();
+            }
 
             if (query != null)
             {
@@ -674,7 +678,7 @@ namespace PelteLin.NET
                      "\"" +
                      field.FieldnameFromDef +
                      "\":\"" +
-                     field.AsString +
+                     escapeJSON(field.AsString) +
                      "\"";
             }
 
@@ -688,9 +692,10 @@ namespace PelteLin.NET
         public virtual void fromJSON(string json)
         {
             // This expects the flat form that toJSON writes. The first and last characters are
-            // dropped as braces, all quotes are removed, and the rest is split at every comma with
-            // empty pieces skipped. Example: {"A":"1","B":"x"} becomes A:1 and B:x.
-            string[] json_items = json.Substring(1, json.Length - 2).Replace("\"", "").Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+            // dropped as braces, quotes are removed with escapes resolved, and the rest is split at
+            // every comma outside quotes with empty pieces skipped. Example: {"A":"1","B":"x"}
+            // becomes A:1 and B:x.
+            string[] json_items = splitJSONItems(json.Substring(1, json.Length - 2));
             foreach (string json_item in json_items)
             {
                 // Each item is split at its first colon only, so a value may itself contain
@@ -706,6 +711,47 @@ namespace PelteLin.NET
                     this.getFieldByName(field_pair[0]).AsString = field_pair[1];
                 }
             }
+        }
+
+        private static string escapeJSON(string value)
+        {
+            return (value ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"");
+        }
+
+        private static string[] splitJSONItems(string body)
+        {
+            List<string> items = new List<string>();
+            StringBuilder sb = new StringBuilder();
+            bool inQuotes = false;
+            for (int i = 0; i < body.Length; i++)
+            {
+                char c = body[i];
+                if (inQuotes && c == '\\' && i + 1 < body.Length)
+                {
+                    sb.Append(body[++i]);
+                }
+                else if (c == '"')
+                {
+                    inQuotes = !inQuotes;
+                }
+                else if (c == ',' && !inQuotes)
+                {
+                    if (sb.Length > 0)
+                    {
+                        items.Add(sb.ToString());
+                    }
+                    sb.Length = 0;
+                }
+                else
+                {
+                    sb.Append(c);
+                }
+            }
+            if (sb.Length > 0)
+            {
+                items.Add(sb.ToString());
+            }
+            return items.ToArray();
         }
     }
 }
