@@ -518,7 +518,15 @@ namespace PelteLin.NET {
 			else
 			{
 				qryTA = SJQuery;
-				qryTA.startTA();
+				try
+				{
+					qryTA.startTA();
+				}
+				catch (System.Exception)
+				{
+					qryTA.setFree();
+					throw;
+				}
 				inTransactionMode = true;
 			}
 			
@@ -547,6 +555,7 @@ namespace PelteLin.NET {
 			catch (System.Exception e)
 			{
 				log.Error("Error at commiting transaction.", e);
+				qryTA.setFree();
 				boolean = false;
 			}
 			return boolean;

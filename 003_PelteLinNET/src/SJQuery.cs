@@ -153,6 +153,8 @@ namespace PelteLin.NET {
 			catch (System.Exception e)
 			{
 				log.Error("Error at starting transaction.", e);
+				con.Close();
+				throw;
 			}
 		}
 
@@ -171,6 +173,9 @@ namespace PelteLin.NET {
 			catch (System.Exception e)
 			{
 				log.Error("Error at commiting transaction.", e);
+				dbpParent.inTransactionMode = false;
+				con.Close();
+				throw;
 			}
 		}
 
