@@ -16,7 +16,7 @@ namespace MKLanguageCollection
         /// <summary>
         /// Static, so the loaded languages are shared by all requests in the application domain.
         /// </summary>
-        private static Languages languages = new Languages();
+        private static volatile Languages languages = new Languages();
         /// <summary>
         /// Remembers the last successfully found file so the parameterless overload can reload it.
         /// </summary>
@@ -40,10 +40,11 @@ namespace MKLanguageCollection
         /// <returns>True = Avaibale / False = Not avaible</returns>
         public static bool Exists(string language)
         {
-            for (int i = 0; i < Languages.Count; i++)
+            Languages current = languages;
+            for (int i = 0; i < current.Count; i++)
             {
                 // Comparison ignores case; a null ShortName or null language throws.
-                if (Languages[i].ShortName.ToLower() == language.ToLower())
+                if (current[i].ShortName.ToLower() == language.ToLower())
                 {
                     return true;
                 }
@@ -86,17 +87,18 @@ namespace MKLanguageCollection
                     // language, which uses them when its own file is absent.
                     XmlNodeList buffer = doc.GetElementsByTagName("reference");
 
-                    // Cleared only after the file loaded, so a parse failure throws and leaves the
-                    // previous list intact.
-                    Languages.Clear();
+                    // Replaced only after the file and all languages loaded, so a parse failure
+                    // throws and leaves the previous list intact.
+                    Languages loaded = new Languages();
 
                     if (node.Count > 0)
                     {
                         for (int i = 0; i < node.Count; i++)
                         {
-                            Languages.Add(new Language(node.Item(i), buffer));
+                            loaded.Add(new Language(node.Item(i), buffer));
                         }
                     }
+                    languages = loaded;
                 }
             }
         }
@@ -115,13 +117,14 @@ namespace MKLanguageCollection
                 ReadLanguageFile();
             }
 
-            for (int i = 0; i < Languages.Count; i++)
+            Languages current = languages;
+            for (int i = 0; i < current.Count; i++)
             {
-                if (Languages[i].ShortName.ToLower() == language.ToLower())
+                if (current[i].ShortName.ToLower() == language.ToLower())
                 {
                     // Tabs are stripped and whitespace trimmed, since texts in the XML are often
                     // indented.
-                    buffer = Languages[i].getTextForID(id).Replace("\t", "").Trim();
+                    buffer = current[i].getTextForID(id).Replace("\t", "").Trim();
                     break;
                 }
             }
@@ -157,6 +160,7 @@ namespace MKLanguageCollection
             {
                 // UserLanguages is null when the browser sends no Accept-Language header; the
                 // resulting exception is caught and leads to the default.
+                Languages current = languages;
                 for (int i = 0; i < Request.UserLanguages.Length; i++)
                 {
                     language = Request.UserLanguages[i];
@@ -164,13 +168,13 @@ namespace MKLanguageCollection
                     if (language.IndexOf("-") != -1)
                         language = language.Split('-')[0];
 
-                    for (int j = 0; j < Languages.Count; j++)
+                    for (int j = 0; j < current.Count; j++)
                     {
                         // A substring match, so a Code of "de" also matches a quality entry such
                         // as "de;q=0.8"; a null Code throws and yields the default.
-                        if (language.IndexOf(Languages[j].Code) != -1)
+                        if (language.IndexOf(current[j].Code) != -1)
                         {
-                            result = Languages[j].ShortName;
+                            result = current[j].ShortName;
                             break;
                         }
                     }
