@@ -668,11 +668,14 @@ public partial class CompanyInformationView : ActivationServerPage, System.Web.S
 				//Fill Labels
 				FillLabels();
 
-				//Fill Form
-				FillForm();
+				if (compInfo != null)
+				{
+					//Fill Form
+					FillForm();
 
-				// initial fill comboBoxes
-				FillCombos();
+					// initial fill comboBoxes
+					FillCombos();
+				}
 
 				// fill license info elements
 				LoadLicenceInfo();
