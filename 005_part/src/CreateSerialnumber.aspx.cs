@@ -100,6 +100,7 @@ public class CreateSerialnumber : ActivationServerPage
 		{
             lpwebfrontend = Session["DraleLiaFrontend"] as DraleLiaFrontend;
             csInfo = Session["CreateSerialnumberInfo"] as CreateSerialnumberInfo;
+            dbp = Session["dbp"] as PelteLin.NET.SJDBProperty;
             // Works on the dropdowns held in the session, not the page's own controls. Page_Load
             // copies these items back on the next postback, so a module list built here is what
             // gets submitted.
@@ -219,8 +220,8 @@ public class CreateSerialnumber : ActivationServerPage
 
     /// <summary>
     /// Loads the project's default reseller from its XML file. For AJAX it returns two '#' fields.
-    /// Otherwise it writes the hidden id and the name box and returns "". InitForm calls it on
-    /// postbacks too, so when a default exists, it is written into these fields each time.
+    /// Otherwise it writes the hidden id and the name box and returns "". InitForm calls it only on
+    /// the first load, so a reseller chosen or prefilled later is kept on postbacks.
     /// </summary>
     private string FillReseller(WebProject prj, bool ajaxRequest)
     {
@@ -399,7 +400,10 @@ public class CreateSerialnumber : ActivationServerPage
                 }
             }
             
-            FillReseller(prj, false);
+            if(!pb)
+            {
+                FillReseller(prj, false);
+            }
         }
     }
 
