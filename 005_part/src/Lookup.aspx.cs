@@ -332,7 +332,7 @@ public class Lookup : ActivationServerPage, System.Web.SessionState.IRequiresSes
                 }
             }
 
-            if (!IsPostBack && txtStatus.Text != "done")
+            if (!IsPostBack && txtStatus.Text != "done" && lookup != null)
             {
                 txtStatus.Text = "select";
 
