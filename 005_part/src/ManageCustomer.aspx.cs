@@ -162,6 +162,7 @@ public partial class ManageCustomer : ActivationServerPage, System.Web.SessionSt
                 if (!this.imgDelete.Visible)
                     this.btnDelete.Visible = true;
                 this.hfCustomerId.Value = customer.getFieldByName("idCustomerInfo").AsString;
+                Session["customer" + this.hfCustomerId.Value] = customer;
                 this.hlAddKey.NavigateUrl = "AddActivationRequest.aspx?idCustomerInfo=" + this.hfCustomerId.Value + "&Mode=" + hfMode.Value;
                 this.hlCreateSN.NavigateUrl = "CreateSerialnumber.aspx?idCustomerInfo=" + this.hfCustomerId.Value + "&Mode=" + hfMode.Value;
                 this.hlCreateAK.NavigateUrl = "CreateAdditionalKey.aspx?idCustomerInfo=" + this.hfCustomerId.Value + "&Mode=" + hfMode.Value;
@@ -251,7 +252,8 @@ public partial class ManageCustomer : ActivationServerPage, System.Web.SessionSt
 
            
             // delete combination
-            string myQuery = "delete from tblCustomerInfoWASActivation where idxWASActivation = " + int.Parse(keyId);
+            string myQuery = "delete from tblCustomerInfoWASActivation where idxWASActivation = " + int.Parse(keyId)
+                + " and idxCustomerInfo = " + int.Parse(this.hfCustomerId.Value);
 
                 if (dbp.execQuery(myQuery) == true)
                 {
@@ -362,11 +364,7 @@ public partial class ManageCustomer : ActivationServerPage, System.Web.SessionSt
         // Check for valid e-mail address, if e-mail address has been set
         if (!string.IsNullOrEmpty(this.tbEmail.Text))
         {
-            if (DraleLiaFrontend.IsEmail(this.tbEmail.Text))
-            {
-                myResult = true;
-            }
-            else
+            if (!DraleLiaFrontend.IsEmail(this.tbEmail.Text))
             {
                 this.lblError.Text = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "no.valid.email.address");
                 this.lblError.Visible = true;
