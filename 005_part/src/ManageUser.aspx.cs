@@ -115,6 +115,27 @@ public partial class ManageUser : ActivationServerPage
             }
             if (user.storeInRecord(dbp))
             {
+                if (!string.IsNullOrEmpty(tbIPAddress.Text))
+                {
+                    AccessList accessList = new AccessList();
+                    accessList.initObject(user.AccessLists);
+                    accessList.getFieldByName("Name").AsString = "ValidIPAddresses";
+                    accessList.getFieldByName("isBlacklist").AsBoolean = false;
+                    accessList.getFieldByName("Internal").AsBoolean = true;
+                    accessList.getFieldByName("Type").AsInteger = 1;
+                    user.AccessLists.Add(accessList);
+                    string[] addresses = tbIPAddress.Text.Replace(",", ";").Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
+                    foreach (string address in addresses)
+                    {
+                        accessList.AccessListItems.AddValue(address);
+                    }
+                    if (!user.AccessLists.storeCollInDB(dbp) || !user.AccessLists.AssignToUser(dbp, user.getFieldByName("idUser").AsString))
+                    {
+                        log.Error("Unable to store access list for customer " + user.getFieldByName("Username").AsString);
+                        lblError.Text = LPWASLanguageCollection.getErrorText(lpwebfrontend.Language, "save.failed");
+                        lblError.Visible = true;
+                    }
+                }
                 lblInfo.Text = MKLanguageCollection.LanguageCollection.getTextForID(lpwebfrontend.Language, 241);
                 lblInfo.Visible = true;
                 lpwebfrontend.Users = null;
@@ -775,6 +796,10 @@ public partial class ManageUser : ActivationServerPage
         try
         {
             lpwebfrontend = Session["DraleLiaFrontend"] as DraleLiaFrontend;
+            if (!IsUserValid(lpwebfrontend, "admin"))
+            {
+                return "error";
+            }
             dbp = Session["dbp"] as SJDBProperty;
             if (dbp == null)
             {
