@@ -12,10 +12,9 @@ using System.IO;
 		private bool bIsRequired;
 		
 		/// <summary>
-		/// Static, so one value is shared by every field instance, and the Language setter changes
-		/// it for all of them at once.
+		/// Held per field instance, so the Language setter changes it for this field only.
 		/// </summary>
-		private static string sLanguage;
+		private string sLanguage;
 
 		public ManuallyRequestField()
 		{
@@ -39,8 +38,7 @@ using System.IO;
 			iLanguageID = 0;
 			bIsRequired = false;
 			
-			// Only the first non-empty language passed in takes effect; later constructor
-			// arguments are ignored while a value is already set.
+			// The language passed in is used for this field.
 			if(sLanguage == null || sLanguage=="")
 			{
 				sLanguage = language;
@@ -180,8 +178,7 @@ using System.IO;
 		    {
 		      for(int i = 0; i<nodeList.Count; i++)
 		      {
-		        // Passing this collection's language only sets the shared static language if it is
-		        // still empty.
+		        // Each field takes this collection's language.
 		        ManuallyRequestField field = new ManuallyRequestField(sLanguage);
 
 		        if(nodeList.Item(i).SelectSingleNode("Name")!=null)
