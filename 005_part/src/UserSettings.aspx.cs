@@ -326,13 +326,16 @@ public partial class UserSettings : ActivationServerPage, IRequiresSessionState
     {
         log.Debug("UsrSets.SelectedIndexChanged called");
         bManageUser = true;
-        lpwebfrontend.user4settings = lpwebfrontend.Users.GetByUsername(ddlUsers.SelectedValue);
+        string sSelectedUsername = ddlUsers.SelectedValue;
+        lpwebfrontend.user4settings = lpwebfrontend.Users.GetByUsername(sSelectedUsername);
         UserId = lpwebfrontend.user4settings.getFieldByName("idUser").AsString;
         if (lpwebfrontend.user4settings.getFieldByName("Username").AsString != "" &&
             lpwebfrontend.user4settings.getFieldByName("Username").AsString != lpwebfrontend.userloggedin.getFieldByName("Username").AsString)
         {
             lblSubHeader.Text += " " + LanguageCollection.getTextForID(lpwebfrontend.Language, 344) + " " + lpwebfrontend.user4settings.getFieldByName("Username").AsString;
         }
+        FillCombos();
+        ddlUsers.SelectedValue = sSelectedUsername;
         FillControls();
     }
 }
