@@ -148,7 +148,7 @@ namespace DraleLia
 
             if ( returnint == 0 )
             {
-                string algparams = "-o " + ordfilename + " -c " + algconfig + " -xk " + keyfile + " -l " + algerr + " -xml yes -xl " + licfile;
+                string algparams = "-o \"" + ordfilename + "\" -c \"" + algconfig + "\" -xk \"" + keyfile + "\" -l \"" + algerr + "\" -xml yes -xl \"" + licfile + "\"";
                 // The scrambled timestamp is built from local time, not UTC.
                 algparams = algparams + " -tck " + SWUtil.scrambleTimestamp( DateTime.Now, "TIMESTAMP_KEY_PLACEHOLDER", 5 );
                 ProcessStartInfo startinfo = new ProcessStartInfo( SWUtil.fitPath( algpath ) + algcaller, algparams );
@@ -202,10 +202,13 @@ namespace DraleLia
                 try
                 {
                     log.Debug( "ALGCall - reading lic file " + licfile + "..." );
-                    FileStream fileStream = new FileStream( licfile, FileMode.Open, FileAccess.Read );
-                    // The whole file is read in one call, so its size must fit an int.
-                    byte[] b = new byte[fileStream.Length];
-                    fileStream.Read( b, 0, Convert.ToInt32( fileStream.Length ) );
+                    byte[] b;
+                    using ( FileStream fileStream = new FileStream( licfile, FileMode.Open, FileAccess.Read ) )
+                    {
+                        // The whole file is read in one call, so its size must fit an int.
+                        b = new byte[fileStream.Length];
+                        fileStream.Read( b, 0, Convert.ToInt32( fileStream.Length ) );
+                    }
                     // Base64FormattingOptions.None produces one line with no breaks.
                     ALGCallLicFileString = Convert.ToBase64String( b, Base64FormattingOptions.None );
                     log.Debug( "Base64 encoded licfile has " + ALGCallLicFileString.Length + " characters" );
