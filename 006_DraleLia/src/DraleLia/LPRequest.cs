@@ -205,8 +205,10 @@ namespace DraleLia
 					log.Warn("WASRequest data could not be stored.");
 					protocol = null;
 				}
-
-				protocol = wasRequest;
+				else
+				{
+					protocol = wasRequest;
+				}
 			}
 			catch(Exception exc)
 			{
