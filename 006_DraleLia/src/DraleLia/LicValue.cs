@@ -30,13 +30,13 @@ namespace DraleLia {
     }
 
     /// <summary>
-    /// Deletes only when tagged and Modifier is non-zero, so unmodified rows survive; returns true
+    /// Deletes only when tagged and Modifier is zero, so rows with pending changes survive; returns true
     /// only when deleteMe ran.
     /// </summary>
     public bool deleteIfTagged() {
       bool result = false;
       if (this.tag
-          && this.getFieldByName("Modifier").AsInteger != 0
+          && this.getFieldByName("Modifier").AsInteger == 0
           ) {
         this.deleteMe();
         result = true;
