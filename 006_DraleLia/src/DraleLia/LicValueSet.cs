@@ -77,6 +77,7 @@ namespace DraleLia
                 else
                 {
                     log.Error("Reading LicValueGroups failed.");
+                    _stat = false;
                 }
 
 
@@ -85,6 +86,7 @@ namespace DraleLia
             catch( Exception e)
             {
                 log.Error("LicValueSet.readLicValueGroups() failed.", e);
+                _stat = false;
             }
 
             return _stat;
