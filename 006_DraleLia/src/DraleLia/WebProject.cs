@@ -610,7 +610,8 @@ namespace DraleLia {
 					// "C:\gen/".
 					if (GeneratorPath.Substring(GeneratorPath.Length - 1, 1) == "/" || GeneratorPath.Substring(GeneratorPath.Length - 1, 1) == "\\") { sPath = GeneratorPath; }
 					else { sPath = GeneratorPath + "/"; }
-					i = ReadProjectFileInfo(sPath, GeneratorConfig);
+					int iRead = ReadProjectFileInfo(sPath, GeneratorConfig);
+					if (i == 0) i = iRead;
 
 					log.Debug("add IsSerial modules if neccessary");
 					for (int x = 0; x < projectXMLfile.Count; x++) {
@@ -960,7 +961,7 @@ namespace DraleLia {
 					}
 
 					WriteElement(doc, project, "CheckLicenceDays", CheckLicenceDays.ToString());
-					WriteElement(doc, project, "CustomerInfoMapping", CustomerInfoMapping.ToString());
+					WriteElement(doc, project, "CustomerInfoMapping", CustomerInfoMapping == 0 ? "always" : (CustomerInfoMapping == 1 ? "first" : "last"));
 					WriteElement(doc, project, "MultipleLVS", MultipleLVS.ToString());
 					WriteElement(doc, project, "NumberOfKeysToDisplay", NumberOfKeysToDisplay.ToString());
 					WriteElement(doc, project, "LvsDefaultName", LvsDefaultName);
