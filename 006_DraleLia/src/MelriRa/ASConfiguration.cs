@@ -28,6 +28,7 @@ namespace MelriRa
         /// ReadProjects fills it.
         /// </summary>
         private static DraleLia.WebProjects wpCol = new DraleLia.WebProjects();
+        private static readonly object projectsLock = new object();
 
         /// <summary>
         /// List of LPWAS projects
@@ -38,11 +39,14 @@ namespace MelriRa
             {
                 // An empty collection is read again on every access. If the product files yield no
                 // projects, each call repeats the file read and the database sync.
-                if (wpCol.Count == 0)
+                lock (projectsLock)
                 {
-                    ReadProjects();
+                    if (wpCol.Count == 0)
+                    {
+                        ReadProjects();
+                    }
+                    return wpCol;
                 }
-                return wpCol;
             }
         }
 
@@ -321,7 +325,10 @@ namespace MelriRa
         {
             // An empty collection makes the next Projects access read the product files again and
             // resync the database.
-            wpCol = new WebProjects();
+            lock (projectsLock)
+            {
+                wpCol = new WebProjects();
+            }
         }
 
 
