@@ -227,7 +227,7 @@ namespace MelriRa
                     for (int i = 0; i < frame.DataFields.Count; i++)
                     {
                         BrimeVik.DataField df = (BrimeVik.DataField)frame.DataFields[i];
-                        if (df.VisibleInGrid)
+                        if (df.VisibleInGrid && !String.IsNullOrEmpty(df.Caption))
                         {
                             cell = new Cell(new InlineString(new Text(df.Caption))) { DataType = CellValues.InlineString };
                             row.Append(cell);
@@ -259,6 +259,11 @@ namespace MelriRa
                                             // ItemArray.GetValue takes a column position, not a
                                             // name, so the index must match table.Columns.
                                             str = df.ManipulationData.DB2DisplayValue(table.Rows[r][df.Field].ToString(), table.Rows[r].ItemArray.GetValue(ind_gridfield).ToString());
+                                        }
+                                        else
+                                        {
+                                            // no column holds the depending value: the value is shown without it, as in the grid
+                                            str = df.ManipulationData.DB2DisplayValue(table.Rows[r][df.Field].ToString(), "");
                                         }
 
                                     }
