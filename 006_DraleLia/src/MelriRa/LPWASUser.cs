@@ -48,7 +48,7 @@ namespace MelriRa
             bool rc = true;
             try
             {
-                string stmt = "select PU.*, P.ProjectId, P.ProjectId from tblProject P " +
+                string stmt = "select PU.*, P.ProjectId, P.Projectname from tblProject P " +
                               "inner join tblProjectUser PU on PU.idxProject = P.idProject " +
                               "inner join tblUser U on U.idUser = PU.idxUser " +
                               "where U.idUser = " + getFieldByName("idUser").AsString;
