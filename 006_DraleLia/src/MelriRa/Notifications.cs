@@ -414,10 +414,8 @@ namespace MelriRa
 
             try
             {
-                // This overload treats the attribute as required: when "all" is absent the
-                // exception ends the read before any user is added, and the "true" default is
-                // never returned.
-                this.All = Convert.ToBoolean(XMLSupport.ReadAttribute(doc, users, "all", "true"));
+                // The attribute is optional: when "all" is absent the "true" default is used.
+                this.All = Convert.ToBoolean(XMLSupport.ReadAttribute(doc, users, "all", "true", true));
 
                 XmlNodeList usersList = users.SelectNodes("n:User", nsManager);
                 ASNotificationUser nUser;
