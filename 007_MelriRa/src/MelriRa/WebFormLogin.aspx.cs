@@ -541,7 +541,7 @@ namespace MelriRa
                     sPassword = FormsAuthentication.HashPasswordForStoringInConfigFile(tbPassword.Text, "sha1");
                 }
 
-                string sSQL = "SELECT IsActive, Alias FROM " + sSQLQuery + " WHERE Username = @Username AND (Password = @Password OR Password is null)";
+                string sSQL = "SELECT IsActive, Alias FROM " + sSQLQuery + " WHERE Username = @Username AND (Password = @Password OR (Password is null AND @Password = ''))";
 
                 SqlDataAdapter sqlda = new SqlDataAdapter(sSQL, sqlConn);
                 sqlda.SelectCommand.Parameters.AddWithValue("@Username", tbUsername.Text);
@@ -670,6 +670,8 @@ namespace MelriRa
                     {
                         dbProp.close();
                     }
+
+                    sqlConn.Close();
                 }
             }
             else
