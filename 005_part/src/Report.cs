@@ -560,12 +560,12 @@ public class Report : ActivationServerPage
                     case REPORT_REACTIVATIONS:
                     case REPORT_REUSED_ACTIVATIONS:
                         {
-                            lpwebfrontend.AddImageColumn(dtReport, gvReport.Grid.PageIndex, gvReport.Grid.PageSize);
+                            lpwebfrontend.AddImageColumn(dtReport, pageIndex, gvReport.Grid.PageSize);
                             break;
                         }
                     case REPORT_LICENSE_FILES:
                         {
-                            lpwebfrontend.AddImageColumn(dtReport, gvReport.Grid.PageIndex, gvReport.Grid.PageSize);
+                            lpwebfrontend.AddImageColumn(dtReport, pageIndex, gvReport.Grid.PageSize);
                             break;
                         }
                 }
