@@ -162,8 +162,10 @@ namespace DraleLia
 						log.Warn( "WASRequest data could not be stored." );
 					rc = null;
 					}
-
-				rc = one;
+				else
+					{
+					rc = one;
+					}
 				}
 			catch( Exception e )
 				{
