@@ -255,7 +255,7 @@ namespace MelriRa {
 
             this.sLog = this.sOutputDirectory + "lpwassn.log";
 
-            string ArgString = "-o " + outputPath + " -c " + sOrgConfig + " -xk " + this.sKeyFile + " -l " + this.sLog;
+            string ArgString = "-o \"" + outputPath + "\" -c \"" + sOrgConfig + "\" -xk \"" + this.sKeyFile + "\" -l \"" + this.sLog + "\"";
 
             if (type == KT_Service || type == KT_WithoutCopyProtection) {
               ArgString += " -xml yes";
