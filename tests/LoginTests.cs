@@ -22,6 +22,8 @@ namespace ActivationServer.Tests
             Db.Scalar("update tblUser set Password = NULL, ChangePassword = 1 where Username = 'supervisor'");
             try
             {
+                // an account without a password opens only with an empty one, which forces the change
+                Assert.Contains(Failed, (await Web.Login(new Site(), "supervisor", "any-pw-1")).Html);
                 var site = new Site();
                 var page = await Web.Login(site, "supervisor", "");
                 Assert.Contains("ChangePassword.aspx", page.Url);
@@ -196,12 +198,20 @@ namespace ActivationServer.Tests
         public async Task UserSettingsAreSaved()
         {
             using (var user = new TestUser("admin", "right-pw1"))
+            using (var other = new TestUser("settingsuser", "right-pw2"))
             {
+                Db.Scalar("update tblUser set DateFormat = 'DD.MM.YYYY' where idUser = " + other.Id);
                 var site = new Site();
                 await Web.Login(site, "admin", "right-pw1");
                 var page = await Web.Get(site, "UserSettings.aspx?idUser=" + user.Id);
                 await Web.Post(site, page, new Dictionary<string, string> { { "hfBtnAction", "save" }, { "TextBoxGridItemsCount", "33" } });
                 Assert.Equal(33, Convert.ToInt32(Db.Scalar("select GridRowCount from tblUser where idUser = " + user.Id)));
+
+                // an administrator who picks another user in the list saves that user's own values
+                page = await Web.Get(site, "UserSettings.aspx?idUser=" + user.Id + "&action=manage");
+                page = await Web.Post(site, page, Web.Values("ddlUsers", "settingsuser"), whole: true);
+                await Web.Post(site, page, Web.Values("TextBoxGridItemsCount", "20", "hfBtnAction", "save"), whole: true);
+                Assert.Equal("DD.MM.YYYY", Db.Scalar("select DateFormat from tblUser where idUser = " + other.Id));
             }
         }
 
@@ -210,7 +220,7 @@ namespace ActivationServer.Tests
         {
             string file = Path.Combine(Web.Root, "web", "pagecontent", "Notification.xml"), original = File.ReadAllText(file);
             File.WriteAllText(file, "<Notifications xmlns=\"http://www.activation.example/ActivationServer/4.0/Notification\">" +
-                "<Notification id=\"test-once\"><ShowType>once</ShowType><Users all=\"true\" /><Languages><Language code=\"en\">" +
+                "<Notification id=\"test-once\"><ShowType>once</ShowType><Users /><Languages><Language code=\"en\">" +
                 "<Title>Maintenance tonight</Title><NotificationText>The server restarts at 22:00.</NotificationText></Language>" +
                 "</Languages></Notification></Notifications>");
             using (var user = new TestUser("admin", "right-pw1"))

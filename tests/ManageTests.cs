@@ -38,7 +38,13 @@ namespace ActivationServer.Tests
                 var page = await Web.Post(site, await Web.Get(site, "ManageActivations.aspx?showgrid=activations"), Web.Values("tbEntrykey", tag + "-XLS", "hfBtnAction", "search"), whole: true);
                 var response = await Web.Submit(site, page, Web.Values("tbEntrykey", tag + "-XLS", "hfBtnAction", "report"), whole: true);
                 using (var xlsx = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Open(new System.IO.MemoryStream(await response.Content.ReadAsByteArrayAsync()), false))
-                    Assert.Contains(tag + "-XLS", System.Linq.Enumerable.First(xlsx.WorkbookPart.WorksheetParts).Worksheet.InnerText);
+                {
+                    var sheet = System.Linq.Enumerable.First(xlsx.WorkbookPart.WorksheetParts).Worksheet;
+                    Assert.Contains(tag + "-XLS", sheet.InnerText);
+                    // the last row holds the key; the captions above it have one cell for each of its cells
+                    var rows = sheet.Descendants<DocumentFormat.OpenXml.Spreadsheet.Row>().ToArray();
+                    Assert.Equal(rows[rows.Length - 2].ChildElements.Count, rows[rows.Length - 1].ChildElements.Count);
+                }
             }
             finally { Db.Scalar("delete from tblWASActivation where idWASActivation = @p0", "@p0", id); }
         }
@@ -123,11 +129,17 @@ namespace ActivationServer.Tests
         {
             var site = await Web.LoggedIn("admin", Password);
             var form = await Web.Get(site, "ManageCustomer.aspx?Mode=1&option=new&origin=mc");
-            await Web.Post(site, form, Web.Values("tbCompanyname", tag + " GmbH", "tbCity", "Bonn", "hfBtnAction", "save"), whole: true);
+            var created = await Web.Post(site, form, Web.Values("tbCompanyname", tag + " GmbH", "tbCity", "Siegburg", "hfBtnAction", "save"), whole: true);
             object id = Db.Scalar("select idCustomerInfo from tblCustomerInfo where CompanyName = @p0", "@p0", tag + " GmbH");
             Assert.NotNull(id);
             try
             {
+                // saved again on the same page, the new customer takes the change
+                await Web.Post(site, created, Web.Values("tbCity", "Bonn", "hfBtnAction", "save"), whole: true);
+                Assert.Equal("Bonn", Db.Scalar("select City from tblCustomerInfo where idCustomerInfo = @p0", "@p0", id));
+                // a valid e-mail address does not make up for the missing company name
+                await Web.Post(site, created, Web.Values("tbCompanyname", "", "tbEmail", "info@example.com", "hfBtnAction", "save"), whole: true);
+                Assert.Equal(tag + " GmbH", Db.Scalar("select CompanyName from tblCustomerInfo where idCustomerInfo = @p0", "@p0", id));
                 var edit = await Web.Get(site, "ManageCustomer.aspx?Mode=1&BrimeVikRF_idCustomerInfo=" + id);
                 Assert.Contains("Bonn", edit.Html);
                 await Web.Post(site, edit, Web.Values("tbCity", "Koeln", "hfBtnAction", "save"), whole: true);
@@ -186,7 +198,8 @@ namespace ActivationServer.Tests
             int customer = Db.Insert("insert into tblCustomerInfo (CompanyName, AddressType, Created) values (@p0, 1, getdate())", "@p0", tag + " Keys");
             var (set, first) = LicenceFile(tag + "-K1");
             int second = Db.Insert("insert into tblWASActivation (Projectname, Entrykey, Created) values ('DemoProject', @p0, getdate())", "@p0", tag + "-K2");
-            Db.Scalar("insert into tblCustomerInfoWASActivation (idxCustomerInfo, idxWASActivation) values (@p0, @p1), (@p0, @p2)", "@p0", customer, "@p1", first, "@p2", second);
+            int reseller = Db.Insert("insert into tblCustomerInfo (CompanyName, AddressType, Created) values (@p0, 2, getdate())", "@p0", tag + " Reseller");
+            Db.Scalar("insert into tblCustomerInfoWASActivation (idxCustomerInfo, idxWASActivation) values (@p0, @p1), (@p0, @p2), (@p3, @p2)", "@p0", customer, "@p1", first, "@p2", second, "@p3", reseller);
             try
             {
                 var site = await Web.LoggedIn("admin", Password);
@@ -200,11 +213,13 @@ namespace ActivationServer.Tests
                 Assert.Contains(tag + "-K2", Site.HiddenField(ask.Html, Web.Name(ask.Html, "hfDelQ")));
                 await Web.Post(site, ask, Web.Values("hfDoDelete", "key"), whole: true);
                 Assert.Equal(first.ToString(), Db.Scalar("select group_concat(idxWASActivation) from tblCustomerInfoWASActivation where idxCustomerInfo = @p0", "@p0", customer).ToString());
+                // the key stays linked to its reseller
+                Assert.Equal(second.ToString(), Db.Scalar("select group_concat(idxWASActivation) from tblCustomerInfoWASActivation where idxCustomerInfo = @p0", "@p0", reseller).ToString());
             }
             finally
             {
-                Db.Scalar("delete from tblCustomerInfoWASActivation where idxCustomerInfo = @p0", "@p0", customer);
-                Db.Scalar("delete from tblCustomerInfo where idCustomerInfo = @p0", "@p0", customer);
+                Db.Scalar("delete from tblCustomerInfoWASActivation where idxCustomerInfo in (@p0, @p1)", "@p0", customer, "@p1", reseller);
+                Db.Scalar("delete from tblCustomerInfo where idCustomerInfo in (@p0, @p1)", "@p0", customer, "@p1", reseller);
                 DropLicenceFiles(first, second);
             }
         }

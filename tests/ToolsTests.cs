@@ -43,6 +43,13 @@ namespace ActivationServer.Tests
             return WebUtility.HtmlDecode(m.Groups[1].Value == "textarea" ? m.Groups[2].Value.TrimStart('\r', '\n') : Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value);
         }
 
+        /// <summary>The selected value of the list whose server id is id.</summary>
+        static string Selected(string html, string id)
+        {
+            string list = Regex.Match(html, "<select[^>]*id=\"(?:[^\"]*_)?" + id + "\"[\\s\\S]*?</select>").Value;
+            return Regex.Match(list, "selected=\"selected\" value=\"([^\"]*)\"").Groups[1].Value;
+        }
+
         [Fact]
         public async Task ImportAddsTheKeysOfAFileAndRefusesAMalformedOne()
         {
@@ -58,6 +65,11 @@ namespace ActivationServer.Tests
                 Assert.Contains("The import failed", page.Html);
                 Assert.DoesNotContain("keys imported.", page.Html);
                 Assert.Equal(2, Convert.ToInt32(Db.Scalar("select count(*) from tblWASActivation where Entrykey like '" + k + "%'")));
+
+                // a Projectname column of the file is ignored; the values after it stay on their own fields
+                page = await Web.Post(site, page, Web.Values("ddlProjects", "DemoProject", "hfBtnAction", "start"), whole: true, fileField: "uploadCSV", fileText: "Projectname;Entrykey;MaxTries\r\nOtherProject;" + k + "5;6\r\n");
+                Assert.Contains("1 keys imported.", page.Html);
+                Assert.Equal(6, Convert.ToInt32(Db.Scalar("select MaxTries from tblWASActivation where Projectname = 'DemoProject' and Entrykey = '" + k + "5'")));
             }
             finally { Db.Scalar("delete from tblWASActivation where Entrykey like '" + k + "%'"); }
         }
@@ -227,16 +239,19 @@ namespace ActivationServer.Tests
             byte[] before = File.ReadAllBytes(file);
             var page = await Open("ProjectConfig.aspx");
             string old = Value(page.Html, "tbTicketValidMinutes"), changed = (int.Parse(old) + 7).ToString();
+            string mapping = Selected(page.Html, "ddlCustomerInfoMapping");
             try
             {
-                page = await Post(page, "tbTicketValidMinutes", changed, "hfBtnAction", "save");
+                page = await Post(page, "tbTicketValidMinutes", changed, "ddlCustomerInfoMapping", "1", "hfBtnAction", "save");
                 Assert.Contains("The project configuration has been saved.", page.Html);
                 Assert.Contains("<TicketValidMinutes>" + changed + "</TicketValidMinutes>", File.ReadAllText(file));
+                // the mapping is stored as the word that reading the file takes ("first" is 1)
+                Assert.Contains("<CustomerInfoMapping>first</CustomerInfoMapping>", File.ReadAllText(file));
                 Assert.Equal(changed, Value((await Open("ProjectConfig.aspx")).Html, "tbTicketValidMinutes"));
             }
             finally
             {
-                await Post(await Open("ProjectConfig.aspx"), "tbTicketValidMinutes", old, "hfBtnAction", "save");
+                await Post(await Open("ProjectConfig.aspx"), "tbTicketValidMinutes", old, "ddlCustomerInfoMapping", mapping, "hfBtnAction", "save");
                 File.WriteAllBytes(file, before);
             }
         }
