@@ -58,7 +58,7 @@ namespace ActivationServer.Tests
             Assert.Equal("", Tag(await Soap("ASReq", "<projectname>" + Project + "</projectname><ctype>715</ctype><parms>x</parms>"), "ASReqResult"));
             Assert.Equal("", Tag(await Soap("TestASReq", "<projectname>" + Project + "</projectname><paramsclear>x</paramsclear><projectPw>pw</projectPw><systemid>s</systemid><rpw>r</rpw>"), "TestASReqResult"));
             Assert.Null(Activation("idWASActivation", Tag(req, "EntryKey")));
-            // the site asked the licence tool (its stand-in) at its start, for both licences (issue 7)
+            // the site asked the licence tool (its stand-in) at its start, for both licences
             string log = Path.Combine(Web.Root, "web", "alg", "alg_lic_call.log");
             Assert.True(File.GetLastWriteTime(log) >= File.GetLastWriteTime(Path.Combine(Web.Root, "var", "fastcgi.pid")));
             Assert.Contains("command check_mac (check): result 3", File.ReadAllText(log));

@@ -158,7 +158,7 @@ namespace MelriRa
 
                     sCommand += ", CheckLicenceDays=@CheckLicenceDays";
 
-                    // Bug 14336: "abuse" check-box can also be in "indetermindated" state in which no update to the DB must happen
+                    // "abuse" check-box can also be in "indetermindated" state in which no update to the DB must happen
                     if (chkAbuse.Checked)
                     {
                         // IsAbused uses three states. 1 means the box is checked. 2 is kept when
