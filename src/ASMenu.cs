@@ -202,7 +202,7 @@ public class ASMenu
 
 		ASMenuItemGroup addUnlGroup = new ASMenuItemGroup(nextId(),
 			"pagecontent/img/newlayout/submenu_group_icons/group_c2.png");
-		ASMenuItem addSigleKey = new ASMenuItem(nextId(),
+		ASMenuItem addSingleKey = new ASMenuItem(nextId(),
 			LanguageCollection.getTextForID(language, 276),
 			LanguageCollection.getTextForID(language, 277),
 			"AddKey.aspx",
@@ -212,12 +212,12 @@ public class ASMenu
 			LanguageCollection.getTextForID(language, 269),
 			"AddActivationRequest.aspx",
 			"pagecontent/img/newlayout/submenu_group_icons/newicon_unlock.png");
-		ASMenuItem tamperTest = new ASMenuItem(nextId(),
+		ASMenuItem tamperDetection = new ASMenuItem(nextId(),
 			LanguageCollection.getTextForID(language, 586),
 			LanguageCollection.getTextForID(language, 587),
 			"TamperDetection.aspx",
 			"pagecontent/img/newlayout/submenu_group_icons/newicon_time-turnaround.png");
-		addUnlGroup.items = new ASMenuItem[] { addSigleKey, createRequest, tamperTest };
+		addUnlGroup.items = new ASMenuItem[] { addSingleKey, createRequest, tamperDetection };
 		createTab.groups = new ASMenuItemGroup[] {createUnlGroup, addUnlGroup };
 
 
@@ -263,7 +263,7 @@ public class ASMenu
 		else
 			toolsGroup.items = new ASMenuItem[] { toolsLogFile, toolsImport, toolsRestart, shopArtMenu };
 
-		ASMenuItemGroup toolGroup3 = new ASMenuItemGroup(nextId(),
+		ASMenuItemGroup toolsSettingsGroup = new ASMenuItemGroup(nextId(),
 			"pagecontent/img/newlayout/submenu_group_icons/group_c3.png");
 
 		ASMenuItem toolsCompanyInfo = new ASMenuItem(nextId(),
@@ -312,15 +312,15 @@ public class ASMenu
 			"pagecontent/img/newlayout/submenu_group_icons/email_conf_download.png");
 
 			// This list matches the else branch and adds the email configurator as the last entry.
-			toolGroup3.items = new ASMenuItem[] { toolsCompanyInfo, toolsEmail,	toolsSecurity,
+			toolsSettingsGroup.items = new ASMenuItem[] { toolsCompanyInfo, toolsEmail,	toolsSecurity,
 				toolsUserSettings, toolsChPassw, toolsDiFiEd, toolsProjConf, toolsEmailConfigurator };
 		}
 		else
-			toolGroup3.items = new ASMenuItem[] { toolsCompanyInfo, toolsEmail,	toolsSecurity,
+			toolsSettingsGroup.items = new ASMenuItem[] { toolsCompanyInfo, toolsEmail,	toolsSecurity,
 				toolsUserSettings, toolsChPassw, toolsDiFiEd, toolsProjConf };
 
 
-		toolsTab.groups = new ASMenuItemGroup[] {toolsGroup, toolGroup3 };
+		toolsTab.groups = new ASMenuItemGroup[] {toolsGroup, toolsSettingsGroup };
 
 		// Tabs are shown in this order: start, reports, manage, create, tools.
 		tabs = new ASMenuTab[] { startTab, reportsTab, manageTab, createTab, toolsTab };

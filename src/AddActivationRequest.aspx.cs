@@ -52,7 +52,7 @@ public partial class AddActivationRequest : ActivationServerPage, IRequiresSessi
   /// </summary>
     private void GenerateEmailLink(string generatedKey)
     {
-        string texti;
+        string mailText;
         string ownEMail;
 
         ownEMail = DraleLiaFrontend.ValidateString(tbEmail.Text);
@@ -68,9 +68,9 @@ public partial class AddActivationRequest : ActivationServerPage, IRequiresSessi
             string subject = ddlProjects.SelectedItem.Text + ": " +
               LanguageCollection.getTextForID(lpwebfrontend.Language, 174);
 
-            texti = LanguageCollection.getTextForID(lpwebfrontend.Language, 1001);
-            texti = texti.Replace("[GeneratedKey]", generatedKey);
-            texti = DraleLiaFrontend.NormalizeString2URL(texti);
+            mailText = LanguageCollection.getTextForID(lpwebfrontend.Language, 1001);
+            mailText = mailText.Replace("[GeneratedKey]", generatedKey);
+            mailText = DraleLiaFrontend.NormalizeString2URL(mailText);
         }
     }
   
@@ -615,7 +615,7 @@ public partial class AddActivationRequest : ActivationServerPage, IRequiresSessi
             // Replacing the leading select list turns the activation lookup into a one-column
             // subquery for the update below. It matches only that exact lowercase text. Request
             // type 2 is the same one Send uses.
-            string dummy = DraleLia.DataWorker.getSQLforActivation(projectName, moduleId, theKey, activationtype).Replace("select * from tblWASActivation", "select idWASActivation from tblWASActivation");
+            string activationIdQuery = DraleLia.DataWorker.getSQLforActivation(projectName, moduleId, theKey, activationtype).Replace("select * from tblWASActivation", "select idWASActivation from tblWASActivation");
 
             System.Data.SqlClient.SqlConnection myConnection = new System.Data.SqlClient.SqlConnection(ASConfiguration.ConnectionString);
 
@@ -626,7 +626,7 @@ public partial class AddActivationRequest : ActivationServerPage, IRequiresSessi
                 // Setting MaxTries to Tries+1 allows exactly one more attempt: Tries 5 gives
                 // MaxTries 6.
                 SqlCommand myCommand = new
-                    SqlCommand("Update tblWASActivation set MaxTries = Tries+1 where idWASActivation = (" + dummy + ")", myConnection);
+                    SqlCommand("Update tblWASActivation set MaxTries = Tries+1 where idWASActivation = (" + activationIdQuery + ")", myConnection);
 
                 myCommand.ExecuteNonQuery();
 

@@ -899,7 +899,7 @@ public partial class LicenseView : ActivationServerPage
     private void FillModules(int pageIndexModules, string sortExpressionModules)
     {
         string sQuerry;
-        string iIdLicValueSet, strmodifier;
+        string sIdLicValueSet, strmodifier;
         object[] rowValue = null;
         bool bDataFilled = false;
         bool bSystemFilled = false;
@@ -913,7 +913,7 @@ public partial class LicenseView : ActivationServerPage
             // read idlicencevalueset
             if (!string.IsNullOrEmpty(hfIdLicValueSet.Value))
             {
-                iIdLicValueSet = hfIdLicValueSet.Value;
+                sIdLicValueSet = hfIdLicValueSet.Value;
             }
             else
             {
@@ -987,7 +987,7 @@ public partial class LicenseView : ActivationServerPage
             // Cleared so that exactly the three parameters below are bound to the command built by
             // IntegrateSearchNSortInSQL.
             sqlOrders.SelectCommand.Parameters.Clear();
-            sqlOrders.SelectCommand.Parameters.AddWithValue("Id", iIdLicValueSet);
+            sqlOrders.SelectCommand.Parameters.AddWithValue("Id", sIdLicValueSet);
             // Part and group type 1 select module rows. FillData uses 2, and FillTextboxes uses 0
             // for the license file's own settings.
             sqlOrders.SelectCommand.Parameters.AddWithValue("Parttype", "1");
@@ -1290,7 +1290,7 @@ public partial class LicenseView : ActivationServerPage
     /// </summary>
     private void FillData(int pageIndexData, string sortExpressionData)
     {
-        string sQuerry, iIdLicValueSet;
+        string sQuerry, sIdLicValueSet;
         object[] rowValue = null;
 
         System.Data.DataTable productsTable, ordersTable;
@@ -1301,7 +1301,7 @@ public partial class LicenseView : ActivationServerPage
             // read idlicencevalueset
             if (!string.IsNullOrEmpty(hfIdLicValueSet.Value))
             {
-                iIdLicValueSet = hfIdLicValueSet.Value;
+                sIdLicValueSet = hfIdLicValueSet.Value;
             }
             else
             {
@@ -1357,7 +1357,7 @@ public partial class LicenseView : ActivationServerPage
             sqlOrders = new SqlDataAdapter(lpwebfrontend.IntegrateSearchNSortInSQL(sQuerry, "", sortExpressionData, (pageIndexData == gvData.PageIndex ? false : true), "lv_d", ""), sqlConnection);
 
             sqlOrders.SelectCommand.Parameters.Clear();
-            sqlOrders.SelectCommand.Parameters.AddWithValue("Id", iIdLicValueSet);
+            sqlOrders.SelectCommand.Parameters.AddWithValue("Id", sIdLicValueSet);
             // Type 2 selects the data entries, as opposed to modules (1) and the license file
             // settings (0).
             sqlOrders.SelectCommand.Parameters.AddWithValue("Parttype", "2");
@@ -1477,7 +1477,7 @@ public partial class LicenseView : ActivationServerPage
     private void FillTextboxes(bool copied)
     {
 		string sQuerry;
-		string iIdLicValueSet;
+		string sIdLicValueSet;
 		string sDate;
 
         DraleLia.LicValue hLicValue;
@@ -1492,7 +1492,7 @@ public partial class LicenseView : ActivationServerPage
             // read idlicensevalueset
             if (!string.IsNullOrEmpty(hfIdLicValueSet.Value))
             {
-                iIdLicValueSet = SqlId(hfIdLicValueSet.Value);
+                sIdLicValueSet = SqlId(hfIdLicValueSet.Value);
             }
             else
             {
@@ -1502,14 +1502,14 @@ public partial class LicenseView : ActivationServerPage
             // fill file description
             if (!string.IsNullOrEmpty(hfIdLicValueSet.Value))
             {
-                sQuerry = "select LVSName from tblLicValueSet where idLicValueSet = " + iIdLicValueSet;
+                sQuerry = "select LVSName from tblLicValueSet where idLicValueSet = " + sIdLicValueSet;
                 lblFileDescriptionTxt.Text = dbp.getStr(sQuerry, "LVSName");
             }
 
             // read customer
             if (!string.IsNullOrEmpty(hfIdLicValueSet.Value))
             {
-                sQuerry = "select CI.* from tblCustomerInfo CI inner join tblCustomerInfoWASActivation CIA on CIA.idxCustomerInfo = CI.idCustomerInfo inner join tblLVSActivation LVSA on LVSA.idxWASActivation = CIA.idxWASActivation where LVSA.idxLicValueSet = " + iIdLicValueSet + " and isnull(CI.AddressType, 1) = 1";
+                sQuerry = "select CI.* from tblCustomerInfo CI inner join tblCustomerInfoWASActivation CIA on CIA.idxCustomerInfo = CI.idCustomerInfo inner join tblLVSActivation LVSA on LVSA.idxWASActivation = CIA.idxWASActivation where LVSA.idxLicValueSet = " + sIdLicValueSet + " and isnull(CI.AddressType, 1) = 1";
             }
             else
             {
@@ -1548,7 +1548,7 @@ public partial class LicenseView : ActivationServerPage
             // read wasactivation
             if (!string.IsNullOrEmpty(hfIdLicValueSet.Value))
             {
-                sQuerry = "select A.* from tblWASActivation A inner join tblLVSActivation LVSA on LVSA.idxWASActivation = A.idWASActivation where LVSA.idxLicValueSet = " + iIdLicValueSet;
+                sQuerry = "select A.* from tblWASActivation A inner join tblLVSActivation LVSA on LVSA.idxWASActivation = A.idWASActivation where LVSA.idxLicValueSet = " + sIdLicValueSet;
             }
             
             if (hWASActivations.readCollFromDB(dbp, sQuerry))
@@ -1585,7 +1585,7 @@ public partial class LicenseView : ActivationServerPage
             sQuerry = "select LVS.* from tblLicValueSet LVS";
             if (!string.IsNullOrEmpty(hfIdLicValueSet.Value))
             {
-                sQuerry += " where LVS.idLicValueSet = " + iIdLicValueSet;
+                sQuerry += " where LVS.idLicValueSet = " + sIdLicValueSet;
             }
 
             DateTime dLastChanged = DateTime.MinValue;
@@ -1598,7 +1598,7 @@ public partial class LicenseView : ActivationServerPage
             sQuerry += "inner join tblLicValueSet LVS on LVG.idxLicValueSet = LVS.idLicValueSet ";
             if (!string.IsNullOrEmpty(hfIdLicValueSet.Value))
             {
-                sQuerry += "inner join tblLVSActivation LVA on LVA.idxLicValueSet = LVS.idLicValueSet and LVS.idLicValueSet = " + iIdLicValueSet + " ";
+                sQuerry += "inner join tblLVSActivation LVA on LVA.idxLicValueSet = LVS.idLicValueSet and LVS.idLicValueSet = " + sIdLicValueSet + " ";
                 sQuerry += "inner join tblWASActivation Act on Act.idWASActivation = LVA.idxWASActivation ";
             }
             sQuerry += "left join tblLVSCtrl LVSC on LVSC.Grouptype = LVG.Grouptype and LVSC.Projectname = IsNull((select distinct(Projectname) from tblLVSCtrl where Projectname = Act.Projectname), '*') ";
@@ -1804,7 +1804,7 @@ public partial class LicenseView : ActivationServerPage
             {
                 // Entries with no AddressType count as customers (the first customer query uses
                 // 1). Only AddressType 2 fills the reseller.
-                sQuerry = "select CI.* from tblCustomerInfo CI inner join tblCustomerInfoWASActivation CIA on CIA.idxCustomerInfo = CI.idCustomerInfo inner join tblLVSActivation LVSA on LVSA.idxWASActivation = CIA.idxWASActivation where LVSA.idxLicValueSet = " + iIdLicValueSet + " and isnull(CI.AddressType, 1) = 2";
+                sQuerry = "select CI.* from tblCustomerInfo CI inner join tblCustomerInfoWASActivation CIA on CIA.idxCustomerInfo = CI.idCustomerInfo inner join tblLVSActivation LVSA on LVSA.idxWASActivation = CIA.idxWASActivation where LVSA.idxLicValueSet = " + sIdLicValueSet + " and isnull(CI.AddressType, 1) = 2";
             }
             else
             {
@@ -1840,7 +1840,7 @@ public partial class LicenseView : ActivationServerPage
             sQuerry = "";
             try
             {
-                sQuerry = "select LastUploaded from tblLicValueSet where idLicValueSet = " + iIdLicValueSet;
+                sQuerry = "select LastUploaded from tblLicValueSet where idLicValueSet = " + sIdLicValueSet;
                 dLastChanged = dbp.getDate(sQuerry, "LastUploaded");
                 // DateTime.MinValue means no upload is recorded, and the label keeps its markup
                 // text.
@@ -1858,7 +1858,7 @@ public partial class LicenseView : ActivationServerPage
             sQuerry = "";
             try
             {
-                sQuerry = "select LastDownloaded from tblLicValueSet where idLicValueSet = " + iIdLicValueSet;
+                sQuerry = "select LastDownloaded from tblLicValueSet where idLicValueSet = " + sIdLicValueSet;
                 dLastChanged = dbp.getDate(sQuerry, "LastDownloaded");
                 if (dLastChanged != DateTime.MinValue)
                 {

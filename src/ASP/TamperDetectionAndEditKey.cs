@@ -503,15 +503,15 @@ namespace ASP {
         /// this query's RequestTime ascending order, and an index beyond the row count throws and
         /// is only logged.
         /// </summary>
-        private void Deaktivate(int Index) {
+        private void Deactivate(int Index) {
             try {
                 string connStr = MelriRa.ASConfiguration.ConnectionString;
                 SqlConnection dbConnection = new SqlConnection(connStr);
                 string selectStr = "SELECT H.idHistory, A.idWASActivation, A.Tries, R.Projectname, R.Customername, R.Hostname, R.LicenceID, R.TheKey, R.Requesttype, R.RequestTime, H.Active FROM tblWASRequest R INNER JOIN tblHistory H ON R.idWASRequest=H.idxWASRequest INNER JOIN tblWASActivation A ON H.idxWASActivation=A.idWASActivation AND A.Keytype=3 AND H.Active=1 AND (R.Requesttype=4 OR R.Requesttype=5) AND A.idWASActivation=" + ActivationIdForSql() + " ORDER BY R.RequestTime ASC";
 
                 SqlDataAdapter sqlData = new SqlDataAdapter(selectStr, dbConnection);
-                DataSet dataTable = new DataSet();
-                sqlData.Fill(dataTable);
+                DataSet dataSet = new DataSet();
+                sqlData.Fill(dataSet);
 
                 int idWASActivation = 0;
                 int idHistory = 0;
@@ -520,18 +520,18 @@ namespace ASP {
                 // Columns are matched by lower-cased caption, so the casing in the SELECT list
                 // does not matter. The scan stops early once all three values are positive, and
                 // any value not found stays 0.
-                for (int i = 0; i < dataTable.Tables[0].Columns.Count; i++) {
-                    switch (dataTable.Tables[0].Columns[i].Caption.ToLower()) {
+                for (int i = 0; i < dataSet.Tables[0].Columns.Count; i++) {
+                    switch (dataSet.Tables[0].Columns[i].Caption.ToLower()) {
                         case "idwasactivation":
-                            idWASActivation = Convert.ToInt32(dataTable.Tables[0].Rows[Index].ItemArray.GetValue(i).ToString());
+                            idWASActivation = Convert.ToInt32(dataSet.Tables[0].Rows[Index].ItemArray.GetValue(i).ToString());
                             break;
 
                         case "idhistory":
-                            idHistory = Convert.ToInt32(dataTable.Tables[0].Rows[Index].ItemArray.GetValue(i).ToString());
+                            idHistory = Convert.ToInt32(dataSet.Tables[0].Rows[Index].ItemArray.GetValue(i).ToString());
                             break;
 
                         case "tries":
-                            tries = Convert.ToInt32(dataTable.Tables[0].Rows[Index].ItemArray.GetValue(i).ToString());
+                            tries = Convert.ToInt32(dataSet.Tables[0].Rows[Index].ItemArray.GetValue(i).ToString());
                             break;
                     }
 
@@ -580,7 +580,7 @@ namespace ASP {
         private void InitAttributes() {
             log.Debug("EditActs.InitAttributes called");
             string fields = "R.idWASRequest, R.Projectname, R.Customername, R.Hostname, R.LicenceID, R.TheKey, R.Requesttype, R.RequestTime, H.idHistory, H.Active, A.idWASActivation, A.Tries";
-            // Its filter matches the query in Deaktivate, so both list the same rows in the same
+            // Its filter matches the query in Deactivate, so both list the same rows in the same
             // order.
             sCheckDeactSQL = "SELECT " + fields + " FROM tblWASRequest R INNER JOIN tblHistory H ON R.idWASRequest=H.idxWASRequest INNER JOIN tblWASActivation A ON H.idxWASActivation=A.idWASActivation AND A.Keytype=3 AND H.Active=1 AND (R.Requesttype=4 OR R.Requesttype=5) AND A.idWASActivation = " + ActivationIdForSql() + " ORDER BY R.RequestTime ASC";
 

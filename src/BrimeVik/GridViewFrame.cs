@@ -272,8 +272,8 @@ namespace BrimeVik {
                                 // -1 means no column in the source matches the depending field, so
                                 // the value is formatted without a depending value.
                                 if (depCol != -1) {
-                                    string depingval = dgSource.Rows[iIndex].ItemArray.GetValue(depCol).ToString();
-                                    e.Row.Cells[iCol].Text = df.ManipulationData.DB2DisplayValue(e.Row.Cells[iCol].Text, depingval);
+                                    string dependingValue = dgSource.Rows[iIndex].ItemArray.GetValue(depCol).ToString();
+                                    e.Row.Cells[iCol].Text = df.ManipulationData.DB2DisplayValue(e.Row.Cells[iCol].Text, dependingValue);
                                 } else {
                                     e.Row.Cells[iCol].Text = df.ManipulationData.DB2DisplayValue(e.Row.Cells[iCol].Text, "");
                                 }

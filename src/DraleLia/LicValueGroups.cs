@@ -151,9 +151,9 @@ namespace DraleLia
         /// </summary>
         public bool addLicenceData(int token, string value, bool overwriteServerChanges)
         {
-            LicValueGroup wdg = this.getLicenceGroup(true);
+            LicValueGroup licValueGroup = this.getLicenceGroup(true);
 
-            return wdg.addLicenceData(
+            return licValueGroup.addLicenceData(
                 token,
                 value,
                 overwriteServerChanges
@@ -162,9 +162,9 @@ namespace DraleLia
 
         public bool addLicenceKey(string key, bool isVisible, bool overwriteServerChanges)
         {
-            LicValueGroup wdg = this.getLicenceGroup(true);
+            LicValueGroup licValueGroup = this.getLicenceGroup(true);
 
-            return wdg.addLicenceKey(
+            return licValueGroup.addLicenceKey(
                 key,
                 isVisible,
                 overwriteServerChanges
@@ -180,9 +180,9 @@ namespace DraleLia
         /// </summary>
         public bool addModuleData(string moduleID, int token, string value, bool overwriteServerChanges)
         {
-            LicValueGroup wdg = this.getModuleGroup(moduleID, true);
+            LicValueGroup licValueGroup = this.getModuleGroup(moduleID, true);
 
-            return wdg.addModuleData(
+            return licValueGroup.addModuleData(
                 token,
                 value,
                 overwriteServerChanges
@@ -191,9 +191,9 @@ namespace DraleLia
 
         public bool addModuleKey(string moduleID, string key, bool isVisible, bool overwriteServerChanges)
         {
-            LicValueGroup wdg = this.getModuleGroup(moduleID, true);
+            LicValueGroup licValueGroup = this.getModuleGroup(moduleID, true);
 
-            return wdg.addModuleKey(
+            return licValueGroup.addModuleKey(
                 key,
                 isVisible,
                 overwriteServerChanges
@@ -202,9 +202,9 @@ namespace DraleLia
 
         public bool addModuleUser(string moduleID, string user, string usertype, bool isDeactivated, bool useIsDeactivated, string lastValidation, bool overwriteServerChanges)
         {
-            LicValueGroup wdg = this.getModuleGroup(moduleID, true);
+            LicValueGroup licValueGroup = this.getModuleGroup(moduleID, true);
 
-            return wdg.addModuleUser(
+            return licValueGroup.addModuleUser(
                 user,
                 usertype,
                 isDeactivated,
@@ -220,9 +220,9 @@ namespace DraleLia
 
         public bool addConfigData(string configname, string configvalue, bool useValue, bool isVisible, bool useIsVisible, bool isSystem, bool useIsSystem, int tag, bool useTag, bool overwriteServerChanges)
         {
-            LicValueGroup wdg = this.getConfigGroup(true);
+            LicValueGroup licValueGroup = this.getConfigGroup(true);
 
-            return wdg.addConfigData(
+            return licValueGroup.addConfigData(
                 configname,
                 configvalue,
                 useValue,
@@ -246,21 +246,21 @@ namespace DraleLia
         /// </summary>
         public void fillLicenceData(System.Collections.ArrayList al, int mode)
         {
-            LicValueGroup wdg = this.getLicenceGroup(false);
+            LicValueGroup licValueGroup = this.getLicenceGroup(false);
 
-            if (wdg != null)
+            if (licValueGroup != null)
             {
-                wdg.fillLicenceData(al, mode);
+                licValueGroup.fillLicenceData(al, mode);
             }
         }
 
         public void fillLicenceKeysData(System.Collections.ArrayList al, int mode)
         {
-            LicValueGroup wdg = this.getLicenceGroup(false);
+            LicValueGroup licValueGroup = this.getLicenceGroup(false);
 
-            if (wdg != null)
+            if (licValueGroup != null)
             {
-                wdg.fillLicenceKeysData(al, mode);
+                licValueGroup.fillLicenceKeysData(al, mode);
             }
         }
 
@@ -283,11 +283,11 @@ namespace DraleLia
         {
             // The config group is only looked up, never created, so a set without config values
             // adds nothing.
-            LicValueGroup wdg = this.getConfigGroup(false);
+            LicValueGroup licValueGroup = this.getConfigGroup(false);
 
-            if (wdg != null)
+            if (licValueGroup != null)
             {
-                wdg.fillConfigsData(al, mode);
+                licValueGroup.fillConfigsData(al, mode);
             }
         }
         #endregion

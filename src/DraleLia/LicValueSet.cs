@@ -284,7 +284,7 @@ namespace DraleLia
         private void splitIntoConfigData(string sToken, ref int iXItem, ref int iXToken)
         {
             int iPos;
-            string sGarbage;
+            string sConfItem;
             string sConfName;
             string sConfType;
 
@@ -296,8 +296,8 @@ namespace DraleLia
                 sConfName = sToken.Substring(0, iPos);
                 sConfType = sToken.Substring(iPos + 2);
 
-                sGarbage = sConfName;
-                iXItem = SWUtil.strToIntDef(sGarbage, -1);
+                sConfItem = sConfName;
+                iXItem = SWUtil.strToIntDef(sConfItem, -1);
                 // The type part must start with 'C'; anything else yields token -1.
                 if (sConfType.Substring(0, 1).Equals("C"))
                 {

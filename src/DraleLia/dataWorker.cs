@@ -323,11 +323,11 @@ namespace DraleLia
                         {
                             if (useLicUploader)
                             {
-                                int lupltoret = licuploader.storeUploadedLic(dbp, false, act.getFieldByName("idWASActivation").AsInteger, null, false);
-                                if (lupltoret != 0)
+                                int uploadResult = licuploader.storeUploadedLic(dbp, false, act.getFieldByName("idWASActivation").AsInteger, null, false);
+                                if (uploadResult != 0)
                                 {				                    		
                                     uploadedLVS = 0;
-                                    log.Warn ("Storing uploaded lic data failed with error " + lupltoret);
+                                    log.Warn ("Storing uploaded lic data failed with error " + uploadResult);
                                     toreturn = errorDictionary.ERROR_LP_STD_SERVERERROR;
                                 }// if
                                 else

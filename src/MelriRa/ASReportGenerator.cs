@@ -20,19 +20,19 @@ namespace MelriRa
         /// <summary>
         /// With all filter values empty, no filter block is written.
         /// </summary>
-        public bool GenerateReport(string filename, string reportName, GridViewFrame frame, DraleLiaFrontend lpwebfrontent, SJDBProperty dbp)
+        public bool GenerateReport(string filename, string reportName, GridViewFrame frame, DraleLiaFrontend lpwebfrontend, SJDBProperty dbp)
         {
-            return GenerateReport(filename, reportName, frame, lpwebfrontent, dbp, "", "", "", "", "", "", "", "");
+            return GenerateReport(filename, reportName, frame, lpwebfrontend, dbp, "", "", "", "", "", "", "", "");
         }
 
         public bool GenerateReport(string filename, string reportName, GridViewFrame frame, 
-                                    DraleLiaFrontend lpwebfrontent, SJDBProperty dbp, 
+                                    DraleLiaFrontend lpwebfrontend, SJDBProperty dbp, 
                                     string prj, string key, string from, string to, string field, string cond, string val, string cust)
         {
 
             bool ret = true;
             string str;
-            string unternehmen, employee;
+            string companyName, employee;
 
             try
             {
@@ -71,19 +71,19 @@ namespace MelriRa
                     sheetData.Append(row);
 
                     row = new Row();
-                    cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontent.Language, 472)))) { DataType = CellValues.InlineString };
+                    cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontend.Language, 472)))) { DataType = CellValues.InlineString };
                     row.Append(cell);
                     sheetData.Append(row);
 
                     // The name reads "Firstname Lastname". The company is appended only when the
                     // query returns a non-empty value, giving "Firstname Lastname, Company".
-                    employee = lpwebfrontent.userloggedin.getFieldByName("Firstname").AsString + " " +
-                               lpwebfrontent.userloggedin.getFieldByName("Lastname").AsString;
-                    unternehmen = dbp.getStr("select Companyname from tblCompanyinformation", "Companyname");
+                    employee = lpwebfrontend.userloggedin.getFieldByName("Firstname").AsString + " " +
+                               lpwebfrontend.userloggedin.getFieldByName("Lastname").AsString;
+                    companyName = dbp.getStr("select Companyname from tblCompanyinformation", "Companyname");
                     str = employee;
-                    if (!String.IsNullOrEmpty(unternehmen))
+                    if (!String.IsNullOrEmpty(companyName))
                     {
-                        str += ", " + unternehmen;
+                        str += ", " + companyName;
                     }
 
                     row = new Row();
@@ -94,7 +94,7 @@ namespace MelriRa
                     row = new Row();
                     // The current time is first formatted with the "G" pattern of the thread's
                     // current culture, then converted for display.
-                    cell = new Cell(new InlineString(new Text(lpwebfrontent.DataManipulation.DateTime.DB2DisplayValue(DateTime.Now.ToString("G"), "")))) { DataType = CellValues.InlineString };
+                    cell = new Cell(new InlineString(new Text(lpwebfrontend.DataManipulation.DateTime.DB2DisplayValue(DateTime.Now.ToString("G"), "")))) { DataType = CellValues.InlineString };
                     row.Append(cell);
                     sheetData.Append(row);
 
@@ -121,7 +121,7 @@ namespace MelriRa
                             row = new Row();
                             cell = new Cell(new InlineString(new Text(""))) { DataType = CellValues.InlineString };
                             row.Append(cell);
-                            cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontent.Language, 40) + ":"))) { DataType = CellValues.InlineString };
+                            cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontend.Language, 40) + ":"))) { DataType = CellValues.InlineString };
                             row.Append(cell);
                             cell = new Cell(new InlineString(new Text(prj))) { DataType = CellValues.InlineString };
                             row.Append(cell);
@@ -133,7 +133,7 @@ namespace MelriRa
                             row = new Row();
                             cell = new Cell(new InlineString(new Text(""))) { DataType = CellValues.InlineString };
                             row.Append(cell);
-                            cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontent.Language, 39) + ":"))) { DataType = CellValues.InlineString };
+                            cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontend.Language, 39) + ":"))) { DataType = CellValues.InlineString };
                             row.Append(cell);
                             cell = new Cell(new InlineString(new Text(key))) { DataType = CellValues.InlineString };
                             row.Append(cell);
@@ -145,7 +145,7 @@ namespace MelriRa
                             row = new Row();
                             cell = new Cell(new InlineString(new Text(""))) { DataType = CellValues.InlineString };
                             row.Append(cell);
-                            cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontent.Language, 38) + ":"))) { DataType = CellValues.InlineString };
+                            cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontend.Language, 38) + ":"))) { DataType = CellValues.InlineString };
                             row.Append(cell);
                             cell = new Cell(new InlineString(new Text(cust))) { DataType = CellValues.InlineString };
                             row.Append(cell);
@@ -177,11 +177,11 @@ namespace MelriRa
                                 row = new Row();
                                 cell = new Cell(new InlineString(new Text(""))) { DataType = CellValues.InlineString };
                                 row.Append(cell);
-                                cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontent.Language, 51) + ":"))) { DataType = CellValues.InlineString };
+                                cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontend.Language, 51) + ":"))) { DataType = CellValues.InlineString };
                                 row.Append(cell);
                                 cell = new Cell(new InlineString(new Text(from))) { DataType = CellValues.InlineString };
                                 row.Append(cell);
-                                cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontent.Language, 52) + ":"))) { DataType = CellValues.InlineString };
+                                cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontend.Language, 52) + ":"))) { DataType = CellValues.InlineString };
                                 row.Append(cell);
                                 cell = new Cell(new InlineString(new Text(to))) { DataType = CellValues.InlineString };
                                 row.Append(cell);
@@ -194,7 +194,7 @@ namespace MelriRa
                                     row = new Row();
                                     cell = new Cell(new InlineString(new Text(""))) { DataType = CellValues.InlineString };
                                     row.Append(cell);
-                                    cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontent.Language, 51) + ":"))) { DataType = CellValues.InlineString };
+                                    cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontend.Language, 51) + ":"))) { DataType = CellValues.InlineString };
                                     row.Append(cell);
                                     cell = new Cell(new InlineString(new Text(from))) { DataType = CellValues.InlineString };
                                     row.Append(cell);
@@ -205,7 +205,7 @@ namespace MelriRa
                                     row = new Row();
                                     cell = new Cell(new InlineString(new Text(""))) { DataType = CellValues.InlineString };
                                     row.Append(cell);
-                                    cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontent.Language, 52) + ":"))) { DataType = CellValues.InlineString };
+                                    cell = new Cell(new InlineString(new Text(LanguageCollection.getTextForID(lpwebfrontend.Language, 52) + ":"))) { DataType = CellValues.InlineString };
                                     row.Append(cell);
                                     cell = new Cell(new InlineString(new Text(to))) { DataType = CellValues.InlineString };
                                     row.Append(cell);

@@ -474,9 +474,9 @@ namespace MelriRa {
                                         if (searchField == "Result" && !string.IsNullOrEmpty(lpwebfrontend.DataManipulation.RequestResult.ValueFromDepending(resultArray[loop1].Split('=')[1].Trim())))
                                         {
                                             myValue = Convert.ToInt32(lpwebfrontend.DataManipulation.RequestResult.ValueFromDepending(resultArray[loop1].Split('=')[1].Trim()));
-                                            ZaldeTro.ManipulationField mnpltnfld = lpwebfrontend.DataManipulation.RequestResult.DependingFieldForValue(resultArray[loop1].Split('=')[1].Trim());
+                                            ZaldeTro.ManipulationField manipulationField = lpwebfrontend.DataManipulation.RequestResult.DependingFieldForValue(resultArray[loop1].Split('=')[1].Trim());
                                             prepareSearchCondition(searchType, ref result4Search);
-                                            result4Search_tblHistory = result4Search_tblHistory + " " + mnpltnfld.DataField + " = " + resultArray[loop1].Split('=')[1].Trim() + "";
+                                            result4Search_tblHistory = result4Search_tblHistory + " " + manipulationField.DataField + " = " + resultArray[loop1].Split('=')[1].Trim() + "";
                                         }
                                         else
                                         {
@@ -514,9 +514,9 @@ namespace MelriRa {
                                         if (searchField == "Result" && !string.IsNullOrEmpty(lpwebfrontend.DataManipulation.RequestResult.ValueFromDepending(resultArray[loop1])))
                                         {
                                             myValue = Convert.ToInt32(lpwebfrontend.DataManipulation.RequestResult.ValueFromDepending(resultArray[loop1]));
-                                            ZaldeTro.ManipulationField mnpltnfield = lpwebfrontend.DataManipulation.RequestResult.DependingFieldForValue(resultArray[loop1]);
+                                            ZaldeTro.ManipulationField manipulationField = lpwebfrontend.DataManipulation.RequestResult.DependingFieldForValue(resultArray[loop1]);
                                             prepareSearchCondition(searchType, ref result4Search);
-                                            result4Search = result4Search + " " + mnpltnfield.DataField + " = " + resultArray[loop1] + "";
+                                            result4Search = result4Search + " " + manipulationField.DataField + " = " + resultArray[loop1] + "";
                                         }
                                         else
                                         {
@@ -565,9 +565,9 @@ namespace MelriRa {
                                 if (searchField.ToLower() == "vr.result" && !string.IsNullOrEmpty(lpwebfrontend.DataManipulation.RequestResult.ValueFromDepending(searchValue)))
                                 {
                                     myValue = Convert.ToInt32(lpwebfrontend.DataManipulation.RequestResult.ValueFromDepending(searchValue));
-                                    ZaldeTro.ManipulationField mnpltnfld = lpwebfrontend.DataManipulation.RequestResult.DependingFieldForValue(searchValue);
+                                    ZaldeTro.ManipulationField manipulationField = lpwebfrontend.DataManipulation.RequestResult.DependingFieldForValue(searchValue);
                                     prepareSearchCondition(searchType, ref query);
-                                    query = query + " " + mnpltnfld.DataField + " = " + searchValue + "";
+                                    query = query + " " + manipulationField.DataField + " = " + searchValue + "";
                                 }
                                 else
                                 {

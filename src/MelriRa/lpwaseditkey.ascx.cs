@@ -713,23 +713,23 @@ namespace MelriRa
                                 if (String.IsNullOrEmpty(sModId))
                                     break;
 
-                                WebProject pja = null;
+                                WebProject webProject = null;
                                 // This depends on "projectname" having been handled first.
                                 // Otherwise the raw module id is shown, and bModuleName defers the
                                 // lookup to the project case.
                                 if (!String.IsNullOrEmpty(lblProjectnameTxt.Text))
-                                    pja = ASConfiguration.Projects.getProjectByIdOrDesc(lblProjectnameTxt.Text);
+                                    webProject = ASConfiguration.Projects.getProjectByIdOrDesc(lblProjectnameTxt.Text);
 
-                                if (pja != null && lpwebfrontend.userloggedin.getFieldByName("ShowModulename").AsBoolean)
+                                if (webProject != null && lpwebfrontend.userloggedin.getFieldByName("ShowModulename").AsBoolean)
                                 {
                                     // Module name requested: get it from ProjectXMLFile info (if existent)    
-                                    if (pja.ProjectXMLFile == null)
+                                    if (webProject.ProjectXMLFile == null)
                                     {
-                                        log.Info("The project " + pja.ProjectID + " has no ProjectXMLFile information!");
+                                        log.Info("The project " + webProject.ProjectID + " has no ProjectXMLFile information!");
                                     }
                                     else
                                     {
-                                        LPModule lpm = pja.ProjectXMLFile[sModId];
+                                        LPModule lpm = webProject.ProjectXMLFile[sModId];
                                         if (lpm != null)
                                         {
                                             lblModuleIdTxt.Text = lpm.ModuleName;
