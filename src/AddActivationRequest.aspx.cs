@@ -197,7 +197,7 @@ public partial class AddActivationRequest : ActivationServerPage, IRequiresSessi
                         waActivation = waActivations[0] as WASActivation;
 
                         waActivation.getFieldByName("Created").AsDate = DateTime.Now;
-                        waActivation.getFieldByName("CreatedBy").AsString = (string)lpwebfrontend.userloggedin.getFieldByName("Alias").AsString;
+                        waActivation.getFieldByName("CreatedBy").AsString = lpwebfrontend.userloggedin.getFieldByName("Alias").AsString;
 
                         if (!waActivations.storeCollInDB(dbp))
                         {

@@ -105,8 +105,7 @@ public partial class CreateAdditionalKey : ActivationServerPage, System.Web.Sess
 
 	[AjaxPro.AjaxMethod(HttpSessionStateRequirement.Read)]
 	public string GetLookupResult(string field) {
-		string result = DraleLiaFrontend.HandleCustomerLookupResult(this.Session, field);
-		return result;
+		return DraleLiaFrontend.HandleCustomerLookupResult(this.Session, field);
 	}
 	#endregion
 

@@ -1240,11 +1240,11 @@ public partial class ManageActivations : ActivationServerPage, System.Web.Sessio
             gvFrame = gvfRequests;
         }
 
-        String sFile = Session["UserDirectory"].ToString() + ((String) lblHeader.Text).Replace(" ", "") + ".xlsx";
+        String sFile = Session["UserDirectory"].ToString() + lblHeader.Text.Replace(" ", "") + ".xlsx";
 
         if (asReportGenerator.GenerateReport(sFile, lblHeader.Text, gvFrame, lpwebfrontend, dbp, ddlProjects.SelectedItem.Text, tbEntrykey.Text, tbStartDate.Text, tbEndDate.Text, ddlSearchField.SelectedValue, ddlSearchCondition.SelectedValue, tbSearchvalue.Text, tbCustomername.Text))
         {
-            String sLocation = "pagecontent/UserDirectories/" + Session.SessionID + "/" + ((string)lblHeader.Text).Replace(" ", "") + ".xlsx";
+            String sLocation = "pagecontent/UserDirectories/" + Session.SessionID + "/" + lblHeader.Text.Replace(" ", "") + ".xlsx";
             Response.Redirect(sLocation);
         }
         else

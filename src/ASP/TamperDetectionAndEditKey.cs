@@ -811,7 +811,7 @@ namespace ASP {
                 if (IsPostBack == false) {
                     gvRequests.AllowPaging = true;
                     if (lpwebfrontend.userloggedin.getFieldByName("GridRowCount").AsInteger > 0) {
-                        gvRequests.PageSize = ((int)(lpwebfrontend.userloggedin.getFieldByName("GridRowCount").AsInteger));
+                        gvRequests.PageSize = lpwebfrontend.userloggedin.getFieldByName("GridRowCount").AsInteger;
                     }
                     else {
                         gvRequests.PageSize = 25;
@@ -851,37 +851,37 @@ namespace ASP {
         protected void gvRequests_PageIndexChanging(object sender, System.Web.UI.WebControls.GridViewPageEventArgs e) {
             // Paging one grid keeps the other grids on their current pages and passes empty sort
             // expressions.
-            FillGrids((int)(e.NewPageIndex), (int)(this.gvCheckDeactivate.PageIndex), 0, (int)(this.gvLicenses.PageIndex), "", "", "", "");
+            FillGrids(e.NewPageIndex, this.gvCheckDeactivate.PageIndex, 0, this.gvLicenses.PageIndex, "", "", "", "");
         }
         
         protected void gvCheckDeactivate_PageIndexChanging(object sender, System.Web.UI.WebControls.GridViewPageEventArgs e) {
-            FillGrids((int)(this.gvRequests.PageIndex), (int)(e.NewPageIndex), 0, (int)(this.gvLicenses.PageIndex), "", "", "", "");
+            FillGrids(this.gvRequests.PageIndex, e.NewPageIndex, 0, this.gvLicenses.PageIndex, "", "", "", "");
         }
         
         protected void gvHistory_PageIndexChanging(object sender, System.Web.UI.WebControls.GridViewPageEventArgs e) {
-            FillGrids((int)(this.gvRequests.PageIndex), (int)(this.gvCheckDeactivate.PageIndex), (int)(e.NewPageIndex), (int)(this.gvLicenses.PageIndex), "", "", "", "");
+            FillGrids(this.gvRequests.PageIndex, this.gvCheckDeactivate.PageIndex, e.NewPageIndex, this.gvLicenses.PageIndex, "", "", "", "");
         }
         
         protected void gvLicenses_PageIndexChanging(object sender, System.Web.UI.WebControls.GridViewPageEventArgs e) {
-            FillGrids((int)(this.gvRequests.PageIndex), (int)(this.gvCheckDeactivate.PageIndex), 0, (int)(e.NewPageIndex), "", "", "", "");
+            FillGrids(this.gvRequests.PageIndex, this.gvCheckDeactivate.PageIndex, 0, e.NewPageIndex, "", "", "", "");
         }
         
         protected void gvRequests_Sorting(object sender, System.Web.UI.WebControls.GridViewSortEventArgs e) {
             // Sorting a grid sends it back to page 0 and keeps the other grids on their current
             // pages.
-            FillGrids(0, (int)(this.gvCheckDeactivate.PageIndex), 0, (int)(this.gvLicenses.PageIndex), e.SortExpression, "", "", "");
+            FillGrids(0, this.gvCheckDeactivate.PageIndex, 0, this.gvLicenses.PageIndex, e.SortExpression, "", "", "");
         }
         
         protected void gvCheckDeactivate_Sorting(object sender, System.Web.UI.WebControls.GridViewSortEventArgs e) {
-            FillGrids((int)(this.gvRequests.PageIndex), 0, 0, (int)(this.gvLicenses.PageIndex), "", e.SortExpression, "", "");
+            FillGrids(this.gvRequests.PageIndex, 0, 0, this.gvLicenses.PageIndex, "", e.SortExpression, "", "");
         }
         
         protected void gvHistory_Sorting(object sender, System.Web.UI.WebControls.GridViewSortEventArgs e) {
-            FillGrids((int)(this.gvRequests.PageIndex), (int)(this.gvCheckDeactivate.PageIndex), 0, (int)(this.gvLicenses.PageIndex), "", "", e.SortExpression, "");
+            FillGrids(this.gvRequests.PageIndex, this.gvCheckDeactivate.PageIndex, 0, this.gvLicenses.PageIndex, "", "", e.SortExpression, "");
         }
         
         protected void gvLicenses_Sorting(object sender, System.Web.UI.WebControls.GridViewSortEventArgs e) {
-            FillGrids((int)(this.gvRequests.PageIndex), (int)(this.gvCheckDeactivate.PageIndex), 0, 0, "", "", "", e.SortExpression);
+            FillGrids(this.gvRequests.PageIndex, this.gvCheckDeactivate.PageIndex, 0, 0, "", "", "", e.SortExpression);
         }
         
         protected void lbLicenseInfo_Click(object sender, System.EventArgs e) {

@@ -307,7 +307,7 @@ namespace MelriRa {
                   string keyLine;
                   while ((keyLine = kFile.ReadLine()) != null) {
                     if (keyLine != "") {
-                      keys += keyLine.ToString();
+                      keys += keyLine;
                     }
                     keys += "<br/>";
                   }

@@ -287,7 +287,7 @@ namespace PelteLin.NET
                             {
                                 log.Warn("no rows for identity!");
                             }
-                            log.Debug("No of fields: " + Convert.ToInt32(query.ResultSet.FieldCount));
+                            log.Debug("No of fields: " + query.ResultSet.FieldCount);
                             
                             //get db-null
                             if (query.ResultSet.HasRows && query.ResultSet.IsDBNull(0))

@@ -311,7 +311,7 @@ namespace ZaldeTro {
                     sToken += sString[i];
                 }
             }
-            if (sToken.ToString() != "")
+            if (sToken != "")
                 al.Add(sToken);
             return al;
         }
