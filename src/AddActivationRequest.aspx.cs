@@ -1382,7 +1382,7 @@ public partial class AddActivationRequest : ActivationServerPage, IRequiresSessi
     [AjaxMethod(HttpSessionStateRequirement.ReadWrite)]
     public void PrepareLookup(string field, string customer, string project)
     {
-        clLookup.PrepareLookup(field, customer, project, Session, 2);
+        clLookup.PrepareLookup(field, customer, project, Session, (int)LookupModes.WITH_RESELLER);
     }
 
   /// <summary>

@@ -100,7 +100,7 @@ public partial class CreateAdditionalKey : ActivationServerPage, System.Web.Sess
 
 	[AjaxPro.AjaxMethod(HttpSessionStateRequirement.ReadWrite)]
 	public void PrepareLookup(string field) {
-		clLookup.PrepareLookup(field, "", "", this.Session, 2);
+		clLookup.PrepareLookup(field, "", "", this.Session, (int)LookupModes.WITH_RESELLER);
 	}
 
 	[AjaxPro.AjaxMethod(HttpSessionStateRequirement.Read)]

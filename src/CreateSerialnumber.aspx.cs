@@ -199,7 +199,7 @@ public class CreateSerialnumber : ActivationServerPage
     [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.ReadWrite)]
     public void PrepareLookup(string field)
     {
-        clLookup.PrepareLookup(field, "", "", Session, 2);
+        clLookup.PrepareLookup(field, "", "", Session, (int)LookupModes.WITH_RESELLER);
     }
 
     [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
@@ -227,7 +227,7 @@ public class CreateSerialnumber : ActivationServerPage
     {
         if(prj.ProjectXMLFile != null && !string.IsNullOrEmpty(prj.ProjectXMLFile.Reseller))
         {
-            var reseller = CustomerInfo.ReadByName(dbp, prj.ProjectXMLFile.Reseller, 2);
+            var reseller = CustomerInfo.ReadByName(dbp, prj.ProjectXMLFile.Reseller, CustomerInfo.ADDRESSTYPE_RESELLER);
             if(reseller != null)
             {
                 if(ajaxRequest)

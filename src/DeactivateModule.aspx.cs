@@ -190,11 +190,11 @@ public class DeactivateModule : ActivationServerPage, System.Web.SessionState.IR
                     {
                         switch (ci.getFieldByName("AddressType").AsInteger)
                         {
-                            case 1:
+                            case CustomerInfo.ADDRESSTYPE_CUSTOMER:
                                 lblCustomerTxt.Text = ci.getFieldByName("CompanyName").AsString;
                                 break;
 
-                            case 2:
+                            case CustomerInfo.ADDRESSTYPE_RESELLER:
                                 lblResellerTxt.Text = ci.getFieldByName("CompanyName").AsString;
                                 break;
 
@@ -747,7 +747,7 @@ public class DeactivateModule : ActivationServerPage, System.Web.SessionState.IR
     [AjaxPro.AjaxMethod(HttpSessionStateRequirement.ReadWrite)]
     public void PrepareLookup(string field)
     {
-        clLookup.PrepareLookup(field, "", "", this.Session, 2);
+        clLookup.PrepareLookup(field, "", "", this.Session, (int)LookupModes.WITH_RESELLER);
     }
   
     [AjaxPro.AjaxMethod(HttpSessionStateRequirement.Read)]

@@ -633,7 +633,7 @@ public partial class Import : ActivationServerPage, System.Web.SessionState.IReq
     [AjaxMethod(HttpSessionStateRequirement.ReadWrite)]
     public void PrepareLookup(string field)
     {
-        clLookup.PrepareLookup(field, string.Empty, string.Empty, Session, 2);
+        clLookup.PrepareLookup(field, string.Empty, string.Empty, Session, (int)LookupModes.WITH_RESELLER);
     }
 
     [AjaxMethod(HttpSessionStateRequirement.Read)]

@@ -785,7 +785,7 @@ public class KeyGeneratorForm : System.Web.UI.Page, System.Web.SessionState.IReq
                     if (!String.IsNullOrEmpty(_reseller))
                     {
                         log.Debug("Search for reseller: " + _reseller);
-                        ci = DraleLia.CustomerInfo.ReadByName(dbp, _reseller, 2);
+                        ci = DraleLia.CustomerInfo.ReadByName(dbp, _reseller, DraleLia.CustomerInfo.ADDRESSTYPE_RESELLER);
                         if (ci == null)
                         {
                             log.Debug("Reseller " + _reseller + " not found, create it!");
@@ -799,7 +799,7 @@ public class KeyGeneratorForm : System.Web.UI.Page, System.Web.SessionState.IReq
                             ci.getFieldByName("ZIP").AsString = _postalCode;
                             ci.getFieldByName("Country").AsString = _country;
                             ci.getFieldByName("eMail").AsString = _email;
-                            ci.getFieldByName("AddressType").AsInteger = 2;
+                            ci.getFieldByName("AddressType").AsInteger = DraleLia.CustomerInfo.ADDRESSTYPE_RESELLER;
                             ci.getFieldByName("CreatedBy").AsString = LanguageCollection.getTextForID("english", 2056);
                             if (ci.storeInRecord(dbp))
                             {
@@ -820,7 +820,7 @@ public class KeyGeneratorForm : System.Web.UI.Page, System.Web.SessionState.IReq
                     if (!string.IsNullOrEmpty(_customername))
                     {
                         log.Debug("Search for customer: " + _customername);
-                        ci = DraleLia.CustomerInfo.ReadByName(dbp, _customername, 1);
+                        ci = DraleLia.CustomerInfo.ReadByName(dbp, _customername, DraleLia.CustomerInfo.ADDRESSTYPE_CUSTOMER);
                         if (ci == null)
                         {
                             log.Debug("Customer " + _customername + " not found, create it!");
@@ -834,7 +834,7 @@ public class KeyGeneratorForm : System.Web.UI.Page, System.Web.SessionState.IReq
                             ci.getFieldByName("ZIP").AsString = _postalCode;
                             ci.getFieldByName("Country").AsString = _country;
                             ci.getFieldByName("eMail").AsString = _email;
-                            ci.getFieldByName("AddressType").AsInteger = 1;
+                            ci.getFieldByName("AddressType").AsInteger = DraleLia.CustomerInfo.ADDRESSTYPE_CUSTOMER;
                             ci.getFieldByName("CreatedBy").AsString = LanguageCollection.getTextForID("english", 2056);
                             if (ci.storeInRecord(dbp))
                             {
@@ -1075,21 +1075,21 @@ public class KeyGeneratorForm : System.Web.UI.Page, System.Web.SessionState.IReq
 
         switch (_dpsKG.IntervalType)
         {
-            case 1: // days
+            case DataPageSettings.INTERVAL_TYPE_DAYS:
                 if (Convert.ToDateTime(Application.Get("KeyGenRequestTime")).AddDays(_dpsKG.Interval) <= DateTime.Now)
                 {
                     Application.Set("KeyGenRequests", 0);
                     Application.Set("KeyGenRequestTime", DateTime.Now);
                 }
                 break;
-            case 2: // hours
+            case DataPageSettings.INTERVAL_TYPE_HOURS:
                 if (Convert.ToDateTime(Application.Get("KeyGenRequestTime")).AddHours(_dpsKG.Interval) <= DateTime.Now)
                 {
                     Application.Set("KeyGenRequests", 0);
                     Application.Set("KeyGenRequestTime", DateTime.Now);
                 }
                 break;
-            case 3: // minutes
+            case DataPageSettings.INTERVAL_TYPE_MINUTES:
                 if (Convert.ToDateTime(Application.Get("KeyGenRequestTime")).AddMinutes(_dpsKG.Interval) <= DateTime.Now)
                 {
                     Application.Set("KeyGenRequests", 0);
@@ -1110,17 +1110,17 @@ public class KeyGeneratorForm : System.Web.UI.Page, System.Web.SessionState.IReq
             DateTime nextRequest = new DateTime();
             switch (_dpsKG.IntervalType)
             {
-                case 1: //days
+                case DataPageSettings.INTERVAL_TYPE_DAYS:
                     nextRequest = Convert.ToDateTime(Application.Get("KeyGenRequestTime")).AddDays(_dpsKG.Interval);
                     if (_dpsKG.Interval == 1) type = "day";
                     else type = _dpsKG.Interval + " days";
                     break;
-                case 2: //hours
+                case DataPageSettings.INTERVAL_TYPE_HOURS:
                     nextRequest = Convert.ToDateTime(Application.Get("KeyGenRequestTime")).AddHours(_dpsKG.Interval);
                     if (_dpsKG.Interval == 1) type = "hour";
                     else type = _dpsKG.Interval + " hours";
                     break;
-                case 3: //minutes
+                case DataPageSettings.INTERVAL_TYPE_MINUTES:
                     nextRequest = Convert.ToDateTime(Application.Get("KeyGenRequestTime")).AddMinutes(_dpsKG.Interval);
                     if (_dpsKG.Interval == 1) type = "minute";
                     else type = _dpsKG.Interval + " minutes";

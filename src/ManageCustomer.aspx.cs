@@ -1006,7 +1006,7 @@ public partial class ManageCustomer : ActivationServerPage, System.Web.SessionSt
     [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.ReadWrite)]
     public void PrepareLookup(string field, string prj)
     {
-        MelriRa.clLookup.PrepareLookup(field, "", prj, Session, 2);
+        MelriRa.clLookup.PrepareLookup(field, "", prj, Session, (int)MelriRa.LookupModes.WITH_RESELLER);
     }
 
     /// <summary>

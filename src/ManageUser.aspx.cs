@@ -52,7 +52,7 @@ public partial class ManageUser : ActivationServerPage
             {
                 throw new Exception("Store in db failed!");
             }
-            user.State = 2;
+            user.State = PelteLinConstants.OS_DELETE;
             if (!user.storeInRecord(dbp))
             {
                 throw new Exception("Store in db failed!");
@@ -122,7 +122,7 @@ public partial class ManageUser : ActivationServerPage
                     accessList.getFieldByName("Name").AsString = "ValidIPAddresses";
                     accessList.getFieldByName("isBlacklist").AsBoolean = false;
                     accessList.getFieldByName("Internal").AsBoolean = true;
-                    accessList.getFieldByName("Type").AsInteger = 1;
+                    accessList.getFieldByName("Type").AsInteger = AccessList.Type_IPAddress;
                     user.AccessLists.Add(accessList);
                     string[] addresses = tbIPAddress.Text.Replace(",", ";").Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (string address in addresses)
@@ -191,7 +191,7 @@ public partial class ManageUser : ActivationServerPage
                     accessList.getFieldByName("Name").AsString = "ValidIPAddresses";
                     accessList.getFieldByName("isBlacklist").AsBoolean = false;
                     accessList.getFieldByName("Internal").AsBoolean = true;
-                    accessList.getFieldByName("Type").AsInteger = 1;
+                    accessList.getFieldByName("Type").AsInteger = AccessList.Type_IPAddress;
                     user.AccessLists.Add(accessList);
                     string[] addresses = tbIPAddress.Text.Replace(",", ";").Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (string address in addresses)
@@ -215,7 +215,7 @@ public partial class ManageUser : ActivationServerPage
                         }
                         if (!found)
                         {
-                            item.State = 2;
+                            item.State = PelteLinConstants.OS_DELETE;
                         }
                     }
                     foreach (string address in addresses)
@@ -249,7 +249,7 @@ public partial class ManageUser : ActivationServerPage
                     {
                         foreach (AccessListItem item in accessList.AccessListItems)
                         {
-                            item.State = 2;
+                            item.State = PelteLinConstants.OS_DELETE;
                         }
                     }
                     else
@@ -846,7 +846,7 @@ public partial class ManageUser : ActivationServerPage
                     }
                     else
                     {
-                        projectUser.State = 0;
+                        projectUser.State = PelteLinConstants.OS_NORM;
                     }
                 }
             }

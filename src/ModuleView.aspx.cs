@@ -630,7 +630,7 @@ public class ModuleView : ActivationServerPage, System.Web.SessionState.IRequire
                     part.getFieldByName("idxLicValueGroup").AsInteger = group.getFieldByName("idLicValueGroup").AsInteger;
                     part.getFieldByName("Parttype").AsString = "1";
                     if (!part.storeInRecord(dbp)) {
-                        group.State = 2;
+                        group.State = PelteLin.NET.PelteLinConstants.OS_DELETE;
                         group.storeInRecord(dbp);
                         throw new Exception("Unable to store LicValuePart!");
                     }
@@ -652,9 +652,9 @@ public class ModuleView : ActivationServerPage, System.Web.SessionState.IRequire
                     AddNewValue(idLicValuePart, "9", "\"" + tbInternalFlag.Text + "\"");
                     AddNewValue(idLicValuePart, "10", ddlActivationState.SelectedValue);
                     if (!modValues.storeCollInDB(dbp)) {
-                        group.State = 2;
+                        group.State = PelteLin.NET.PelteLinConstants.OS_DELETE;
                         group.storeInRecord(dbp);
-                        part.State = 2;
+                        part.State = PelteLin.NET.PelteLinConstants.OS_DELETE;
                         part.storeInRecord(dbp);
                         throw new Exception("Unable to store license data!");
                     }

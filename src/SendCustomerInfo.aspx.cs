@@ -85,21 +85,21 @@ public partial class SendCustomerInfo : System.Web.UI.Page {
         }
 
         switch (dps.IntervalType) {
-            case 1:
+            case DataPageSettings.INTERVAL_TYPE_DAYS:
                 DateTime dtDays = Convert.ToDateTime(Application.Get("SendCustInfoRequestTime"));
                 if (dtDays.AddDays(dps.Interval) <= DateTime.Now) {
                     Application.Set("SendCustInfoRequests", 0);
                     Application.Set("SendCustInfoRequestTime", DateTime.Now);
                 }
                 break;
-            case 2:
+            case DataPageSettings.INTERVAL_TYPE_HOURS:
                 DateTime dtHours = Convert.ToDateTime(Application.Get("SendCustInfoRequestTime"));
                 if (dtHours.AddHours(dps.Interval) <= DateTime.Now) {
                     Application.Set("SendCustInfoRequests", 0);
                     Application.Set("SendCustInfoRequestTime", DateTime.Now);
                 }
                 break;
-            case 3:
+            case DataPageSettings.INTERVAL_TYPE_MINUTES:
                 DateTime dtMinutes = Convert.ToDateTime(Application.Get("SendCustInfoRequestTime"));
                 if (dtMinutes.AddMinutes(dps.Interval) <= DateTime.Now) {
                     Application.Set("SendCustInfoRequests", 0);
@@ -119,7 +119,7 @@ public partial class SendCustomerInfo : System.Web.UI.Page {
             string sText = "";
             DateTime dtResult = new DateTime();
             switch (dps.IntervalType) {
-                case 1:
+                case DataPageSettings.INTERVAL_TYPE_DAYS:
                     DateTime dtDays = Convert.ToDateTime(Application.Get("SendCustInfoRequestTime"));
                     dtResult = dtDays.AddDays(dps.Interval);
                     if (dps.Interval == 1) {
@@ -129,7 +129,7 @@ public partial class SendCustomerInfo : System.Web.UI.Page {
                         sText = dps.Interval + " days";
                     }
                     break;
-                case 2:
+                case DataPageSettings.INTERVAL_TYPE_HOURS:
                     DateTime dtHours = Convert.ToDateTime(Application.Get("SendCustInfoRequestTime"));
                     dtResult = dtHours.AddHours(dps.Interval);
                     if (dps.Interval == 1) {
@@ -139,7 +139,7 @@ public partial class SendCustomerInfo : System.Web.UI.Page {
                         sText = dps.Interval + " hours";
                     }
                     break;
-                case 3:
+                case DataPageSettings.INTERVAL_TYPE_MINUTES:
                     DateTime dtMinutes = Convert.ToDateTime(Application.Get("SendCustInfoRequestTime"));
                     dtResult = dtMinutes.AddMinutes(dps.Interval);
                     if (dps.Interval == 1) {

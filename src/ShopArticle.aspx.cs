@@ -280,7 +280,7 @@ public class ShopArticlePage : ActivationServerPage
                 {
                     ShopArticle sa = new ShopArticle();
                     sa.initObject(ShopArticlesBySelection);
-                    sa.State = 4;
+                    sa.State = PelteLinConstants.OS_DELETED;
                     sa.getFieldByName("idShopArticle").AsInteger = -1;
                     sa.getFieldByName("ShopId").AsString = LanguageCollection.getTextForID(_lpwebfrontend.Language, 661);
                     ShopArticlesBySelection.Add(sa);

@@ -887,7 +887,7 @@ namespace DraleLia
                 ci.getFieldByName("Projectname").AsString = this.Projectname;
                 // AddressType and Created are set on every save, so an existing record gets the
                 // current time as Created.
-                ci.getFieldByName("AddressType").AsInteger = 1;
+                ci.getFieldByName("AddressType").AsInteger = CustomerInfo.ADDRESSTYPE_CUSTOMER;
                 ci.getFieldByName("Created").AsDate = DateTime.Now;
 
                 // The whole collection is stored, not only the record changed here.

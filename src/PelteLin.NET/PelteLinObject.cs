@@ -398,8 +398,8 @@ namespace PelteLin.NET
                         this.Collection.addDel();
                         // State 4 marks the row as gone. From now on readFromRecord skips it and
                         // deleteMe leaves it alone.
-                        this.fState = 4; //vocabulary::OS_DELETED
-                        this.fInfo = 111; //vocabulary::OI_DELETE
+                        this.fState = PelteLinConstants.OS_DELETED;
+                        this.fInfo = PelteLinConstants.INFO_DELETE_SUCCEEDED;
                         this.fChanged = false;
 
                         this.sLastInfo = "";
@@ -578,9 +578,9 @@ namespace PelteLin.NET
             // A row never stored (state 1) goes straight to 4, because there is nothing in the
             // database to delete. A stored row (0) goes to 2 so the next storeInRecord issues a
             // DELETE. Other states are left unchanged.
-            if (this.State == 1)
+            if (this.State == PelteLinConstants.OS_NEW)
             {
-                this.State = 4;
+                this.State = PelteLinConstants.OS_DELETED;
                 if (log.IsDebugEnabled)
                 {
                     log.Debug("deleteMe() set idx " + Index + " to OS_DELETED");
@@ -588,9 +588,9 @@ namespace PelteLin.NET
             }
             // This check comes after the first one. A row just set to 4 does not match here, so it
             // is never moved to 2.
-            if (this.State == 0)
+            if (this.State == PelteLinConstants.OS_NORM)
             {
-                this.State = 2;
+                this.State = PelteLinConstants.OS_DELETE;
                 if (log.IsDebugEnabled)
                 {
                     log.Debug("deleteMe() set idx " + Index + " to OS_DELETE");
