@@ -77,6 +77,27 @@ public partial class ManageUser : ActivationServerPage
         }
     }
 
+    /// <summary>
+    /// Adds to the user's access lists a new list "ValidIPAddresses" with the addresses of the IP
+    /// address box (separated by ',' or ';').
+    /// </summary>
+    private AccessList AddValidIPAddresses(LPWASUser user)
+    {
+        AccessList accessList = new AccessList();
+        accessList.initObject(user.AccessLists);
+        accessList.getFieldByName("Name").AsString = "ValidIPAddresses";
+        accessList.getFieldByName("isBlacklist").AsBoolean = false;
+        accessList.getFieldByName("Internal").AsBoolean = true;
+        accessList.getFieldByName("Type").AsInteger = AccessList.Type_IPAddress;
+        user.AccessLists.Add(accessList);
+        string[] addresses = tbIPAddress.Text.Replace(",", ";").Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
+        foreach (string address in addresses)
+        {
+            accessList.AccessListItems.AddValue(address);
+        }
+        return accessList;
+    }
+
     private void SaveUser()
     {
         if (!CheckInput())
@@ -117,18 +138,7 @@ public partial class ManageUser : ActivationServerPage
             {
                 if (!string.IsNullOrEmpty(tbIPAddress.Text))
                 {
-                    AccessList accessList = new AccessList();
-                    accessList.initObject(user.AccessLists);
-                    accessList.getFieldByName("Name").AsString = "ValidIPAddresses";
-                    accessList.getFieldByName("isBlacklist").AsBoolean = false;
-                    accessList.getFieldByName("Internal").AsBoolean = true;
-                    accessList.getFieldByName("Type").AsInteger = AccessList.Type_IPAddress;
-                    user.AccessLists.Add(accessList);
-                    string[] addresses = tbIPAddress.Text.Replace(",", ";").Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
-                    foreach (string address in addresses)
-                    {
-                        accessList.AccessListItems.AddValue(address);
-                    }
+                    AddValidIPAddresses(user);
                     if (!user.AccessLists.storeCollInDB(dbp) || !user.AccessLists.AssignToUser(dbp, user.getFieldByName("idUser").AsString))
                     {
                         log.Error("Unable to store access list for customer " + user.getFieldByName("Username").AsString);
@@ -186,18 +196,7 @@ public partial class ManageUser : ActivationServerPage
                 AccessList accessList = user.AccessLists["ValidIPAddresses"];
                 if (accessList == null)
                 {
-                    accessList = new AccessList();
-                    accessList.initObject(user.AccessLists);
-                    accessList.getFieldByName("Name").AsString = "ValidIPAddresses";
-                    accessList.getFieldByName("isBlacklist").AsBoolean = false;
-                    accessList.getFieldByName("Internal").AsBoolean = true;
-                    accessList.getFieldByName("Type").AsInteger = AccessList.Type_IPAddress;
-                    user.AccessLists.Add(accessList);
-                    string[] addresses = tbIPAddress.Text.Replace(",", ";").Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
-                    foreach (string address in addresses)
-                    {
-                        accessList.AccessListItems.AddValue(address);
-                    }
+                    accessList = AddValidIPAddresses(user);
                 }
                 else if (accessList.ReadItems(dbp))
                 {
