@@ -326,16 +326,15 @@ public partial class UserSettings : ActivationServerPage, IRequiresSessionState
     {
         log.Debug("UsrSets.SelectedIndexChanged called");
         bManageUser = true;
-        string sSelectedUsername = ddlUsers.SelectedValue;
-        lpwebfrontend.user4settings = lpwebfrontend.Users.GetByUsername(sSelectedUsername);
+        lpwebfrontend.user4settings = lpwebfrontend.Users.GetByUsername(ddlUsers.SelectedValue);
         UserId = lpwebfrontend.user4settings.getFieldByName("idUser").AsString;
         if (lpwebfrontend.user4settings.getFieldByName("Username").AsString != "" &&
             lpwebfrontend.user4settings.getFieldByName("Username").AsString != lpwebfrontend.userloggedin.getFieldByName("Username").AsString)
         {
             lblSubHeader.Text += " " + LanguageCollection.getTextForID(lpwebfrontend.Language, 344) + " " + lpwebfrontend.user4settings.getFieldByName("Username").AsString;
         }
+        // the lists show the chosen user's values; the user list selects that user again
         FillCombos();
-        ddlUsers.SelectedValue = sSelectedUsername;
         FillControls();
     }
 }
