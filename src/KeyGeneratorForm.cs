@@ -1055,13 +1055,13 @@ public class KeyGeneratorForm : System.Web.UI.Page, System.Web.SessionState.IReq
     /// counted request and resets once Interval days, hours or minutes (IntervalType 1, 2 or 3)
     /// have passed; any other IntervalType never resets it. With MaxRequests 100 and a one-hour
     /// interval, the 101st request in that hour gets the exhausted message with the time of the
-    /// next window. The address test here is a substring match on the raw list.
+    /// next window. The address must equal one entry of the list (separated by commas or semicolons).
     /// </summary>
     private string CheckRequest()
     {
         log.Debug("KeyGen.CheckRequest called....");
         if (!String.IsNullOrEmpty(_ssObj.WebsiteActivation.RestrictedIPAddresses)
-            && _ssObj.WebsiteActivation.RestrictedIPAddresses.IndexOf(Request.UserHostAddress) == -1)
+            && Array.IndexOf(_ssObj.WebsiteActivation.RestrictedIPAddresses.Replace(" ", "").Replace(",", ";").Split(';'), Request.UserHostAddress) == -1)
         {
             log.Error("The access for the ip address " + Request.UserHostAddress + " is denied!");
             return "ERROR";

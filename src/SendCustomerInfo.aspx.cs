@@ -74,7 +74,7 @@ public partial class SendCustomerInfo : System.Web.UI.Page {
     private string CheckRequest() {
         log.Debug("SendCustInfo.CheckRequest called....");
         if (String.IsNullOrEmpty(ssObj.WebsiteActivation.RestrictedIPAddresses) == false 
-            && !ssObj.WebsiteActivation.RestrictedIPAddresses.Contains(Request.UserHostAddress)) {
+            && Array.IndexOf(ssObj.WebsiteActivation.RestrictedIPAddresses.Replace(" ", "").Replace(",", ";").Split(';'), Request.UserHostAddress) == -1) {
             return "ERROR";
         }
         if (Application["SendCustInfoRequests"] == null) {

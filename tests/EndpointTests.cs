@@ -79,6 +79,17 @@ namespace ActivationServer.Tests
             Assert.StartsWith("SendCustomerInfo ends with: ", await Post("SendCustomerInfo.aspx", info + "&password=website"));
             Assert.Equal("The password is incorrect.", await Post("SendCustomerInfo.aspx", info + "&password=wrong"));
             Assert.Equal("ERROR", PostFrom("127.0.0.2", "SendCustomerInfo.aspx", info + "&password=website"));
+
+            // an address that is only a part of an allowed one is refused too, here and by the key generator page's activation
+            string settings = Path.Combine(Web.Root, "web", "pagecontent", "SecuritySettings.xml"), allowed = File.ReadAllText(settings);
+            try
+            {
+                File.WriteAllText(settings, allowed.Replace(">127.0.0.1<", ">127.0.0.10<"));
+                Assert.Equal("ERROR", await Post("SendCustomerInfo.aspx", info + "&password=website"));
+                Assert.Equal("ERROR", await Post("KeyGenerator.aspx", "typeofrequest=am&requesttype=2&projectname=DemoProject&customername=C&entrykey=" + Db.Unique("K") +
+                    "&moduleid=DEMO01&instcodetype=1&instcode=0A1B2C3D&password=website"));
+            }
+            finally { File.WriteAllText(settings, allowed); }
         }
 
         [Fact]
