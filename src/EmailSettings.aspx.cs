@@ -47,8 +47,6 @@ public partial class EmailSettings : ActivationServerPage, IRequiresSessionState
         tbServer.Text = esObj.Server;
         if (esObj.Port > 0) tbPort.Text = esObj.Port.ToString(); else tbPort.Text = "";
         tbAccount.Text = esObj.Account;
-        tbPassword.Text = esObj.Password;
-        hfTmp.Value = esObj.Password;
         tbSender.Text = esObj.Sender;
 
     }
@@ -157,7 +155,7 @@ public partial class EmailSettings : ActivationServerPage, IRequiresSessionState
             esObj.Port = -1;
         }
         esObj.Account = tbAccount.Text;
-        if(esObj.Password != tbPassword.Text) // Only change password, if it is sure that is different
+        if(tbPassword.Text != "" && esObj.Password != tbPassword.Text) // The page never gets the password: an empty box keeps it
         {
             if(tbPassword.Text == tbRepetition.Text)
             {

@@ -3,7 +3,6 @@
 //------------------------------------------------------------------------------
 
 public partial class EmailSettings {
-    protected global::System.Web.UI.WebControls.HiddenField hfTmp;
     protected global::System.Web.UI.WebControls.Label lblAccount;
     protected global::System.Web.UI.WebControls.Label lblCancel;
     protected global::System.Web.UI.WebControls.Label lblError;

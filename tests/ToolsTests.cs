@@ -171,13 +171,18 @@ namespace ActivationServer.Tests
             try
             {
                 var page = await Open("EmailSettings.aspx");
-                page = await Post(page, "tbSender", sender, "tbAccount", "mailer", "hfBtnAction", "save");
+                page = await Post(page, "tbSender", sender, "tbAccount", "mailer", "tbPassword", "mail-pw-1", "tbRepetition", "mail-pw-1", "hfBtnAction", "save");
                 Assert.Contains("The e-mail settings have been saved.", page.Html);
                 site = null;
                 page = await Open("EmailSettings.aspx");
                 Assert.Equal(sender, Value(page.Html, "tbSender"));
                 Assert.Equal("mailer", Value(page.Html, "tbAccount"));
                 Assert.Equal("2525", Value(page.Html, "tbPort"));
+                // the page never holds the password, and a save with its boxes left empty keeps it
+                Assert.DoesNotContain("mail-pw-1", page.Html);
+                page = await Post(page, "hfBtnAction", "save");
+                Assert.Contains("The e-mail settings have been saved.", page.Html);
+                Assert.Contains("<SMTPPassword>mail-pw-1</SMTPPassword>", File.ReadAllText(file));
                 // a port that is no number is refused, and nothing is saved
                 page = await Post(page, "tbPort", "25x", "tbSender", "other@example.com", "hfBtnAction", "save");
                 Assert.DoesNotContain("The e-mail settings have been saved.", page.Html);

@@ -20,9 +20,4 @@
         <a href="#" class="Button" onclick="return btnAction('save')"><asp:Label ID="lblSave" runat="server" /></a>
         <a href="#" class="Button" onclick="return btnAction('cancel')"><asp:Label ID="lblCancel" runat="server" /></a>
     </div>
-    <asp:HiddenField ID="hfTmp" runat="server" />
-    <script type="text/javascript">
-        // A password box is sent empty: it shows the stored password, so saving without typing keeps it.
-        if (asField("tbPassword").value == "") asField("tbPassword").value = asField("hfTmp").value;
-    </script>
 </asp:Content>
