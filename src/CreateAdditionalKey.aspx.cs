@@ -581,17 +581,17 @@ public partial class CreateAdditionalKey : ActivationServerPage, System.Web.Sess
 		kdField = kdObj["ActivationState"];
 		if (kdField != null)
 		{
-            // Template values are matched by name. An unknown value leaves the current selection
-            // unchanged.
+            // Template values are matched by name or by the number that Save writes. An unknown value
+            // leaves the current selection unchanged.
             switch (kdField.DefaultValue.ToLower())
             {
-                case "unchanged": this.ddlActivationState.SelectedValue = "3"; 
+                case "unchanged": case "3": this.ddlActivationState.SelectedValue = "3"; 
 					break;
-                case "none": this.ddlActivationState.SelectedValue = "0"; 
+                case "none": case "0": this.ddlActivationState.SelectedValue = "0"; 
 					break;
-                case "required": this.ddlActivationState.SelectedValue = "1"; 
+                case "required": case "1": this.ddlActivationState.SelectedValue = "1"; 
 					break;
-                case "activated": this.ddlActivationState.SelectedValue = "2"; 
+                case "activated": case "2": this.ddlActivationState.SelectedValue = "2"; 
 					break;
 				default: break;
 			}

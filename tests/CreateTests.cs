@@ -111,13 +111,14 @@ namespace ActivationServer.Tests
                     await Ajax(site, page, "CreateAdditionalKey", "ModuleChange", "{\"project\":\"SampleProject\",\"module\":\"SMP02\"}");
                     await Ajax(site, page, "CreateAdditionalKey", "InstCodeTypeChange", "{\"instCodeTypeIndex\":2}");
                     page = await Web.Post(site, page, Web.Values("hfBtnAction", "saveTemplate", "tbTemplateName", name,
-                        "tbInstCode", "0A1B2C3D", "tbAdditionalLicences", "7"));
+                        "tbInstCode", "0A1B2C3D", "tbAdditionalLicences", "7", "ddlActivationState", "2"));
                     Assert.Contains("<Name>" + name + "</Name>", File.ReadAllText(file));
 
                     site = await Web.LoggedIn("admin", "right-pw1");
                     page = await Web.Get(site, "CreateAdditionalKey.aspx");
                     page = await Web.Post(site, page, Web.Values("__EVENTTARGET", "ddlKeyDefinitions", "ddlKeyDefinitions", name));
                     Assert.Equal("", Label(page, "lblError"));
+                    Assert.Contains("selected=\"selected\" value=\"2\"", Regex.Match(page.Html, "<select[^>]*_ddlActivationState\"[\\s\\S]*?</select>").Value);
                     page = await Web.Post(site, page, Web.Values("hfBtnAction", "save", "tbExternalGroup", group));
                     Assert.Equal("", Label(page, "lblError"));
                     string key = Regex.Match(Label(page, "lblKeys"), KeyPattern).Value;
