@@ -192,7 +192,7 @@ public partial class AddActivationRequest : ActivationServerPage, IRequiresSessi
                         log.Error("Unable to determine the new key!");
                         waActivations = null;
                     }
-                    else
+                    else if (waActivations.Count > 0)
                     {
                         waActivation = waActivations[0] as WASActivation;
 
@@ -778,10 +778,12 @@ public partial class AddActivationRequest : ActivationServerPage, IRequiresSessi
                     break;
                 case "projectname":
                     lblProjectname.Text = mrFields.Get(i).DisplayValue;
-                    // An unknown default project is ignored and the current selection stays.
+                    // An unknown default project is ignored and the current selection stays. A known
+                    // one brings its modules, OEM data and installation codes, as a changed project does.
                     try
                     {
                         ddlProjects.SelectedValue = ASConfiguration.Projects.getProjectByIdOrDesc(mrFields.Get(i).DefaultValue).ProjectID;
+                        ProjectChanged();
                     }
                     catch (Exception)
                     {

@@ -213,6 +213,7 @@ namespace ActivationServer.Tests
             using (new TestUser("admin", "right-pw1"))
             {
                 string key = Db.Unique("MAN-"), customer = Db.Unique("Customer ");
+                string fields = Path.Combine(Web.Root, "web", "pagecontent", "ManuallyRequests.xml"), defaults = File.ReadAllText(fields);
                 Db.Scalar("insert into tblWASActivation (Projectname, ModuleID, EntryKey, Keytype, MaxTries, Tries) values ('DemoProject', 'DEMO01', @k, 2, 3, 0)", "@k", key);
                 try
                 {
@@ -230,9 +231,15 @@ namespace ActivationServer.Tests
                     Assert.Equal("0A1B2C3D", Db.Scalar("select Instcode from tblInstcode where idxWASRequest = @r and Code = 1", "@r", request));
                     Assert.NotNull(Db.Scalar("select idHistory from tblHistory where idxWASRequest = @r", "@r", request));
                     Assert.Equal(1, Convert.ToInt32(Db.Scalar("select Tries from tblWASActivation where EntryKey = @k", "@k", key)));
+
+                    // a default project of pagecontent/ManuallyRequests.xml comes with its own modules
+                    File.WriteAllText(fields, defaults.Replace("<LanguageID>85</LanguageID><DefaultValue>", "<LanguageID>85</LanguageID><DefaultValue>SampleProject"));
+                    page = await Web.Get(await Web.LoggedIn("admin", "right-pw1"), "AddActivationRequest.aspx");
+                    Assert.Equal(new[] { "SMP01", "SMP02" }, Options(page, "ddlModules"));
                 }
                 finally
                 {
+                    File.WriteAllText(fields, defaults);
                     Db.Scalar("delete from tblWASActivation where EntryKey = @k", "@k", key);
                 }
             }
