@@ -252,6 +252,7 @@ namespace MKValidate
             // "%" must be encoded first; otherwise the percent signs introduced by the later
             // replacements would be encoded again, e.g. a space would become "%2520".
             message = message.Replace("%", "%25");
+            message = message.Replace("&", "%26");
             // "\r\n" becomes "%0D%0A" because each character is replaced on its own.
             message = message.Replace("\n", "%0A");
             message = message.Replace("\r", "%0D");
@@ -264,7 +265,7 @@ namespace MKValidate
             message = message.Replace(">", "%3E");
             message = message.Replace("?", "%3F");
             // Umlauts and ß are encoded as single Latin-1 bytes, e.g. "ä" becomes "%E4"; other
-            // non-ASCII characters and "&" pass through unchanged.
+            // non-ASCII characters pass through unchanged.
             message = message.Replace("ä", "%E4");
             message = message.Replace("Ä", "%C4");
             message = message.Replace("ü", "%FC");
