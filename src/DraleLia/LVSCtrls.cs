@@ -17,7 +17,7 @@ namespace DraleLia
 			
 			if (log.IsDebugEnabled) { log.Debug("LVSCtrls is instantiated"); }
 			
-			this.FieldDefs.Tablename = "tblLVSCtrls";
+			this.FieldDefs.Tablename = "tblLVSCtrl";
 			this.FieldDefs.add("idLVSCtrl",3,4,true);
 			this.FieldDefs.add("Projectname",200,1,true,50);
 			this.FieldDefs.add("Parttype",3,1,true);
