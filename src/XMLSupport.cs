@@ -70,8 +70,7 @@ public static class XMLSupport
 
 	/// <summary>
 	/// Same rules as ReadAttribute. When creating from a "prefix:local" name, the element gets the
-	/// local part as its name and the prefix text as its namespace URI, not the URI bound in
-	/// nsManager.
+	/// namespace URI that nsManager binds to the prefix, so later lookups find it.
 	/// </summary>
 	public static string ReadNode(XmlDocument doc, XmlNode parent, string name, string defaultValue, 
 									XmlNamespaceManager nsManager, bool optional, bool initialize, ref bool nodeAdded)
@@ -83,7 +82,7 @@ public static class XMLSupport
 				if (name.IndexOf(":") != -1) {
 					nodeParts = name.Split(new char[] {':'});
 					log.Debug(nodeParts[1] + " node doesn't exist...create it!");
-					node = doc.CreateElement(nodeParts[1], nodeParts[0]);
+					node = doc.CreateElement(nodeParts[0], nodeParts[1], nsManager.LookupNamespace(nodeParts[0]));
 				}
 				else {
 					log.Debug(name + " node doesn't exist...create it!");
@@ -427,9 +426,8 @@ public static class XMLSupport
 
 	public static double ToDouble(string xmlDouble)
 	{
-		// Dots become commas and parsing uses the current culture, so the result depends on that
-		// culture reading a comma as the decimal separator.
-		return Convert.ToDouble(xmlDouble.Replace('.', ','));
+		// XML writes the decimal separator as a dot, whatever the server's culture.
+		return Convert.ToDouble(xmlDouble, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public static DateTime ToDateTime(string xmlDateTime)
