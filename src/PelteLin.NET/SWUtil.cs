@@ -168,7 +168,7 @@ namespace PelteLin.NET
                 log.Debug("getConfig('" + section + "', '" + entry + "', default is '" + def + "')...");
                 System.Collections.Specialized.NameValueCollection dictsection = (System.Collections.Specialized.NameValueCollection)
                     ConfigurationSettings.GetConfig(section);
-                s = dictsection[entry];
+                s = dictsection[entry] ?? def;
             }
             catch (Exception e)
             {
