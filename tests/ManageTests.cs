@@ -32,6 +32,7 @@ namespace ActivationServer.Tests
         public async Task TheKeyGridIsSearchedAndGivenAsExcelReport()
         {
             int id = Db.Insert("insert into tblWASActivation (Projectname, ModuleID, Entrykey, Keytype, Created) values ('DemoProject', 'DEMO01', @p0, 2, getdate())", "@p0", tag + "-XLS");
+            int other = Db.Insert("insert into tblWASActivation (Projectname, ModuleID, Entrykey, Keytype, Created) values ('SampleProject', 'SMP01', @p0, 2, getdate())", "@p0", tag + "-SMP");
             try
             {
                 var site = await Web.LoggedIn("admin", Password);
@@ -45,8 +46,17 @@ namespace ActivationServer.Tests
                     var rows = sheet.Descendants<DocumentFormat.OpenXml.Spreadsheet.Row>().ToArray();
                     Assert.Equal(rows[rows.Length - 2].ChildElements.Count, rows[rows.Length - 1].ChildElements.Count);
                 }
+                // "SMP" stands for the modules SMP01 and SMP02; the key box still narrows the result
+                var modules = await Web.Post(site, page, Web.Values("tbEntrykey", tag + "-XLS", "ddlSearchField", "ModuleID", "ddlSearchCondition", "=", "tbSearchvalue", "SMP", "hfBtnAction", "search"), whole: true);
+                Assert.DoesNotMatch("BrimeVikRF_idWASActivation=" + other + "\\D", modules.Html);
+                var notModules = await Web.Post(site, page, Web.Values("tbEntrykey", tag + "-SMP", "ddlSearchField", "ModuleID", "ddlSearchCondition", "<>", "tbSearchvalue", "SMP", "hfBtnAction", "search"), whole: true);
+                Assert.DoesNotMatch("BrimeVikRF_idWASActivation=" + other + "\\D", notModules.Html);
+                // "not equal" to yesterday finds today's key
+                string yesterday = DateTime.Today.AddDays(-1).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                var otherDay = await Web.Post(site, page, Web.Values("tbEntrykey", tag + "-XLS", "ddlSearchField", "Created", "ddlSearchCondition", "<>", "tbCalendarvalue", yesterday, "hfBtnAction", "search"), whole: true);
+                Assert.Matches("BrimeVikRF_idWASActivation=" + id + "\\D", otherDay.Html);
             }
-            finally { Db.Scalar("delete from tblWASActivation where idWASActivation = @p0", "@p0", id); }
+            finally { Db.Scalar("delete from tblWASActivation where idWASActivation in (@p0, @p1)", "@p0", id, "@p1", other); }
         }
 
         [Fact]

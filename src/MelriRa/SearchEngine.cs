@@ -743,12 +743,16 @@ namespace MelriRa {
                     else
                     {
                         string[] searchResultArray = searchValue.Split(new string[] { "-,-" }, StringSplitOptions.RemoveEmptyEntries);
+                        // the alternatives stand in parentheses, so the other filters apply to each of them
+                        prepareSearchCondition(searchType, ref query);
+                        int alternativesStart = query.Length;
                         for (int loop1 = 0; loop1 < searchResultArray.Length; loop1++)
                         {
                             string searchString = searchResultArray[loop1];
                             if (loop1 > 0)
                             {
-                                query = query + " or ";
+                                // a row differs from all of the values, or equals one of them
+                                query = query + (searchCondition == "<>" || searchCondition == "not like" ? " and " : " or ");
                             }
 
                             if (searchCondition == "=" || searchCondition == "<>")
@@ -784,6 +788,7 @@ namespace MelriRa {
                                 query = query + searchFieldTxt + searchCondition + "N'" + searchString + "'";
                             }
                         }
+                        query = query.Insert(alternativesStart, "(") + ")";
                     }
                 } //searchfield.equals ...
                 else if (searchField == "FileDate" || searchField == "RequestTime" || searchField == "Created"
@@ -816,7 +821,7 @@ namespace MelriRa {
                             else if (searchCondition == "<>" || searchCondition == "not like")
                             {
                                 prepareSearchCondition(searchType, ref query);
-                                query = query + searchFieldTxt + " < " + lpwebfrontend.GetSQLDate(from) + " AND " + searchFieldTxt + " >= " + lpwebfrontend.GetSQLDate(to);
+                                query = query + "(" + searchFieldTxt + " < " + lpwebfrontend.GetSQLDate(from) + " OR " + searchFieldTxt + " >= " + lpwebfrontend.GetSQLDate(to) + ")";
                             }
                             else
                             {
