@@ -6,11 +6,12 @@ using System.Xml.Schema;
 using log4net;
 
 /// <summary>
-/// Valid holds the result of the most recent ValidateXML call and is shared by all callers.
+/// Valid holds the result of the most recent ValidateXML call on the calling thread.
 /// </summary>
 public static class XMLSupport
 {
 	private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+	[ThreadStatic]
 	public static bool Valid = false;
 
 	#region internal methods
