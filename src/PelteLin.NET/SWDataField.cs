@@ -1249,7 +1249,9 @@ namespace PelteLin.NET
 					{
 						if (!fDateValue.Equals(null))
 						{
-							retVal = (int)fDateValue.Ticks;
+							// the ticks, as putAsInteger takes them; a real date lies beyond an int and throws
+							// an OverflowException instead of giving a wrapped number
+							retVal = checked((int)fDateValue.Ticks);
 						}
 						else
 						{
